@@ -1,0 +1,8 @@
+ 
+namespace Agilent.SA.Application
+{
+    public class PropGroupNames
+    {
+        public const string Results = "Results";
+    }
+}
