@@ -156,8 +156,8 @@ namespace Common.DR
 		{
 			if (name != null) _name = name;
 		}
-		protected DataObjDepInfo(IParameter param) : this(param, null) {}
-		protected DataObjDepInfo(IParameter param, IDataDictionary dict) : this(param, dict, null) {}
+		protected DataObjDepInfo(IParameter param) : this(param, (Type[])null) {}
+		protected DataObjDepInfo(IParameter param, IDataDictionary dict) : this(param, dict, (Type[])null) {}
 
 		protected DataObjDepInfo(string[] parms, IDataDictionary dict, Type[] superiors) : base(superiors)
 		{

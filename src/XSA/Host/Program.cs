@@ -1,10 +1,137 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+
+using Agilent.SA.InstInterfaces;
+using Keysight.Ccl.Api.UI.Scpi;
+using Keysight.SA.Ccl.ScpiCommands;
+using Keysight.SA.Data;
+using Xsa.Host.Services;
+
 namespace Xsa.Host
 {
+    /// <summary>
+    /// The start: registers the host services, fills the system dictionary from the parameter schema,
+    /// creates the host life cycle and the SCPI tree, then reads SCPI from standard input until it ends.
+    /// </summary>
     public static class Program
     {
         public static int Main(string[] args)
         {
+            string signalFile = null;
+            for (int i = 0; i < args.Length; i++)
+            {
+                if (args[i] == "--signal" && i + 1 < args.Length)
+                {
+                    signalFile = args[++i];
+                }
+            }
+
+            Instrument instrument = Setup(signalFile, Console.Out);
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                instrument.Execute(line);
+            }
+            instrument.Exit();
             return 0;
+        }
+
+        /// <summary>Does the host's part of the start and returns the running instrument.</summary>
+        public static Instrument Setup(string signalFile, TextWriter output)
+        {
+            InstrumentServiceProvider.Clear();
+            ParameterSchema schema = ParameterSchema.Default;
+
+            DataDictionary systemDictionary = new DataDictionary("System");
+            schema.Fill("system", systemDictionary);
+            systemDictionary.Add("PlatformDatabase", schema.Table("platform"));
+
+            MessageService messages = new MessageService();
+            InstrumentServiceProvider.AddService<IMessageService>(messages);
+            InstrumentServiceProvider.AddService<ISystemDataService>(new SystemDataService(systemDictionary));
+
+            Instrument instrument = new Instrument(output, messages);
+            ScpiTree tree = instrument.Tree;
+            tree.AddLxiMdnsNodes();
+            return instrument;
+        }
+    }
+
+    /// <summary>The running program as the start wires it: SCPI tree and parser, life cycle, services.</summary>
+    public class Instrument
+    {
+        private readonly TextWriter _output;
+        private readonly ScpiParser _parser;
+
+        public Instrument(TextWriter output, MessageService messages)
+        {
+            _output = output;
+            Tree = new ScpiTree();
+            _parser = new ScpiParser(Tree);
+            _parser.Error += PrintError;
+            messages.ErrorPosted += PrintError;
+            HostUI = new ConsoleHostUI(this);
+            LifeCycle = new HostLifeCycleAppOnly(HostUI);
+        }
+
+        public ScpiTree Tree { get; private set; }
+        public ConsoleHostUI HostUI { get; private set; }
+        public HostLifeCycleAppOnly LifeCycle { get; private set; }
+
+        /// <summary>Runs one line of SCPI and prints each query's reply on a line of its own.</summary>
+        public IList<string> Execute(string line)
+        {
+            IList<string> replies = _parser.Execute(line);
+            foreach (string reply in replies)
+            {
+                _output.WriteLine(reply);
+            }
+            return replies;
+        }
+
+        /// <summary>Exits through the host life cycle and waits until the exit is complete.</summary>
+        public void Exit()
+        {
+            LifeCycle.Exit();
+            LifeCycle.WaitForExitComplete(10000);
+        }
+
+        private void PrintError(int number, string text)
+        {
+            _output.WriteLine("ERROR {0},\"{1}\"", number, text);
+        }
+    }
+
+    /// <summary>The console's user interface: questions are asked on the console, closing ends the program.</summary>
+    public class ConsoleHostUI : IHostUI
+    {
+        private readonly Instrument _instrument;
+
+        public ConsoleHostUI(Instrument instrument)
+        {
+            _instrument = instrument;
+        }
+
+        public bool IsClosed { get; private set; }
+
+        public void SafeClose()
+        {
+            if (IsClosed)
+            {
+                return;
+            }
+            CancelEventArgs e = new CancelEventArgs();
+            _instrument.LifeCycle.OnHostUIClosing(e);
+            IsClosed = !e.Cancel;
+        }
+
+        public bool ShowOkCancelMessage(string msg, string title)
+        {
+            Console.Error.Write("{0}: {1} [OK/Cancel] ", title, msg);
+            string answer = Console.ReadLine();
+            return answer != null && answer.Trim().StartsWith("o", StringComparison.OrdinalIgnoreCase);
         }
     }
 }

@@ -1,0 +1,52 @@
+// Stand-in for the instrument's utility library (Agilent.SA.Utils): assertions and diagnostic trace switches.
+using System;
+using System.Diagnostics;
+
+namespace Agilent.SA.Utils
+{
+    /// <summary>Reports a failed condition on the trace output; never stops the program.</summary>
+    public static class AssertUtil
+    {
+        public static void DebugAssert(string message)
+        {
+            DebugAssert(message, false, string.Empty);
+        }
+
+        public static void DebugAssert(string context, bool condition)
+        {
+            DebugAssert(context, condition, string.Empty);
+        }
+
+        public static void DebugAssert(string context, bool condition, string message)
+        {
+            if (!condition)
+            {
+                Trace.TraceWarning("{0}: {1}", context, message);
+            }
+        }
+
+        public static void DebugAssert(string context, bool condition, string method, string message)
+        {
+            DebugAssert(context, condition, method + ": " + message);
+        }
+
+        public static void DebugAssert(string context, bool condition, string method, string message, Exception e)
+        {
+            DebugAssert(context, condition, method + ": " + message + (e != null ? " (" + e.Message + ")" : string.Empty));
+        }
+    }
+
+    /// <summary>A trace switch of the diagnostic settings, with an optional default level.</summary>
+    public class DiagTraceSwitch : TraceSwitch
+    {
+        public DiagTraceSwitch(string displayName, string description)
+            : base(displayName, description)
+        {
+        }
+
+        public DiagTraceSwitch(string displayName, string description, string defaultSwitchValue)
+            : base(displayName, description, defaultSwitchValue)
+        {
+        }
+    }
+}

@@ -1,0 +1,6 @@
+// Namespaces of the instrument firmware that the program's files name only in using directives;
+// none of their types is used, so they are declared empty.
+namespace Agilent.SA.Eventing { }
+namespace Agilent.SA.Eventing.Eventables { }
+namespace Agilent.SA.Instrument.PlatformDatabase { }
+namespace WindowsAPI.Networking { }
