@@ -1,13 +1,52 @@
+using System.IO;
 using Xunit;
+
+// The program's services are process-wide, so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Xsa.Tests
 {
     public class StartTests
     {
         [Fact]
-        public void ProgramEndsAtEndOfInput()
+        public void LxiMdnsCommandsAtTheConsole()
         {
-            Assert.Equal(0, Xsa.Host.Program.Main(new string[0]));
+            StringWriter output = new StringWriter();
+            Xsa.Host.Instrument instrument = Xsa.Host.Program.Setup(null, output);
+
+            instrument.Execute(":LXI:MDNS:SNAMe:DESired \"bench 7\"");
+            instrument.Execute(":LXI:MDNS:SNAMe:DESired?");
+            instrument.Execute(":LXI:MDNS:ENAB OFF");
+            instrument.Execute(":LXI:MDNS:ENAB?");
+            instrument.Execute(":LXI:MDNS:BOGus");
+            instrument.Execute(":LXI:MDNS:SNAMe?");
+
+            Assert.Equal(new[] { "\"bench 7\"", "0", "ERROR -113,\"Undefined header;:LXI:MDNS:BOGus\"", "\"bench 7\"" },
+                output.ToString().TrimEnd().Split('\n').Trim());
+            instrument.Execute(":LXI:MDNS:ENAB ON");
+        }
+
+        [Fact]
+        public void EndOfInputExitsThroughTheHostLifeCycle()
+        {
+            Xsa.Host.Instrument instrument = Xsa.Host.Program.Setup(null, new StringWriter());
+
+            Assert.True(instrument.Exit());
+
+            Assert.True(instrument.LifeCycle.IsExiting);
+            Assert.True(instrument.HostUI.IsClosed);
+        }
+    }
+
+    internal static class LineExtensions
+    {
+        public static string[] Trim(this string[] lines)
+        {
+            for (int i = 0; i < lines.Length; i++)
+            {
+                lines[i] = lines[i].TrimEnd('\r');
+            }
+            return lines;
         }
     }
 }

@@ -91,11 +91,11 @@ namespace Xsa.Host
             return replies;
         }
 
-        /// <summary>Exits through the host life cycle and waits until the exit is complete.</summary>
-        public void Exit()
+        /// <summary>Exits through the host life cycle; true when the exit completed.</summary>
+        public bool Exit()
         {
             LifeCycle.Exit();
-            LifeCycle.WaitForExitComplete(10000);
+            return LifeCycle.WaitForExitComplete(10000);
         }
 
         private void PrintError(int number, string text)

@@ -1,0 +1,79 @@
+using System.Collections;
+using Agilent.SA.Serialize;
+using Keysight.SA.Data;
+using Xunit;
+
+namespace Xsa.Tests
+{
+    public class DataModelTests
+    {
+        [Fact]
+        public void ChangeEventsFollowRealChangesAndTouchesFollowEverySet()
+        {
+            IntParameter p = new IntParameter { DefaultValue = 3 };
+            string events = "";
+            p.ValueChanged += (s, e) => events += "V";
+            p.AfterValueChanged += (s, e) => events += "A";
+            p.DataTouched += (s, e) => events += "T";
+
+            p.Value = 3;
+            p.Value = 5;
+
+            Assert.Equal("TVAT", events);
+            Assert.Equal(3, ((IParameter)p).PreviousValue);
+        }
+
+        [Fact]
+        public void LimitsClipTheValueAndMayNotCross()
+        {
+            FrequencyParameter f = new FrequencyParameter { Value = 5e9 };
+
+            f.MaxValue = 3e9;
+            f.Value = -1;
+
+            Assert.Equal(double.NegativeInfinity, f.MinValue);
+            f.MinValue = 1e6;
+            Assert.Equal(1e6, f.Value);
+            Assert.Throws<System.ArgumentOutOfRangeException>(() => f.MaxValue = 1);
+        }
+
+        [Fact]
+        public void LookupFallsBackToTheParentDictionary()
+        {
+            DataDictionary system = new DataDictionary("System");
+            DataDictionary meas = new DataDictionary("Meas");
+            system.Add("Input Port", new StringParameter { Value = "RF" });
+            system.Add("Meas", meas);
+
+            Assert.Same(system, meas.Parent);
+            Assert.Equal("RF", meas.SafeGetValue<string>("Input Port"));
+            Assert.False(meas.Contains("Input Port", false));
+            Assert.Null(meas.SafeGet<IBooleanParameter>("Input Port"));
+        }
+
+        [Fact]
+        public void SaveRecallAndPresetFollowTheFlags()
+        {
+            DataDictionary app = new DataDictionary("App");
+            DataDictionary meas = new DataDictionary("Meas");
+            app.Add("Meas", meas);
+            BooleanParameter saved = new BooleanParameter { DefaultValue = true };
+            IntParameter transient = new IntParameter { SaveRecallType = 0 };
+            meas.Add("Saved", saved);
+            meas.Add("Transient", transient);
+            saved.Value = false;
+            transient.Value = 9;
+
+            Hashtable state = app.GetDataCollection((int)SaveRecallType.State);
+            Assert.Equal(false, ((Hashtable)state["Meas"])["Saved"]);
+            Assert.False(((Hashtable)state["Meas"]).ContainsKey("Transient"));
+
+            app.PresetDataObjects(SaveRecallType.Preset);
+            Assert.True(saved.Value);
+            Assert.Equal(9, transient.Value);
+
+            app.SetDataCollection(state);
+            Assert.False(saved.Value);
+        }
+    }
+}
