@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 
+using Agilent.SA.Types;
 using Keysight.Ccl.Api;
 
 namespace Agilent.SA.InstInterfaces
@@ -14,11 +15,15 @@ namespace Agilent.SA.InstInterfaces
         void PostWarningMsg(ScpiStatusNumber number, string message);
         void PostAdvisoryMsg(string message);
         void ClearMsgLine();
+        void SetStatusBit(StatusBit bit);
+        void SetStatusBit(StatusBit bit, string customMessage);
+        void ClearStatusBit(StatusBit bit);
     }
 
     public class MessageService : IMessageService
     {
         private readonly List<string> _advisories = new List<string>();
+        private readonly Dictionary<StatusBit, string> _setBits = new Dictionary<StatusBit, string>();
 
         /// <summary>Raised with the SCPI error number and text of each posted error or warning.</summary>
         public event Action<int, string> ErrorPosted;
@@ -58,6 +63,36 @@ namespace Agilent.SA.InstInterfaces
         public void ClearMsgLine()
         {
             MessageLine = string.Empty;
+        }
+
+        public void SetStatusBit(StatusBit bit)
+        {
+            SetStatusBit(bit, null);
+        }
+
+        public void SetStatusBit(StatusBit bit, string customMessage)
+        {
+            lock (_setBits)
+            {
+                _setBits[bit] = customMessage;
+            }
+        }
+
+        public void ClearStatusBit(StatusBit bit)
+        {
+            lock (_setBits)
+            {
+                _setBits.Remove(bit);
+            }
+        }
+
+        /// <summary>True while the bit is set.</summary>
+        public bool IsStatusBitSet(StatusBit bit)
+        {
+            lock (_setBits)
+            {
+                return _setBits.ContainsKey(bit);
+            }
         }
     }
 
