@@ -83,3 +83,104 @@ namespace Agilent.SA.Serialize
         }
     }
 }
+
+namespace Agilent.SA.Serialize
+{
+    /// <summary>
+    /// Writes and reads state tables (nested Hashtables of values) to and from files or streams; XML files are
+    /// written for export only.
+    /// </summary>
+    public static class SerializeService
+    {
+        static SerializeService()
+        {
+            Model = "N9020B";
+            FirmwareVersion = typeof(SerializeService).Assembly.GetName().Version.ToString();
+            Options = string.Empty;
+        }
+
+        /// <summary>The instrument's model number, firmware version and installed options, as file headers show them.</summary>
+        public static string Model { get; set; }
+        public static string FirmwareVersion { get; set; }
+        public static string Options { get; set; }
+
+        /// <summary>What the last Recall read.</summary>
+        public static EventArgs RecalledInfo { get; private set; }
+
+        public static bool Save(Hashtable table, string path, FileType fileType)
+        {
+            string directory = Path.GetDirectoryName(Path.GetFullPath(path));
+            Directory.CreateDirectory(directory);
+            using (FileStream stream = File.Create(path))
+            {
+                Save(table, stream, fileType);
+            }
+            return true;
+        }
+
+        public static void Save(Hashtable table, Stream stream, FileType fileType)
+        {
+            if (fileType == FileType.Xml)
+            {
+                using (System.Xml.XmlWriter writer = System.Xml.XmlWriter.Create(stream, new System.Xml.XmlWriterSettings { Indent = true }))
+                {
+                    writer.WriteStartElement("State");
+                    WriteXml(writer, table);
+                    writer.WriteEndElement();
+                }
+                return;
+            }
+            new BinaryFormatter().Serialize(stream, table);
+        }
+
+        public static Hashtable Recall(string path)
+        {
+            using (FileStream stream = File.OpenRead(path))
+            {
+                Hashtable table = (Hashtable)new BinaryFormatter().Deserialize(stream);
+                RecalledInfo = new RecalledEventArgs(path, table);
+                return table;
+            }
+        }
+
+        private static void WriteXml(System.Xml.XmlWriter writer, Hashtable table)
+        {
+            ArrayList keys = new ArrayList(table.Keys);
+            keys.Sort();
+            foreach (object key in keys)
+            {
+                object value = table[key];
+                writer.WriteStartElement("Item");
+                writer.WriteAttributeString("Key", key.ToString());
+                if (value is Hashtable)
+                {
+                    WriteXml(writer, (Hashtable)value);
+                }
+                else if (value is IEnumerable && !(value is string))
+                {
+                    foreach (object element in (IEnumerable)value)
+                    {
+                        writer.WriteElementString("Value", Convert.ToString(element, System.Globalization.CultureInfo.InvariantCulture));
+                    }
+                }
+                else
+                {
+                    writer.WriteAttributeString("Value", Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture));
+                }
+                writer.WriteEndElement();
+            }
+        }
+    }
+
+    public class RecalledEventArgs : EventArgs
+    {
+        public RecalledEventArgs(string path, Hashtable data)
+        {
+            Path = path;
+            Data = data;
+        }
+
+        public string Path { get; private set; }
+        public Hashtable Data { get; private set; }
+    }
+}

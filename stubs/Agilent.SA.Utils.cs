@@ -50,3 +50,37 @@ namespace Agilent.SA.Utils
         }
     }
 }
+
+namespace Agilent.SA.Utils
+{
+    using System.IO;
+
+    /// <summary>
+    /// The instrument's folders for saved state and data, under one root: XSA_DATA_DIR when set, else the user's
+    /// application data folder.
+    /// </summary>
+    public static class SaveRecallHelper
+    {
+        public const string PonPersistentFile = "PonPersistent.state";
+
+        static SaveRecallHelper()
+        {
+            string root = Environment.GetEnvironmentVariable("XSA_DATA_DIR");
+            DataRoot = string.IsNullOrEmpty(root)
+                ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Agilent", "SignalAnalysis")
+                : root;
+        }
+
+        public static string DataRoot { get; set; }
+
+        public static string GetStateDefaultDirectory(string scpiName)
+        {
+            return Directory.CreateDirectory(Path.Combine(DataRoot, scpiName, "state")).FullName;
+        }
+
+        public static string GetDataDefaultDirectory(string scpiName)
+        {
+            return Directory.CreateDirectory(Path.Combine(DataRoot, scpiName, "data")).FullName;
+        }
+    }
+}

@@ -96,6 +96,31 @@ namespace Agilent.SA.InstInterfaces
         }
     }
 
+    /// <summary>The host's container of the loaded applications.</summary>
+    public interface IApplicationContainer
+    {
+        object CurrentApplication { get; }
+        object GetApplication(string name);
+    }
+
+    public class ApplicationContainer : IApplicationContainer
+    {
+        private readonly Dictionary<string, object> _applications = new Dictionary<string, object>();
+
+        public object CurrentApplication { get; set; }
+
+        public void Add(string name, object application)
+        {
+            _applications[name] = application;
+        }
+
+        public object GetApplication(string name)
+        {
+            object application;
+            return _applications.TryGetValue(name, out application) ? application : null;
+        }
+    }
+
     public class SystemDataService : ISystemDataService
     {
         public SystemDataService(IDataDictionary dictionary)
