@@ -20,7 +20,7 @@ namespace Agilent.SA.Application
         protected override CalPort ComplementaryPort => CalPort.QBarPort;
 
         /// <inheritdoc />
-        protected override BbiqProbeCalType CalType { get => BbiqProbeCalType.Q; }
+        protected override BbiqProbeCalType CalType { get => BbiqProbeCalType.QProbe; }
 
         /// <summary>
         /// Constructor.
@@ -38,9 +38,9 @@ namespace Agilent.SA.Application
         {
             switch (calibrationType)
             {
-                case IQCalibrationType.Factory:     // full instrument
-                case IQCalibrationType.IQCalEventRunQPortCal:
-                case IQCalibrationType.IQCalEventRunComplementaryPortCal:
+                case IQCalibrationType.BbiqCableCal_Crosstalk:
+                case IQCalibrationType.BbiqQProbeCal_Single:
+                case IQCalibrationType.BbiqQProbeCal_DiffPort:
                     return true;
                 default:
                     return false;

@@ -49,4 +49,16 @@ namespace Agilent.SA.Utils
         {
         }
     }
+
+    /// <summary>Input/output utilities of the instrument.</summary>
+    public static partial class IoUtils
+    {
+        private static readonly DateTime CalTimeOrigin = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+
+        /// <summary>The local time of a calibration time kept as seconds since 1970-01-01 UTC.</summary>
+        public static DateTime ConvertCalTime(double calTime)
+        {
+            return CalTimeOrigin.AddSeconds(calTime).ToLocalTime();
+        }
+    }
 }

@@ -3,4 +3,5 @@
 namespace Agilent.SA.Eventing { }
 namespace Agilent.SA.Eventing.Eventables { }
 namespace Agilent.SA.Instrument.PlatformDatabase { }
+namespace Agilent.SA.Remoting { }
 namespace WindowsAPI.Networking { }

@@ -51,6 +51,7 @@ namespace Xsa.Host
             MessageService messages = new MessageService();
             InstrumentServiceProvider.AddService<IMessageService>(messages);
             InstrumentServiceProvider.AddService<ISystemDataService>(new SystemDataService(systemDictionary));
+            InstrumentServiceProvider.AddService<IIQCalibrationService>(new IQCalibrationService(systemDictionary));
 
             Instrument instrument = new Instrument(output, messages);
             ScpiTree tree = instrument.Tree;

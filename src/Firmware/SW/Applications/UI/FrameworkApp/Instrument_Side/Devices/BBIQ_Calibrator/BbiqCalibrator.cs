@@ -297,7 +297,7 @@ namespace Agilent.SA.Application
 
     public abstract class BbiqProbeCalibrator : BbiqCalibrator
     {
-        public BbiqProbeCalibrator() { }
+        public BbiqProbeCalibrator() { this.Reset(); }
 
         protected abstract CalPort MainPort { get; }
         protected abstract CalPort ComplementaryPort { get;}
