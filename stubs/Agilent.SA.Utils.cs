@@ -84,3 +84,23 @@ namespace Agilent.SA.Utils
         }
     }
 }
+
+namespace Agilent.SA.Utils
+{
+    /// <summary>
+    /// The logged-on account's modes. This instrument is not in factory, service or Agilent mode; only a test's
+    /// own call changes that.
+    /// </summary>
+    public static class AccountUtils
+    {
+        public static bool IsFactory { get; set; }
+        public static bool IsService { get; set; }
+        public static bool IsAgilent { get; set; }
+
+        /// <summary>The name of the user logged on to this machine.</summary>
+        public static string UserName
+        {
+            get { return Environment.UserName ?? string.Empty; }
+        }
+    }
+}

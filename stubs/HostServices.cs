@@ -1,10 +1,13 @@
 // Stand-ins for the instrument host's services that the start registers with InstrumentServiceProvider:
-// the message service (error queue, advisories, status bits) and the system data service.
+// the message service (error queue, advisories, status bits), the system data service and the system application.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 
 using Agilent.SA.Types;
+using Common.DR;
 using Keysight.Ccl.Api;
+using Keysight.SA.Data;
 
 namespace Agilent.SA.InstInterfaces
 {
@@ -133,6 +136,58 @@ namespace Agilent.SA.InstInterfaces
         public object this[string key]
         {
             get { return DataDictionary[key]; }
+        }
+    }
+
+    /// <summary>
+    /// The system application: owns the system dictionary and the resolver of the system's rules, and keeps the
+    /// step and knob providers the system's numeric parameters have when it is created, to preset them later.
+    /// </summary>
+    public class SystemApplication : ISystemApplication
+    {
+        private readonly List<Action> _presetProviders = new List<Action>();
+
+        public SystemApplication(IDataDictionary dictionary)
+        {
+            DataDictionary = dictionary;
+            Resolver = new DependencyResolver();
+            foreach (DictionaryEntry entry in dictionary)
+            {
+                INumericParameter numeric = entry.Value as INumericParameter;
+                INumericParameterArray array = entry.Value as INumericParameterArray;
+                if (numeric != null)
+                {
+                    StepRPGProviderInfo providers = new StepRPGProviderInfo(numeric);
+                    _presetProviders.Add(() => providers.RecallStepRPGProvider(numeric));
+                }
+                else if (array != null)
+                {
+                    StepRPGProviderInfo providers = new StepRPGProviderInfo(array);
+                    _presetProviders.Add(() => providers.RecallStepRPGProvider(array));
+                }
+            }
+        }
+
+        public IDataDictionary DataDictionary { get; private set; }
+
+        public DependencyResolver Resolver { get; private set; }
+
+        public void DependencyDeferResolve()
+        {
+            Resolver.DeferResolve();
+        }
+
+        public void DependencyResolve(DependencyResolveType type)
+        {
+            Resolver.Resolve(type);
+        }
+
+        public void PresetStepRPGProviders()
+        {
+            foreach (Action preset in _presetProviders)
+            {
+                preset();
+            }
         }
     }
 }

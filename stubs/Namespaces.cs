@@ -4,3 +4,13 @@ namespace Agilent.SA.Eventing { }
 namespace Agilent.SA.Eventing.Eventables { }
 namespace Agilent.SA.Instrument.PlatformDatabase { }
 namespace WindowsAPI.Networking { }
+namespace Agilent.SA.Application.ResourceCatalog { }
+namespace Agilent.SA.Bus { }
+namespace Agilent.SA.Dsp { }
+namespace Agilent.SA.Dsp.DataServices { }
+namespace Agilent.SA.Licensing { }
+namespace Agilent.SA.Physics { }
+namespace Keysight.Ccl.Api.ApplicationFramework { }
+namespace Keysight.SA.Ccl.CalibrationEngine { }
+namespace Keysight.SA.Ccl.DataRecords { }
+namespace Keysight.SA.Ccl.Interfaces { }

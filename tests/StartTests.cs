@@ -29,9 +29,11 @@ namespace Xsa.Tests
         [Fact]
         public void EndOfInputExitsThroughTheHostLifeCycle()
         {
+            Agilent.SA.Utils.SaveRecallHelper.DataRoot = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Xsa.Host.Instrument instrument = Xsa.Host.Program.Setup(null, new StringWriter());
 
             Assert.True(instrument.Exit());
+            Directory.Delete(Agilent.SA.Utils.SaveRecallHelper.DataRoot, true);
 
             Assert.True(instrument.LifeCycle.IsExiting);
             Assert.True(instrument.HostUI.IsClosed);

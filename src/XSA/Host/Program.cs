@@ -3,9 +3,11 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 
+using Agilent.SA.Components;
 using Agilent.SA.InstInterfaces;
 using Keysight.Ccl.Api.UI.Scpi;
 using Keysight.SA.Ccl.ScpiCommands;
+using Keysight.SA.Ccl.SystemManagement;
 using Keysight.SA.Data;
 using Xsa.Host.Services;
 
@@ -51,10 +53,15 @@ namespace Xsa.Host
             MessageService messages = new MessageService();
             InstrumentServiceProvider.AddService<IMessageService>(messages);
             InstrumentServiceProvider.AddService<ISystemDataService>(new SystemDataService(systemDictionary));
+            SystemApplication systemApplication = new SystemApplication(systemDictionary);
+            InstrumentServiceProvider.AddService<ISystemApplication>(systemApplication);
+            InstrumentServiceProvider.AddService<IStateManager>(new StateManager(systemApplication));
+            InstrumentServiceProvider.AddService<IContainerForm>(new ConsoleContainerForm());
 
             Instrument instrument = new Instrument(output, messages);
             ScpiTree tree = instrument.Tree;
             tree.AddLxiMdnsNodes();
+            tree.AddNetworkNodes();
             return instrument;
         }
     }
@@ -73,7 +80,7 @@ namespace Xsa.Host
             _parser.Error += PrintError;
             messages.ErrorPosted += PrintError;
             HostUI = new ConsoleHostUI(this);
-            LifeCycle = new HostLifeCycleAppOnly(HostUI);
+            LifeCycle = new ConsoleHostLifeCycle(HostUI);
         }
 
         public ScpiTree Tree { get; private set; }
@@ -101,6 +108,33 @@ namespace Xsa.Host
         private void PrintError(int number, string text)
         {
             _output.WriteLine("ERROR {0},\"{1}\"", number, text);
+        }
+    }
+
+    /// <summary>
+    /// The console's life cycle: once the user interface has closed and the state is saved, the program's close is
+    /// complete; a requested reboot or shutdown then goes to the power management, and the forced one, kept for a
+    /// close that does not complete, is not needed.
+    /// </summary>
+    public class ConsoleHostLifeCycle : HostLifeCycleAppOnly
+    {
+        public ConsoleHostLifeCycle(IHostUI hostUI)
+            : base(hostUI)
+        {
+        }
+
+        public override void OnHostUIClosing(CancelEventArgs e)
+        {
+            base.OnHostUIClosing(e);
+            if (SystemReboot)
+            {
+                PowerManagement.RebootSystem(PowerManagement.ShutdownForceFlag.ShutdownNormal);
+            }
+            else if (SystemShutdown)
+            {
+                PowerManagement.ShutdownSystem(PowerManagement.ShutdownForceFlag.ShutdownNormal);
+            }
+            _xSACloseCompleting.Set();
         }
     }
 

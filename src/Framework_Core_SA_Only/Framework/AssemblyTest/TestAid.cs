@@ -21,7 +21,7 @@ namespace Agilent.SA.Application
             {
                 mAssemName = assemName;
                 mMethod = msg;
-                mHitCount = 1;
+                mHitCount = msg == null ? 0 : 1;
             }
 
             public string AssemblyName
@@ -70,6 +70,11 @@ namespace Agilent.SA.Application
                     calledMethods.Add(info);
 
                     mCalledAssem.Add(assName, calledMethods);
+
+                    if (MethodRegistered != null)
+                    {
+                        MethodRegistered(info, EventArgs.Empty);
+                    }
                 }
                 else
                 {

@@ -33,6 +33,11 @@ namespace Keysight.SA.Data
         new IIntParameter this[int index] { get; }
     }
 
+    public interface INumericParameterArray : IParameterArray
+    {
+        new INumericParameter this[int index] { get; }
+    }
+
     public interface IStringParameterArray : IParameterArray<string>
     {
         new IStringParameter this[int index] { get; }
@@ -261,11 +266,16 @@ namespace Keysight.SA.Data
         }
     }
 
-    public class IntParameterArray : ParameterArray<int, IntParameter>, IIntParameterArray
+    public class IntParameterArray : ParameterArray<int, IntParameter>, IIntParameterArray, INumericParameterArray
     {
         public IntParameterArray(int size) : base(size) { }
 
         IIntParameter IIntParameterArray.this[int index]
+        {
+            get { return this[index]; }
+        }
+
+        INumericParameter INumericParameterArray.this[int index]
         {
             get { return this[index]; }
         }
