@@ -202,7 +202,7 @@ namespace Xsa.Tests
                 string folder = StateManager.SystemStateDirectory;
                 Assert.Equal(new object[] { "Theme", 2 }, Saved(folder, SaveRecallHelper.PonPersistentFile));
                 Assert.Equal(new object[] { "Power On", 1 }, Saved(folder, StateManager.PowerOnSettingsFile));
-                Assert.Equal(new object[] { "Points", 1001 }, Saved(folder, StateManager.LastStateFile));
+                Assert.Equal(1001, SerializeService.Recall(Path.Combine(folder, StateManager.LastStateFile))["Points"]);
             }
             finally
             {
