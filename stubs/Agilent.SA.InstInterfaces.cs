@@ -145,7 +145,7 @@ namespace Agilent.SA.InstInterfaces
     public interface ISystemDataService
     {
         IDataDictionary DataDictionary { get; }
-        object this[string key] { get; }
+        Keysight.SA.Data.IParameter this[string key] { get; }
     }
 }
 
@@ -196,5 +196,34 @@ namespace Agilent.SA.InstInterfaces
     public interface IModeMeasSwitchNotifier
     {
         void AddListener(NotificationCategory category, Action listener);
+    }
+}
+
+namespace Agilent.SA.InstInterfaces
+{
+    /// <summary>The state of the instrument's physics server.</summary>
+    public interface IPhysicsStatusProvider
+    {
+        /// <summary>True when the physics runs as a simulation, without measurement hardware.</summary>
+        bool IsSimulatedServer { get; }
+    }
+
+    /// <summary>The factories of physics requests.</summary>
+    public interface IPhysicsRequestFactories
+    {
+        object SAPhysicsRequestFactory { get; }
+    }
+
+    /// <summary>The SCPI server of the instrument.</summary>
+    public interface IScpiServer
+    {
+        /// <summary>True while an instrument lock lets only the locking client's SCPI through.</summary>
+        bool InstrumentLockScpiFilterEnabled { get; set; }
+    }
+
+    /// <summary>The SCPI interfaces' configuration.</summary>
+    public interface IScpiInfo
+    {
+        bool DisableGpib { get; }
     }
 }

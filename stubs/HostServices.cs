@@ -130,9 +130,43 @@ namespace Agilent.SA.InstInterfaces
 
         public IDataDictionary DataDictionary { get; private set; }
 
-        public object this[string key]
+        public Keysight.SA.Data.IParameter this[string key]
         {
-            get { return DataDictionary[key]; }
+            get { return DataDictionary[key] as Keysight.SA.Data.IParameter; }
         }
+    }
+}
+
+namespace Agilent.SA.InstInterfaces
+{
+    using Agilent.SAPhysics;
+
+    /// <summary>The physics of this machine: a simulation, there being no measurement hardware.</summary>
+    public class PhysicsStatusProvider : IPhysicsStatusProvider
+    {
+        public PhysicsStatusProvider()
+        {
+            IsSimulatedServer = true;
+        }
+
+        public bool IsSimulatedServer { get; set; }
+    }
+
+    public class PhysicsRequestFactories : IPhysicsRequestFactories
+    {
+        private readonly PhysicsRequestFactory _factory = new PhysicsRequestFactory();
+
+        public object SAPhysicsRequestFactory
+        {
+            get { return _factory; }
+        }
+    }
+
+    /// <summary>Keeps the SCPI server's settings.</summary>
+    public class ScpiServer : IScpiServer, IScpiInfo
+    {
+        public bool InstrumentLockScpiFilterEnabled { get; set; }
+
+        public bool DisableGpib { get; set; }
     }
 }

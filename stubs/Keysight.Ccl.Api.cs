@@ -22,6 +22,7 @@ namespace Keysight.Ccl.Api
         SCPI_ERROR_EXECUTION_ERROR = -200,
         SCPI_STATUSNUMBER_CANNOT_EXECUTE = -200,
         SettingsConflict = -221,
+        SettingConflict = -221,
         SettingsConflict_221 = -221,
         SCPI_ERROR_SETTINGS_CONFLICT = -221,
         IN_THIS_MODE = -221,

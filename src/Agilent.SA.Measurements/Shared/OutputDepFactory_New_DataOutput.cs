@@ -2,7 +2,6 @@ using System.Collections;
 using System.Runtime.InteropServices;
 using System.Resources;
 using Agilent.SA.Types;
-using Agilent.SA.Common;
 using Agilent.SA.InstInterfaces;
 using Keysight.SA.Data;
 using Keysight.Ccl.Api;

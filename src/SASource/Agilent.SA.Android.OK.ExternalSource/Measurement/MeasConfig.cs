@@ -1,6 +1,7 @@
 using System;
 using Agilent.SA.Spectrum ;
 using Agilent.SA.Types;
+using Agilent.SA.Instrument;
 using Keysight.SA.Data;
 using Agilent.SA.InstInterfaces;
 using Agilent.SA.Utils;

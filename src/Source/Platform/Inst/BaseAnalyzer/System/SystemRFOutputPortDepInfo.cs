@@ -22,7 +22,7 @@ namespace Agilent.SA.Measurements
         public override void FirstChange()
         {
             base.FirstChange();
-            if ((ResolveType & ResolveType.MaintainingDependency) == ResolveType.MaintainingDependency)
+            if ((ResolveType & DependencyResolveType.MaintainingDependency) == DependencyResolveType.MaintainingDependency)
             {
                 return;
             }

@@ -1,5 +1,6 @@
 using System;
 using Common.DR;
+using Agilent.SA.InstInterfaces;
 using Keysight.SA.Data;
 using Agilent.SA.Application.ResourceCatalog;
 using Agilent.SA.Utils;
