@@ -488,3 +488,17 @@ namespace Keysight.Ccl.Api.UI
         }
     }
 }
+
+namespace Keysight.Ccl.Api.UI
+{
+    /// <summary>Steps a numeric setting by a fixed increment (the knob or the step keys).</summary>
+    public class LinearSequenceProvider : Keysight.SA.Data.INumericStepProvider
+    {
+        public LinearSequenceProvider(double step)
+        {
+            Step = step;
+        }
+
+        public double Step { get; private set; }
+    }
+}

@@ -2,7 +2,7 @@ namespace Agilent.SA.Measurements
 {
     using Agilent.SA.InstInterfaces;
     using Keysight.SA.Data;
-    using Common.DR;
+    using global::Common.DR;
     using System;
 
     public class SourceParamsBaseDepInfo : DataObjDepInfo
@@ -47,6 +47,9 @@ namespace Agilent.SA.Measurements
         {
             InitSourceParams();
         }
+
+        public SourceParamsBaseDepInfo(object param, IDataDictionary info, string[] superiorNames) : this((IParameter)param, info, superiorNames) {}
+        public SourceParamsBaseDepInfo(object param, IDataDictionary info, Type[] superiorNames) : this((IParameter)param, info, superiorNames) {}
 
         private void InitSourceParams()
         {

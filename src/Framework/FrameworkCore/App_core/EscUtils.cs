@@ -163,7 +163,7 @@ namespace Agilent.SA.Application
                 || _sourcesConnected.Length == 0)
             {
                 IMessageService msg = InstrumentServiceProvider.GetService<IMessageService>();
-                msg.PostErrorMsg(ScpiStatusNumber.SystemError, ApplicationResourceHelper.GetMessage(Common.CommonResources.MaxScpiQueueString));
+                msg.PostErrorMsg(ScpiStatusNumber.SystemError, ApplicationResourceHelper.GetMessage(ResourceCatalog.files.Common.CommonResources.MaxScpiQueueString));
                 if (updateSourceOrder)
                     _sourceOrder.Value = 0;
                 return;

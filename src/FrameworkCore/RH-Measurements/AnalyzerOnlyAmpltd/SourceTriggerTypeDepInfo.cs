@@ -2,7 +2,7 @@ namespace Agilent.SA.Measurements
 {
     using Agilent.SA.InstInterfaces;
     using Agilent.SA.Types;
-    using Common.DR;
+    using global::Common.DR;
     using System;
     using Keysight.SA.Data;
     using System.Collections;

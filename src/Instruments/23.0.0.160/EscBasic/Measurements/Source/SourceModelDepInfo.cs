@@ -5,6 +5,7 @@ using Keysight.SA.Data;
 using Agilent.SA.Application;
 using Agilent.SA.Types;
 using Common.DR;
+using Agilent.SA.InstInterfaces;
 
 namespace Agilent.SA.Measurements
 {

@@ -57,7 +57,7 @@ namespace Agilent.SA.Measurements
 
 				IMessageService messageService = InstrumentServiceProvider.GetService<IMessageService>();
 				messageService.PostErrorMsg( ScpiStatusNumber.SystemError, 
-											 ApplicationResourceHelper.GetMessage( ResourceCatalog.files.Common.CommonResources.EtherSourceNotFound_MSG));
+											 ApplicationResourceHelper.GetMessage( Agilent.SA.Application.ResourceCatalog.files.Common.CommonResources.EtherSourceNotFound_MSG));
 			}
 		}	
 
