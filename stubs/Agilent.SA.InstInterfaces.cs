@@ -227,3 +227,11 @@ namespace Agilent.SA.InstInterfaces
         bool DisableGpib { get; }
     }
 }
+
+namespace Agilent.SA.InstInterfaces
+{
+    /// <summary>The instrument's table of the active (current) values shared between applications.</summary>
+    public interface IActiveDatabase
+    {
+    }
+}

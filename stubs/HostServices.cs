@@ -101,17 +101,91 @@ namespace Agilent.SA.InstInterfaces
     {
         object CurrentApplication { get; }
         object GetApplication(string name);
+        void Advise(IApplicationContainerEvents sink, ContainerEventType type);
+    }
+
+    public enum ContainerEventType
+    {
+        ApplicationLoaded,
+        PreApplicationSwitched,
+        PostApplicationSwitched,
+        ApplicationRemoved,
+    }
+
+    /// <summary>Told by the application container when an application is loaded or becomes the current one.</summary>
+    public interface IApplicationContainerEvents
+    {
+        void OnApplicationLoaded(object sender, ContainerEventArgs args);
+        void PreApplicationSwitched(object sender, ContainerEventArgs args);
+        void PostApplicationSwitched(object sender, ContainerEventArgs args);
+        void OnApplicationRemoved(object sender, ContainerEventArgs args);
+    }
+
+    public class ContainerEventArgs : EventArgs
+    {
+        public IApplicationInfo m_applicationInfo;
+
+        public ContainerEventArgs(IApplicationInfo applicationInfo)
+        {
+            m_applicationInfo = applicationInfo;
+        }
     }
 
     public class ApplicationContainer : IApplicationContainer
     {
         private readonly Dictionary<string, object> _applications = new Dictionary<string, object>();
+        private readonly List<KeyValuePair<IApplicationContainerEvents, ContainerEventType>> _sinks =
+            new List<KeyValuePair<IApplicationContainerEvents, ContainerEventType>>();
+        private readonly HashSet<object> _loaded = new HashSet<object>();
+        private object _currentApplication;
 
-        public object CurrentApplication { get; set; }
+        /// <summary>
+        /// Setting it to another application tells the advised sinks before and after the switch; an application
+        /// is loaded when it first becomes the current one.
+        /// </summary>
+        public object CurrentApplication
+        {
+            get { return _currentApplication; }
+            set
+            {
+                if (value == _currentApplication)
+                {
+                    return;
+                }
+                Notify(ContainerEventType.PreApplicationSwitched, value);
+                _currentApplication = value;
+                bool loaded = !_loaded.Add(value);
+                Notify(loaded ? ContainerEventType.PostApplicationSwitched : ContainerEventType.ApplicationLoaded, value);
+            }
+        }
 
         public void Add(string name, object application)
         {
             _applications[name] = application;
+        }
+
+        public void Advise(IApplicationContainerEvents sink, ContainerEventType type)
+        {
+            _sinks.Add(new KeyValuePair<IApplicationContainerEvents, ContainerEventType>(sink, type));
+        }
+
+        private void Notify(ContainerEventType type, object application)
+        {
+            Agilent.SA.Application.IApplication app = application as Agilent.SA.Application.IApplication;
+            ContainerEventArgs args = new ContainerEventArgs(app == null ? null : app.ApplicationInfo);
+            foreach (KeyValuePair<IApplicationContainerEvents, ContainerEventType> sink in _sinks.ToArray())
+            {
+                if (sink.Value != type)
+                {
+                    continue;
+                }
+                switch (type)
+                {
+                    case ContainerEventType.ApplicationLoaded: sink.Key.OnApplicationLoaded(this, args); break;
+                    case ContainerEventType.PreApplicationSwitched: sink.Key.PreApplicationSwitched(this, args); break;
+                    case ContainerEventType.PostApplicationSwitched: sink.Key.PostApplicationSwitched(this, args); break;
+                }
+            }
         }
 
         public object GetApplication(string name)

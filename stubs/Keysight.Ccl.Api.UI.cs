@@ -502,3 +502,22 @@ namespace Keysight.Ccl.Api.UI
         public double Step { get; private set; }
     }
 }
+
+namespace Keysight.Ccl.Api.UI
+{
+    /// <summary>An unsigned value shown in a non-decimal base (#H, #Q, #B); element i is its i-th 32-bit word.</summary>
+    public class NondecimalValue
+    {
+        private readonly ulong _value;
+
+        public NondecimalValue(ulong value)
+        {
+            _value = value;
+        }
+
+        public uint this[int word]
+        {
+            get { return word == 0 ? (uint)_value : word == 1 ? (uint)(_value >> 32) : 0u; }
+        }
+    }
+}

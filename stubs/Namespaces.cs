@@ -3,6 +3,7 @@
 namespace Agilent.HardwareManagement { }
 namespace Agilent.Physics { }
 namespace Agilent.PSA.X10.ModNet.XAP.SA.HardwareMgmt { }
+namespace Agilent.SA.Ccl.Extensions { }
 namespace Agilent.SA.ApplicationFramework { }
 namespace Agilent.SA.Apps.PerformStatusChecks { }
 namespace Agilent.SA.BaseInterfaces { }

@@ -5,6 +5,7 @@ using Agilent.SA.Utils;
 
 namespace Agilent.SA.Measurements
 {
+    using Common = global::Common;
     // Determines the state of the Amplitdue Correction Table Editor
     // If the Table Editor is on, ampcorGroupState (AmpCorGroup) is on
     public class CorrectionGroupStateDepInfo : Common.DR.DataObjDepInfo

@@ -6,6 +6,7 @@ using System.Collections;
 
 namespace Agilent.SA.Measurements
 {
+    using Common = global::Common;
     /// <summary>
     /// Restrict the range of CF
     /// </summary>

@@ -6,6 +6,7 @@ using Agilent.SAPhysics;
 
 namespace Agilent.SA.Measurements
 {
+    using Common = global::Common;
     public class ImageProtectStateDepInfo : Common.DR.DataObjDepInfo
     {
         public ImageProtectStateDepInfo(IDataDictionary data)
@@ -26,7 +27,7 @@ namespace Agilent.SA.Measurements
             _physicsResourceLockProvider =
                 InstrumentServiceProvider.GetService<IPhysicsResourceLockProvider>();
             _resourceList = new System.Collections.Generic.List<System.Enum>();
-            _resourceList.Add(ResourceLock.ResourcesToAcquireEnum.ImageProtect);
+            _resourceList.Add(Agilent.SAPhysics.ResourceLock.ResourcesToAcquireEnum.ImageProtect);
             ConnectDataTouchedEvent();
         }
         

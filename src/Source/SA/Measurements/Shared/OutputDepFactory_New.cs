@@ -2,7 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using System.Resources;
 using Agilent.SA.Types;
-using Agilent.SA.Common;
 using Agilent.SA.InstInterfaces;
 using Agilent.SA.Application;
 using Agilent.SA.Utils;
