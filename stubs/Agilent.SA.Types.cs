@@ -1,4 +1,5 @@
-// Stand-in for the instrument's shared type library (Agilent.SA.Types): the enums of instrument settings.
+// Stand-in for the instrument's shared type library (Agilent.SA.Types): the enums of instrument settings, the
+// per-measurement support tables of enum settings and typed reads of the hardware tables.
 namespace Agilent.SA.Types
 {
     public enum AutoMan

@@ -1,4 +1,5 @@
-// Stand-in for the instrument's utility library (Agilent.SA.Utils): assertions and diagnostic trace switches.
+// Stand-in for the instrument's utility library (Agilent.SA.Utils): assertions and diagnostic trace switches, the
+// input/output facts, the licence checks, external mixing, amplitude corrections and the configuration file.
 using System;
 using System.Diagnostics;
 

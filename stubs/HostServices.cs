@@ -1,5 +1,6 @@
-// Stand-ins for the instrument host's services that the start registers with InstrumentServiceProvider:
-// the message service (error queue, advisories, status bits) and the system data service.
+// Stand-ins for the instrument host's services, registered with InstrumentServiceProvider: the message service
+// (error queue, advisories, status bits), the system data service, the application container and its events,
+// the physics status and request factories and the SCPI server's settings.
 using System;
 using System.Collections.Generic;
 

@@ -1,6 +1,7 @@
 // Stands in for the Keysight CCL user-interface data model (namespace Keysight.Ccl.Api.UI): the data
 // elements that hold the values of SCPI parameters and UI actions, the list value, the accuracy factory
-// and the [ScpiName] attribute of enum members, plus the SCPI text rules the elements and the parser share.
+// and the [ScpiName] attribute of enum members, plus the SCPI text rules the elements and the parser share;
+// the step provider and the non-decimal value of numeric settings.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
