@@ -1,6 +1,7 @@
 // Stands in for the Keysight CCL user-interface data model (namespace Keysight.Ccl.Api.UI): the data
 // elements that hold the values of SCPI parameters and UI actions, the list value, the accuracy factory
-// and the [ScpiName] attribute of enum members, plus the SCPI text rules the elements and the parser share.
+// and the [ScpiName] attribute of enum members, plus the SCPI text rules the elements and the parser share;
+// the step provider and the non-decimal value of numeric settings.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -485,6 +486,39 @@ namespace Keysight.Ccl.Api.UI
             }
             IFormattable formattable = value as IFormattable;
             return formattable != null ? formattable.ToString(null, CultureInfo.InvariantCulture) : value.ToString();
+        }
+    }
+}
+
+namespace Keysight.Ccl.Api.UI
+{
+    /// <summary>Steps a numeric setting by a fixed increment (the knob or the step keys).</summary>
+    public class LinearSequenceProvider : Keysight.SA.Data.INumericStepProvider
+    {
+        public LinearSequenceProvider(double step)
+        {
+            Step = step;
+        }
+
+        public double Step { get; private set; }
+    }
+}
+
+namespace Keysight.Ccl.Api.UI
+{
+    /// <summary>An unsigned value shown in a non-decimal base (#H, #Q, #B); element i is its i-th 32-bit word.</summary>
+    public class NondecimalValue
+    {
+        private readonly ulong _value;
+
+        public NondecimalValue(ulong value)
+        {
+            _value = value;
+        }
+
+        public uint this[int word]
+        {
+            get { return word == 0 ? (uint)_value : word == 1 ? (uint)(_value >> 32) : 0u; }
         }
     }
 }
