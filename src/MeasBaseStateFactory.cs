@@ -1,6 +1,5 @@
 namespace Agilent.SA.Application
 {
-    using Agilent.SA.Common;
     using Agilent.SA.Data;
     using Agilent.SA.InstInterfaces;
     using Keysight.SA.Data;

@@ -136,6 +136,7 @@ namespace Agilent.SA.InstInterfaces
     public interface ISystemApplication
     {
         IDataDictionary DataDictionary { get; }
+        string ProductFamily { get; }
         void DependencyDeferResolve();
         void DependencyResolve(DependencyResolveType type);
         void PresetStepRPGProviders();
@@ -206,6 +207,9 @@ namespace Agilent.SA.InstInterfaces
     {
         /// <summary>True when the physics runs as a simulation, without measurement hardware.</summary>
         bool IsSimulatedServer { get; }
+
+        /// <summary>Makes the physics process and report its status now.</summary>
+        void ProcessData();
     }
 
     /// <summary>The factories of physics requests.</summary>

@@ -7,3 +7,22 @@ namespace Agilent.SA.PlatformDatabase
         object this[string key] { get; }
     }
 }
+
+namespace Agilent.SA.PlatformDatabase
+{
+    /// <summary>The hardware stand-in's table of facts and capability flags, read from the parameter schema.</summary>
+    public class PlatformDatabase : IPlatformDatabase
+    {
+        private readonly System.Collections.Hashtable _items;
+
+        public PlatformDatabase(System.Collections.Hashtable items)
+        {
+            _items = items;
+        }
+
+        public object this[string key]
+        {
+            get { return _items[key]; }
+        }
+    }
+}

@@ -184,3 +184,25 @@ namespace Agilent.SA.Serialize
         public Hashtable Data { get; private set; }
     }
 }
+
+namespace Agilent.SA.Serialize
+{
+    /// <summary>The devices whose data can be copied; this instrument has none.</summary>
+    public enum DeviceDataType
+    {
+    }
+}
+
+namespace Agilent.SA.Serialize
+{
+    /// <summary>The state table a recall is about to apply.</summary>
+    public class SaveRecallValuesTableArgs : EventArgs
+    {
+        public SaveRecallValuesTableArgs(Hashtable table)
+        {
+            Table = table;
+        }
+
+        public Hashtable Table { get; private set; }
+    }
+}

@@ -37,6 +37,10 @@ namespace Agilent.SA.Types
         HighRF,
         EXTERNAL_MIXER,
         ExternalMixer = EXTERNAL_MIXER,
+        BasebandIQ,
+        SignalInputRfPresel3G,
+        SignalInputRfCoupled = RF,
+        RF1 = RF,
     }
 
     public enum RFSignalInput { High, Wideband }
@@ -118,7 +122,13 @@ namespace Agilent.SA.Types
 
     public enum LISNPEarthNoOFF { ON, OFF }
 
-    public enum RadioDevice { DOWNLINK, UPLINK }
+    public enum RadioDevice
+    {
+        DOWNLINK,
+        UPLINK,
+        RadioDeviceBase = DOWNLINK,
+        RadioDeviceMobile = UPLINK,
+    }
 
     // External source control.
     public enum ExternalSourceSweepMode { Step, Ramp }
@@ -182,5 +192,131 @@ namespace Agilent.SA.Types
             object value = table == null ? null : table[key];
             return value is T ? (T)value : default(T);
         }
+    }
+}
+
+namespace Agilent.SA.Types
+{
+    public enum Slope
+    {
+        Positive,
+        Negative,
+    }
+
+    public enum InputCoupling
+    {
+        AC,
+        DC,
+    }
+
+    public enum ExtRefLockBwType
+    {
+        Narrow,
+        Wide,
+    }
+
+    public enum ServiceLoModeType
+    {
+        Normal,
+        Service,
+    }
+
+    public enum MultiportAdapterInputPort
+    {
+        RFIO1,
+        RFIO2,
+        RFIO3,
+        RFIO4,
+    }
+
+    public enum MPAdapterRfCorrectionPort
+    {
+        RFIO1,
+        RFIO2,
+        RFIO3,
+        RFIO4,
+    }
+
+    public enum BbiqSignalInput
+    {
+        IQ,
+        IOnly,
+        QOnly,
+        IndependentIQ,
+    }
+
+    public enum BbiqInputImpedance
+    {
+        Ohm50,
+        Ohm1M,
+    }
+
+    public enum BbiqInputConfig
+    {
+        SingleEnded,
+        Differential,
+    }
+
+    /// <summary>What the power range optimize command adjusts.</summary>
+    public enum PowRfRangeOptCommandType
+    {
+        Nothing,
+        Atten,
+    }
+
+    /// <summary>The form of list data in SCPI replies.</summary>
+    public enum DataFormatType
+    {
+        Full,
+        Ascii,
+        Int32,
+        Real32,
+        Real64,
+        Real64STupleWithOutCountIndex,
+    }
+
+    public enum ByteOrderType
+    {
+        Normal,
+        LittleEndian,
+    }
+}
+
+namespace Agilent.SA.Types
+{
+    public enum WindowState
+    {
+        EntireScreen,
+        Normal,
+        Maximized,
+        ZOOM = Maximized,
+        TILE = Normal,
+    }
+
+    public enum AdjustAttenType
+    {
+        Auto,
+        Mechanical,
+        Electrical,
+    }
+
+    /// <summary>Whether a softkey is shown.</summary>
+    public enum KeyState
+    {
+        Hidden,
+        Visible,
+    }
+
+    /// <summary>The radio standards a measurement can be preset to; the SCPI name names the standard's preset file.</summary>
+    public enum RadioStandard
+    {
+        [Keysight.Ccl.Api.UI.ScpiName("NONE")]
+        None,
+        [Keysight.Ccl.Api.UI.ScpiName("GSM")]
+        GSM,
+        [Keysight.Ccl.Api.UI.ScpiName("BLUEtooth")]
+        BT,
+        [Keysight.Ccl.Api.UI.ScpiName("TETRa")]
+        TETRA,
     }
 }

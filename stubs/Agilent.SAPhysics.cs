@@ -4,15 +4,21 @@
 using System;
 using System.Collections.Generic;
 
-namespace Agilent.SAPhysics
+using Agilent.SA.InstInterfaces;
+
+namespace Agilent.SA.InstInterfaces
 {
     /// <summary>Takes and gives back the instrument-wide hardware resources a measurement needs.</summary>
     public interface IPhysicsResourceLockProvider
     {
         bool AcquireSystemResourceLocks(List<Enum> resources, bool wait);
         bool ReleaseFromSystemResourceLocks(List<Enum> resources, bool wait);
+        void ReleaseAllSystemResourceLocks();
     }
+}
 
+namespace Agilent.SAPhysics
+{
     /// <summary>Keeps the resources held; a resource is held once however often it is acquired.</summary>
     public class PhysicsResourceLockProvider : IPhysicsResourceLockProvider
     {
@@ -44,6 +50,14 @@ namespace Agilent.SAPhysics
                 }
             }
             return true;
+        }
+
+        public void ReleaseAllSystemResourceLocks()
+        {
+            lock (_held)
+            {
+                ReleaseFromSystemResourceLocks(new List<Enum>(_held), false);
+            }
         }
 
         public bool ReleaseFromSystemResourceLocks(List<Enum> resources, bool wait)
@@ -183,5 +197,19 @@ namespace Agilent.SAPhysics.CompatibleSources
                 default: return true;
             }
         }
+    }
+}
+
+namespace Agilent.SAPhysics.ExternalMixing
+{
+    /// <summary>An external-mixer setup handed to the physics: its IF type.</summary>
+    public class MixerSetup
+    {
+        public MixerSetup(Agilent.Physics.IFTypes ifType)
+        {
+            IFType = ifType;
+        }
+
+        public Agilent.Physics.IFTypes IFType { get; private set; }
     }
 }

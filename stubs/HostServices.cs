@@ -220,11 +220,15 @@ namespace Agilent.SA.InstInterfaces
     /// </summary>
     public class SystemApplication : ISystemApplication
     {
+        /// <summary>The product family whose attributes the hardware table lists.</summary>
+        public string ProductFamily { get; private set; }
+
         private readonly List<Action> _presetProviders = new List<Action>();
 
         public SystemApplication(IDataDictionary dictionary)
         {
             DataDictionary = dictionary;
+            ProductFamily = "X-Series";
             Resolver = new DependencyResolver();
             foreach (DictionaryEntry entry in dictionary)
             {
@@ -280,6 +284,14 @@ namespace Agilent.SA.InstInterfaces
         }
 
         public bool IsSimulatedServer { get; set; }
+
+        /// <summary>How often a status update was asked for.</summary>
+        public int ProcessDataCalls { get; private set; }
+
+        public void ProcessData()
+        {
+            ProcessDataCalls++;
+        }
     }
 
     public class PhysicsRequestFactories : IPhysicsRequestFactories

@@ -109,9 +109,9 @@ namespace Keysight.Ccl.Api.UI.Scpi
 
         internal bool IsOptional { get; private set; }
 
-        internal ScpiCommand Command { get; private set; }
+        internal ScpiCommand Command { get; set; }
 
-        internal ScpiQuery Query { get; private set; }
+        internal ScpiQuery Query { get; set; }
 
         internal IList<ScpiNode> Children
         {

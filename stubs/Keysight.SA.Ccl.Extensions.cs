@@ -20,3 +20,11 @@ namespace Keysight.SA.Ccl.Extensions
         }
     }
 }
+
+namespace Keysight.SA.Ccl.Extensions
+{
+    /// <summary>A list parameter whose element type is set after creation (double by default).</summary>
+    public class ListParameter : Keysight.SA.Data.SAListParameter<double>
+    {
+    }
+}

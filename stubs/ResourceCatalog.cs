@@ -6,6 +6,7 @@ namespace Agilent.SA.Application.ResourceCatalog.files.Common
     /// <summary>Messages shared by all applications; each member is its message text.</summary>
     public static partial class CommonResources
     {
+        public const string RuntimeConfigLocked = "Locked by the runtime configuration";
         public const string Common_EXT2_TRIG_NOT_AVAILABLE = "External 2 trigger not available";
         public const string Common_TGONLY_SUBFUNCTION = "Not available with the internal tracking generator";
         public const string DevOptionsNotPresent = "Option not present";

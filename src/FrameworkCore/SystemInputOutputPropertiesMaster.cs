@@ -38,8 +38,8 @@ namespace Agilent.SA.Application
         ISAInputOutputProperties, IActiveSignalInput, IBbiqInputProperties
     {
         private EventConnectionManager _eventManager
-            = new EventConnectionManager(raiseExceptionOnError: false, 
-                allowSubscribingTwice: false);
+            = new EventConnectionManager(useAfterValueChanged: false, 
+                connectWhenAdd: false);
 
         /// <summary>
         /// Private constructor; use Instance to access the singleton.
@@ -1008,7 +1008,7 @@ namespace Agilent.SA.Application
                 {
                     _ampcorXValues.Add(new double[0]);
                 }
-                double[] result = _ampcorX[i].Value.ToArray();
+                double[] result = (double[])_ampcorX[i].Value.ToArray();
                 if (i == _ampcorXValues.Count)
                 {
                     _ampcorXValues.Add(result);
@@ -1040,7 +1040,7 @@ namespace Agilent.SA.Application
                 {
                     _ampcorYValues.Add(new double[0]);
                 }
-                double[] result = _ampcorY[i].Value.ToArray();
+                double[] result = (double[])_ampcorY[i].Value.ToArray();
                 if (i == _ampcorYValues.Count)
                 {
                     _ampcorYValues.Add(result);
@@ -1290,7 +1290,7 @@ namespace Agilent.SA.Application
                 {
                     _MPAdapterAmpcorXValues.Add(new double[0]);
                 }
-                double[] result = _MPAdapterAmpcorX[i].Value.ToArray();
+                double[] result = (double[])_MPAdapterAmpcorX[i].Value.ToArray();
                 if (i == _MPAdapterAmpcorXValues.Count)
                 {
                     _MPAdapterAmpcorXValues.Add(result);
@@ -1322,7 +1322,7 @@ namespace Agilent.SA.Application
                 {
                     _MPAdapterAmpcorYValues.Add(new double[0]);
                 }
-                double[] result = _MPAdapterAmpcorY[i].Value.ToArray();
+                double[] result = (double[])_MPAdapterAmpcorY[i].Value.ToArray();
                 if (i == _MPAdapterAmpcorYValues.Count)
                 {
                     _MPAdapterAmpcorYValues.Add(result);

@@ -125,7 +125,7 @@ namespace Xsa.Measurement.Core
             //! GlobalEMCStandard
             IBooleanParameter globalEmcStandardSupported = appData["GlobalEMCStandardSupported"] as IBooleanParameter;
             if (globalEmcStandardSupported != null &&
-                (CoupleType)appData["Couple EMC Standard"].Value == CoupleType.UsingGlobal)
+                (CoupleType)((IParameter)appData["Couple EMC Standard"]).Value == CoupleType.UsingGlobal)
             {
                 string emcStandardName;
                 if (TryGetAppEMCStandardName(appData, out emcStandardName))
@@ -211,7 +211,7 @@ namespace Xsa.Measurement.Core
             //! GlobalEMCStandard
             IBooleanParameter globalEmcStandardSupported = appData["GlobalEMCStandardSupported"] as IBooleanParameter;
             if (globalEmcStandardSupported != null &&
-                (CoupleType)appData["Couple EMC Standard"].Value == CoupleType.UsingGlobal)
+                (CoupleType)((IParameter)appData["Couple EMC Standard"]).Value == CoupleType.UsingGlobal)
             {
                 string emcStandardName;
                 if (TryGetAppEMCStandardName(appData, out emcStandardName))

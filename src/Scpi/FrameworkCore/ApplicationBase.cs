@@ -37,6 +37,7 @@ using Keysight.SA.Data;
 using Keysight.SA.Data.CdfExtensions;
 using Keysight.SA.InstConfInterfaces;
 using Keysight.SA.Utilities;
+using StringParameter = Keysight.Ccl.Api.UI.Scpi.StringParameter;
 
 
 namespace Agilent.SA.Application
@@ -1594,7 +1595,7 @@ namespace Agilent.SA.Application
                 if (null != _currentMeas)
                 {
                     IEnumParameter fmtData = this.DataDictionary.SafeGet<IEnumParameter>("FormatData");
-                    ScpiListQuery.SetDataFormat(fmtData.Value);
+                    ScpiListQuery.SetDataFormat((DataFormatType)fmtData.Value);
 
                     _currentMeas.Start();
                 }
@@ -3228,7 +3229,7 @@ namespace Agilent.SA.Application
                     break;
             }
 
-            ScpiListQuery.SetDataFormat(formatData.Value);
+            ScpiListQuery.SetDataFormat((DataFormatType)formatData.Value);
         }
 
         /// <summary>
@@ -3242,7 +3243,7 @@ namespace Agilent.SA.Application
 
             if (null != byteOrder)
             {
-                ScpiListQuery.SetByteOrder(byteOrder.Value);
+                ScpiListQuery.SetByteOrder((ByteOrderType)byteOrder.Value);
             }
         }
 

@@ -1,5 +1,4 @@
 using Agilent.SA.ApertureCorrection;
-using Agilent.SA.DataDictionary;
 using Agilent.SA.FPK;
 using Agilent.SA.InstInterfaces;
 using Agilent.SA.Measurement;

@@ -11,6 +11,7 @@ using Keysight.Ccl.Api.UI;
 using Keysight.Ccl.Api.UI.UIAdapters;
 using Keysight.Ccl.Api.UI.Scpi;
 using Agilent.SA.Types;
+using StringParameter = Keysight.Ccl.Api.UI.Scpi.StringParameter;
 
 namespace Agilent.SA.Application
 {

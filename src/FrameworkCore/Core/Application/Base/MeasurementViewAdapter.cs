@@ -6,6 +6,7 @@ using Keysight.SA.Data;
 using Agilent.SA.Types;
 using Agilent.SA.Utils;
 using Keysight.Ccl.Api.UI.Scpi;
+using StringParameter = Keysight.SA.Data.StringParameter;
 
 namespace Agilent.SA.Application
 {

@@ -79,6 +79,7 @@ namespace Keysight.SA.Data
         string FormattedValue { get; set; }
         SaveRecallFlags SaveRecallType { get; set; }
         IParameterArray ParameterArray { get; }
+        ParameterDataElement DataElement { get; }
         event EventHandler ValueChanged;
         event EventHandler AfterValueChanged;
         event EventHandler DataTouched;
@@ -213,6 +214,7 @@ namespace Keysight.SA.Data
         private bool _valueSet;
         private bool _enabled = true;
         private string _formattedValue;
+        private ParameterDataElement _dataElement;
 
         public Parameter()
         {
@@ -281,6 +283,12 @@ namespace Keysight.SA.Data
         {
             get { return _formattedValue ?? Format(_value); }
             set { _formattedValue = value; }
+        }
+
+        /// <summary>The parameter's value as a SCPI data element.</summary>
+        public ParameterDataElement DataElement
+        {
+            get { return _dataElement ?? (_dataElement = new ParameterDataElement(this)); }
         }
 
         public event EventHandler ValueChanged;
@@ -753,5 +761,79 @@ namespace Keysight.SA.Data
             Exponential,
             Repeat,
         }
+    }
+}
+
+namespace Keysight.SA.Data
+{
+    /// <summary>
+    /// A parameter's SCPI data element: a CCL element of the parameter's kind, made once with the parameter's
+    /// value, which SCPI commands fill and queries read.
+    /// </summary>
+    public class ParameterDataElement
+    {
+        private readonly IParameter _parameter;
+        private DataElement _inner;
+
+        public ParameterDataElement(IParameter parameter)
+        {
+            _parameter = parameter;
+        }
+
+        public DataElement InnerDataElement
+        {
+            get { return _inner ?? (_inner = Create(_parameter.Value)); }
+        }
+
+        /// <summary>The parameter's value; setting it sets the parameter and its SCPI element.</summary>
+        public object Value
+        {
+            get { return _parameter.Value; }
+            set
+            {
+                _parameter.Value = value;
+                InnerDataElement.Value = _parameter.Value;
+            }
+        }
+
+        private static DataElement Create(object value)
+        {
+            if (value is bool)
+            {
+                return new BooleanDataElement((bool)value);
+            }
+            if (value is int)
+            {
+                return new IntDataElement((int)value);
+            }
+            if (value is double)
+            {
+                return new DoubleDataElement((double)value, null);
+            }
+            if (value is Enum)
+            {
+                return new EnumDataElement((Enum)value);
+            }
+            return new StringDataElement(Convert.ToString(value, CultureInfo.InvariantCulture));
+        }
+    }
+
+    /// <summary>
+    /// An action a SCPI command runs: its delegate is called with the values of its method parameters,
+    /// which the command's SCPI parameters fill.
+    /// </summary>
+    public class ImmediateAction : DataObject, IScpiFactoryObject
+    {
+        public ImmediateAction()
+        {
+            CustomerVisible = true;
+            Enabled = true;
+        }
+
+        public System.Delegate CallbackDelegate { get; set; }
+        public Keysight.Ccl.Api.UI.Scpi.ScpiParameter[] ScpiParameters { get; set; }
+        public Keysight.Ccl.Api.UI.IScpiSetting[] MethodParameters { get; set; }
+        public bool IsArray { get; set; }
+        public bool Enabled { get; set; }
     }
 }

@@ -1,0 +1,215 @@
+// Stand-ins for the instrument host's part in running an SA application (Agilent.SA.InstInterfaces): the hosted
+// application contract, the application and measurement descriptions, the view manager, the undo history, the
+// internal source, alignment, remote-measurement and sequencer services, and the registry of static resets.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+
+using Agilent.SA.Serialize;
+using Keysight.Ccl.Api.UI.Scpi;
+using Keysight.SA.Data;
+
+namespace Agilent.SA.InstInterfaces
+{
+    /// <summary>An application the host loads: it adds its commands to the host's SCPI tree.</summary>
+    public interface IHostedApplication
+    {
+        void CreateScpi(ScpiTree tree);
+    }
+
+    public delegate void StaticResetDelegate();
+
+    /// <summary>Keeps the methods that reset static state, per type, for a restart of the applications.</summary>
+    public static class StaticResetHandler
+    {
+        private static readonly Dictionary<Type, StaticResetDelegate> _resets = new Dictionary<Type, StaticResetDelegate>();
+
+        public static void Register(Type type, StaticResetDelegate reset)
+        {
+            lock (_resets)
+            {
+                _resets[type] = reset;
+            }
+        }
+    }
+
+    /// <summary>The description of a loaded application.</summary>
+    public class ApplicationInfo : IApplicationInfo
+    {
+        private readonly List<string> _scpiNames;
+
+        public ApplicationInfo(string name, params string[] scpiNames)
+        {
+            Name = name;
+            _scpiNames = new List<string>(scpiNames);
+            HelpFileName = name + ".chm";
+            HelpWindowTitle = name;
+        }
+
+        public string Name { get; private set; }
+
+        public string ScpiName
+        {
+            get { return _scpiNames[0]; }
+        }
+
+        public string HelpFileName { get; private set; }
+        public string HelpWindowTitle { get; private set; }
+        public IMeasurementInfo ActiveMeasurement { get; set; }
+
+        public bool HasScpiName(string name)
+        {
+            return _scpiNames.Exists(n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase));
+        }
+    }
+
+    /// <summary>The description of a measurement: its views, each with its results.</summary>
+    public class MeasurementInfo : IMeasurementInfo
+    {
+        public MeasurementInfo(string name)
+        {
+            Name = name;
+            ViewInfos = new List<IViewInfo>();
+        }
+
+        public string Name { get; private set; }
+        public List<IViewInfo> ViewInfos { get; private set; }
+        public IViewInfo ActiveViewInfo { get; set; }
+
+        /// <summary>A measurement with one view, "Normal", showing one result.</summary>
+        public static MeasurementInfo CreateDefaultMeasInfo(string name, string displayName)
+        {
+            MeasurementInfo info = new MeasurementInfo(name);
+            ViewInfo view = new ViewInfo("Normal", displayName ?? name);
+            info.ViewInfos.Add(view);
+            info.ActiveViewInfo = view;
+            return info;
+        }
+    }
+
+    public class ViewInfo : IViewInfo
+    {
+        private readonly List<IResultInfo> _results = new List<IResultInfo>();
+
+        public ViewInfo(string name, string label)
+        {
+            Name = name;
+            Label = label;
+            IsSelectable = true;
+            _results.Add(new ResultInfo(1, label));
+            ActiveResult = _results[0];
+        }
+
+        public string Name { get; private set; }
+        public string Label { get; private set; }
+        public bool IsSelectable { get; private set; }
+        public bool IsUserGen { get; set; }
+
+        public IEnumerable<IResultInfo> Results
+        {
+            get { return _results; }
+        }
+
+        public IResultInfo ActiveResult { get; set; }
+    }
+
+    public class ResultInfo : IResultInfo
+    {
+        public ResultInfo(int number, string name)
+        {
+            Number = number;
+            Name = name;
+        }
+
+        public int Number { get; private set; }
+        public string Name { get; private set; }
+    }
+
+    public enum UiType
+    {
+        Classic,
+        Touch,
+    }
+
+    /// <summary>Which user interface presents the instrument.</summary>
+    public interface IPresentation
+    {
+        UiType CurrentPresentation { get; }
+    }
+
+    public interface IVirtualViewPresentation
+    {
+        void SaveOrResetDirtyLayout(bool reset);
+    }
+
+    public interface IVirtualView
+    {
+        IViewInfo ViewInfo { get; }
+        IMeasurementInfo MeasurementInfo { get; }
+    }
+
+    /// <summary>Knows the view on screen; Update takes the current application's active measurement.</summary>
+    public interface IVirtualViewManager
+    {
+        IVirtualView ActiveView { get; }
+        void Update();
+    }
+
+    /// <summary>User-defined views: select, create, delete and rename.</summary>
+    public interface IVirtualUserViewManager
+    {
+        void RaiseSelect(string name);
+        void RaiseCreate(string name);
+        void RaiseDelete();
+        void RaiseRename(string name);
+    }
+
+    public interface IInternalSourceCtrl
+    {
+        bool IsStarted { get; }
+        void Start();
+        void Stop();
+        void DoImportSequence(List<string> lines);
+        void DoExportSequence(StreamWriter writer);
+    }
+
+    public interface IInternalSourceCtrlDataService
+    {
+        IDataDictionary DataDictionary { get; }
+    }
+
+    public interface IAlignmentService
+    {
+        object StateLock { get; }
+    }
+
+    public interface IRemoteConnectionInfoManager
+    {
+        event EventHandler AppMeasControlEventHandler;
+    }
+
+    /// <summary>Finds any loaded application's measurement by "application:measurement".</summary>
+    public interface IMeasurementServer
+    {
+        object GetMeasurement(string name);
+    }
+
+    public interface IMultiMeasurementSequencer
+    {
+        void Pause();
+        void Resume();
+    }
+
+    public interface ISaveRecallService
+    {
+        string GetDataDefaultDirectory(DataContainerType type, object context);
+        void DoExportDataToFile(ref string path, DataContainerType type, int flag);
+        bool DoImportDataFromFile(string path, DataContainerType type, int flag);
+    }
+
+    public interface IDeviceDataServiceContainer
+    {
+        bool WriteDataToDevice(DeviceDataType type);
+    }
+}
