@@ -206,3 +206,12 @@ namespace Agilent.SA.Serialize
         public Hashtable Table { get; private set; }
     }
 }
+
+namespace Agilent.SA.Serialize
+{
+    /// <summary>The flags of a measurement's whole state.</summary>
+    public static class MeasStates
+    {
+        public const int ALL = (int)(SaveRecallType.State | SaveRecallType.Preset | SaveRecallType.PowerOnPersistent | SaveRecallType.Setting);
+    }
+}

@@ -10,6 +10,10 @@ namespace Agilent.SA.Types
 
     public enum CoupleType
     {
+        [Keysight.Ccl.Api.UI.ScpiName("ALL")]
+        All,
+        [Keysight.Ccl.Api.UI.ScpiName("NONE")]
+        None,
         CoupleOnPowRngTypeOn,
         UsingGlobal,
     }

@@ -393,3 +393,15 @@ namespace Agilent.SA
         public const string EmcStandard = "EMC Standard";
     }
 }
+
+namespace Agilent.SA.Utils
+{
+    public static partial class LicenseUtil
+    {
+        /// <summary>Not a licence: an instrument without the secure-disk option may write its disk.</summary>
+        public static bool IsDiskAccessAllowed
+        {
+            get { return true; }
+        }
+    }
+}

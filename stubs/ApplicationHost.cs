@@ -104,6 +104,12 @@ namespace Agilent.SA.InstInterfaces
         public string Name { get; private set; }
         public string Label { get; private set; }
         public bool IsSelectable { get; private set; }
+
+        public void Rename(string name)
+        {
+            Name = name;
+            Label = name;
+        }
         public bool IsUserGen { get; set; }
 
         public IEnumerable<IResultInfo> Results
@@ -211,5 +217,145 @@ namespace Agilent.SA.InstInterfaces
     public interface IDeviceDataServiceContainer
     {
         bool WriteDataToDevice(DeviceDataType type);
+    }
+}
+
+namespace Agilent.SA.InstInterfaces
+{
+    /// <summary>The classic (keyboard and front panel) user interface presents the instrument.</summary>
+    public class Presentation : IPresentation
+    {
+        public UiType CurrentPresentation
+        {
+            get { return UiType.Classic; }
+        }
+    }
+
+    /// <summary>
+    /// The view on screen: the active view of the active measurement of the current application; user views are
+    /// added to, renamed in and deleted from that measurement's views.
+    /// </summary>
+    public class VirtualViewManager : IVirtualViewManager, IVirtualUserViewManager
+    {
+        private IVirtualView _activeView;
+
+        public IVirtualView ActiveView
+        {
+            get { return _activeView; }
+        }
+
+        public void Update()
+        {
+            IApplicationContainer container = InstrumentServiceProvider.GetService<IApplicationContainer>();
+            Agilent.SA.Application.IApplication app = container == null ? null : container.CurrentApplication as Agilent.SA.Application.IApplication;
+            IMeasurementInfo measurement = app == null || app.ApplicationInfo == null ? null : app.ApplicationInfo.ActiveMeasurement;
+            _activeView = measurement == null ? null : new VirtualView(measurement);
+        }
+
+        public void RaiseSelect(string name)
+        {
+            IViewInfo view = _activeView.MeasurementInfo.ViewInfos.Find(v => v.Name == name);
+            if (view != null)
+            {
+                _activeView.MeasurementInfo.ActiveViewInfo = view;
+            }
+        }
+
+        public void RaiseCreate(string name)
+        {
+            ViewInfo view = new ViewInfo(name, name) { IsUserGen = true };
+            _activeView.MeasurementInfo.ViewInfos.Add(view);
+            _activeView.MeasurementInfo.ActiveViewInfo = view;
+        }
+
+        public void RaiseDelete()
+        {
+            IMeasurementInfo measurement = _activeView.MeasurementInfo;
+            if (measurement.ActiveViewInfo != null && measurement.ActiveViewInfo.IsUserGen)
+            {
+                measurement.ViewInfos.Remove(measurement.ActiveViewInfo);
+                measurement.ActiveViewInfo = measurement.ViewInfos[0];
+            }
+        }
+
+        public void RaiseRename(string name)
+        {
+            ViewInfo view = _activeView.MeasurementInfo.ActiveViewInfo as ViewInfo;
+            if (view != null && view.IsUserGen)
+            {
+                view.Rename(name);
+            }
+        }
+
+        private class VirtualView : IVirtualView
+        {
+            public VirtualView(IMeasurementInfo measurement)
+            {
+                MeasurementInfo = measurement;
+            }
+
+            public IMeasurementInfo MeasurementInfo { get; private set; }
+
+            public IViewInfo ViewInfo
+            {
+                get { return MeasurementInfo.ActiveViewInfo; }
+            }
+        }
+    }
+
+}
+
+namespace Agilent.SA.InstInterfaces
+{
+    /// <summary>
+    /// The undo history: each user action opens an item that the changes it makes add their units to; a closed
+    /// item with units can be undone, then redone.
+    /// </summary>
+    public class UndoRedoManager : IUndoRedoManager
+    {
+        private readonly Stack<IUndoRedoItem> _undo = new Stack<IUndoRedoItem>();
+        private readonly Stack<IUndoRedoItem> _redo = new Stack<IUndoRedoItem>();
+
+        public IUndoRedoItem CurrentUndoRedoItem { get; private set; }
+
+        public void Begin(IUndoRedoItem item)
+        {
+            CurrentUndoRedoItem = item;
+        }
+
+        public void End()
+        {
+            if (CurrentUndoRedoItem != null && CurrentUndoRedoItem.Units.Count > 0)
+            {
+                _undo.Push(CurrentUndoRedoItem);
+                _redo.Clear();
+            }
+            CurrentUndoRedoItem = null;
+        }
+
+        /// <summary>Undoes the last item; false when there is nothing to undo.</summary>
+        public bool Undo()
+        {
+            if (_undo.Count == 0)
+            {
+                return false;
+            }
+            IUndoRedoItem item = _undo.Pop();
+            item.Undo();
+            _redo.Push(item);
+            return true;
+        }
+
+        public bool Redo()
+        {
+            if (_redo.Count == 0)
+            {
+                return false;
+            }
+            IUndoRedoItem item = _redo.Pop();
+            item.Redo();
+            _undo.Push(item);
+            return true;
+        }
     }
 }

@@ -160,12 +160,21 @@ namespace Keysight.Ccl.Api.UI.UIAdapters
     internal static class UIActionCall
     {
         /// <summary>
-        /// Calls the delegate with the settings' values and writes ref and out parameters back to their
-        /// settings. An exception of the delegate comes out as itself.
+        /// Calls the delegate with the settings' values, numbers converted to the delegate's parameter types, and
+        /// writes ref and out parameters back to their settings. An exception of the delegate comes out as itself.
         /// </summary>
         internal static object Invoke(Delegate handler, IScpiSetting[] settings)
         {
+            ParameterInfo[] parameters = handler.GetType().GetMethod("Invoke").GetParameters();
             object[] arguments = settings.Select(setting => setting.Value).ToArray();
+            for (int i = 0; i < arguments.Length && i < parameters.Length; i++)
+            {
+                Type type = parameters[i].ParameterType.IsByRef ? parameters[i].ParameterType.GetElementType() : parameters[i].ParameterType;
+                if (arguments[i] is IConvertible && !(arguments[i] is Enum) && type.IsPrimitive && !type.IsInstanceOfType(arguments[i]))
+                {
+                    arguments[i] = Convert.ChangeType(arguments[i], type, System.Globalization.CultureInfo.InvariantCulture);
+                }
+            }
             object value;
             try
             {
@@ -176,7 +185,6 @@ namespace Keysight.Ccl.Api.UI.UIAdapters
                 ExceptionDispatchInfo.Capture(e.InnerException).Throw();
                 throw;
             }
-            ParameterInfo[] parameters = handler.GetType().GetMethod("Invoke").GetParameters();
             for (int i = 0; i < parameters.Length; i++)
             {
                 if (parameters[i].ParameterType.IsByRef)

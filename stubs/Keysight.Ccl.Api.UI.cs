@@ -193,6 +193,7 @@ namespace Keysight.Ccl.Api.UI
     /// <summary>
     /// An immutable list of values of one element type.
     /// </summary>
+    [Serializable]
     public class ListValue
     {
         private readonly Array _values;

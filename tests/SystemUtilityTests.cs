@@ -200,20 +200,14 @@ namespace Xsa.Tests
 
                 Assert.Equal(new[] { "Reboot ShutdownNormal" }, PowerManagement.Requests.Skip(requests));
                 string folder = StateManager.SystemStateDirectory;
-                Assert.Equal(new object[] { "Theme", 2 }, Saved(folder, SaveRecallHelper.PonPersistentFile));
-                Assert.Equal(new object[] { "Power On", 1 }, Saved(folder, StateManager.PowerOnSettingsFile));
-                Assert.Equal(1001, SerializeService.Recall(Path.Combine(folder, StateManager.LastStateFile))["Points"]);
+                Assert.Equal(2, SerializeService.Recall(Path.Combine(folder, SaveRecallHelper.PonPersistentFile))["Theme"]);
+                Assert.Equal(1, SerializeService.Recall(Path.Combine(folder, StateManager.PowerOnSettingsFile))["Power On"]);
+                Assert.Equal(1001, ((System.Collections.Hashtable)SerializeService.Recall(Path.Combine(folder, StateManager.LastStateFile))["System"])["Points"]);
             }
             finally
             {
                 Directory.Delete(SaveRecallHelper.DataRoot, true);
             }
-        }
-
-        private static object[] Saved(string folder, string file)
-        {
-            System.Collections.Hashtable table = SerializeService.Recall(Path.Combine(folder, file));
-            return table.Keys.Cast<object>().SelectMany(key => new[] { key, table[key] }).ToArray();
         }
     }
 }

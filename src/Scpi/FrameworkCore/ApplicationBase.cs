@@ -502,7 +502,10 @@ namespace Agilent.SA.Application
                     if (_sequencerState != null && _sequencerState.Value)
                         _sequencer.Pause();
 
+                    bool restart = AppState == AppStateType.Running && value != _currentMeas;
+                    if (restart) Stop();
                     SetCurrentMeasurement(value);
+                    if (restart) Start();
 
                     if (_sequencerState != null && _sequencerState.Value)
                         _sequencer.Resume();
@@ -1552,7 +1555,7 @@ namespace Agilent.SA.Application
 
         public void Start()
         {
-            if (AppState != AppStateType.Stopped)
+            if (AppState == AppStateType.Stopped)
             {
                 DoStart();
             }
@@ -1586,7 +1589,7 @@ namespace Agilent.SA.Application
                 ConnectEvents();
                 DependencyResolve(DependencyResolveType.ConnectEvents);
                 
-                if (this.AppState != AppStateType.Stopped)
+                if (this.AppState == AppStateType.Stopped)
                 {
                     this.GlobalStateSharingManager.Enable();
                     this.GlobalStateSharingManager.CopyGlobalParmsToAppParms();

@@ -378,8 +378,13 @@ namespace Agilent.SA.Application
             _stateMachine.SetPointNumber = Math.Max(1, NumSetPoints.Value);
         }
 
+        /// <summary>Sets every Auto switch of the measurement on, unless the option is None.</summary>
         public virtual void DoAutoCouple(CoupleType option)
         {
+            if (option == CoupleType.None)
+            {
+                return;
+            }
             foreach (DictionaryEntry entry in DataDictionary)
             {
                 IBooleanParameter auto = entry.Value as IBooleanParameter;

@@ -13,7 +13,8 @@ namespace Xsa.Host
     /// <summary>
     /// Reads the parameter schema (ParameterSchema.tsv beside the program): one line per parameter,
     /// tab-separated: dictionary, key, type, default, enum type, min, max. A type ending in [n] makes an
-    /// array of n elements. The dictionary "platform" holds the hardware capability flags.
+    /// array of n elements; a list default is comma-separated numbers. The dictionary "platform" holds the hardware
+    /// capability flags.
     /// </summary>
     public class ParameterSchema
     {
@@ -84,8 +85,9 @@ namespace Xsa.Host
 
         private static IParameterArray CreateArray(string type, int size, string[] row, Type enumType)
         {
-            IParameterArray array = type == "enum"
-                ? (IParameterArray)Activator.CreateInstance(typeof(EnumParameterArray<>).MakeGenericType(enumType), size)
+            IParameterArray array = type == "enum" ? (IParameterArray)Activator.CreateInstance(typeof(EnumParameterArray<>).MakeGenericType(enumType), size)
+                : type == "bool" ? new BooleanParameterArray(size)
+                : type == "list" ? new ListParameterArray(size)
                 : new ParameterArray(size, () => CreateParameter(type, enumType));
             array.Key = row[1];
             foreach (IParameter element in array)
@@ -112,6 +114,7 @@ namespace Xsa.Host
                 case "string": return new StringParameter();
                 case "onoff": return new OnOffParameter();
                 case "enum": return (IParameter)Activator.CreateInstance(typeof(EnumParameter<>).MakeGenericType(enumType));
+                case "list": return new SAListParameter<double>();
                 default: throw new InvalidDataException(FileName + ": unknown type " + type);
             }
         }
@@ -142,6 +145,7 @@ namespace Xsa.Host
                 case "string": return text;
                 case "onoff": return Enum.Parse(typeof(OnOffValue), text, true);
                 case "enum": return Enum.Parse(enumType, text, true);
+                case "list": return new Keysight.Ccl.Api.UI.ListValue(text.Split(',').Where(t => t.Length > 0).Select(ParseNumber).ToArray());
                 default: return ParseNumber(text);
             }
         }

@@ -3,12 +3,18 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 
+using Agilent.SA.Application;
 using Agilent.SA.Components;
 using Agilent.SA.InstInterfaces;
+using Agilent.SA.Physics;
+using Agilent.SA.PlatformDatabase;
+using Agilent.SA.Utils;
+using Agilent.SAPhysics;
 using Keysight.Ccl.Api.UI.Scpi;
 using Keysight.SA.Ccl.ScpiCommands;
 using Keysight.SA.Ccl.SystemManagement;
 using Keysight.SA.Data;
+using Xsa.Measurement.Core;
 using Xsa.Host.Services;
 
 namespace Xsa.Host
@@ -59,11 +65,60 @@ namespace Xsa.Host
             InstrumentServiceProvider.AddService<IStateManager>(new StateManager(systemApplication));
             InstrumentServiceProvider.AddService<IContainerForm>(new ConsoleContainerForm());
 
+            ApplicationContainer container = new ApplicationContainer();
+            InstrumentServiceProvider.AddService<IApplicationContainer>(container);
+            InstrumentServiceProvider.AddService<CodeTimer.Timer>(new CodeTimer.Timer());
+            InstrumentServiceProvider.AddService<IUndoRedoManager>(new UndoRedoManager());
+            InstrumentServiceProvider.AddService<IVirtualViewManager>(new VirtualViewManager());
+            InstrumentServiceProvider.AddService<IPresentation>(new Presentation());
+            InstrumentServiceProvider.AddService<IPhysicsResourceLockProvider>(new PhysicsResourceLockProvider());
+            InstrumentServiceProvider.AddService<IPlatformDatabase>(new PlatformDatabase(schema.Table("platform")));
+            InstrumentServiceProvider.AddService<IPhysicsStatusProvider>(new PhysicsStatusProvider());
+            InstrumentServiceProvider.AddService<IPhysicsRequestFactories>(new PhysicsRequestFactories());
+            ScpiServer scpiServer = new ScpiServer();
+            InstrumentServiceProvider.AddService<IScpiServer>(scpiServer);
+            InstrumentServiceProvider.AddService<IScpiInfo>(scpiServer);
+            InstrumentServiceProvider.AddService(new SignalReceiver(signalFile, (double)schema.Table("platform")["ReceiverNoiseFloor"]));
+
             Instrument instrument = new Instrument(output, messages);
             ScpiTree tree = instrument.Tree;
+            instrument.Application = CreateApplication(schema, systemDictionary, container, tree);
             tree.AddLxiMdnsNodes();
             tree.AddNetworkNodes();
+            instrument.Application.Start();
             return instrument;
+        }
+
+        /// <summary>
+        /// Creates the SA application with its measurements, as the host loads it: attached to the system
+        /// dictionary, initialized, preset at first loading, with its SCPI in the tree.
+        /// </summary>
+        private static ApplicationBase CreateApplication(ParameterSchema schema, IDataDictionary systemDictionary,
+            ApplicationContainer container, ScpiTree tree)
+        {
+            ApplicationBase app = new ApplicationBase();
+            app.Name = "SA";
+            systemDictionary.Add(app.Name, app.DataDictionary);
+            app.Initialize(new ApplicationInfo(app.Name, "SA"), null);
+            schema.Fill("application", app.DataDictionary);
+
+            SweptMeasurement swept = new SweptMeasurement("Swept SA", "SANalyzer", app, schema);
+            app.AddMeasurement(swept);
+            app.AddMeasurement(new SweptMeasurement("Log Plot", "LPLot", app, schema));
+            app.AddMeasurement(new VirtualMeasurement("Virtual", app, swept, new MeasConfig()));
+            app.DefaultMeasurement = swept;
+            app.CurrentMeasurement = swept;
+            app.PostInitialize();
+            container.Add(app.Name, app);
+            container.CurrentApplication = app;
+
+            ((IHostedApplication)app).CreateScpi(tree);
+            new CalcDataCompPeak(6, false, app).AddScpi(tree);
+            CalcClimitsFail climits = new CalcClimitsFail(app);
+            climits.InitializeDataObject();
+            climits.AddScpi(tree);
+            app.PresetAtFirstLoading();
+            return app;
         }
     }
 
@@ -85,6 +140,7 @@ namespace Xsa.Host
         }
 
         public ScpiTree Tree { get; private set; }
+        public ApplicationBase Application { get; internal set; }
         public ConsoleHostUI HostUI { get; private set; }
         public HostLifeCycleAppOnly LifeCycle { get; private set; }
 
