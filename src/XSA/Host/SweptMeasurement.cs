@@ -43,6 +43,7 @@ namespace Xsa.Host
             AddSystemIORules();
             AddSourceRules();
             AddOptionRules();
+            AddExportSerializers();
         }
 
         /// <summary>The measurement's "no result" status bits, shared with the dependency rules.</summary>
