@@ -265,6 +265,7 @@ namespace Agilent.SA.Types
     public enum PowRfRangeOptCommandType
     {
         Nothing,
+        [Keysight.Ccl.Api.UI.ScpiName("IMMediate")]
         Atten,
     }
 
@@ -281,7 +282,9 @@ namespace Agilent.SA.Types
 
     public enum ByteOrderType
     {
+        [Keysight.Ccl.Api.UI.ScpiName("NORMal")]
         Normal,
+        [Keysight.Ccl.Api.UI.ScpiName("SWAPped")]
         LittleEndian,
     }
 }

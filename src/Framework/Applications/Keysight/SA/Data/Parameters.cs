@@ -602,10 +602,18 @@ namespace Keysight.SA.Data
                 {
                     if (_members[value] == null)
                     {
-                        _members.Add(new EnumMemberInfo(value, value.ToString()));
+                        _members.Add(new EnumMemberInfo(value, ScpiNameOf(value)));
                     }
                 }
             }
+        }
+
+        /// <summary>The member's [ScpiName], else its name.</summary>
+        private static string ScpiNameOf(T value)
+        {
+            System.Reflection.FieldInfo field = typeof(T).GetField(value.ToString());
+            ScpiNameAttribute name = field == null ? null : (ScpiNameAttribute)Attribute.GetCustomAttribute(field, typeof(ScpiNameAttribute));
+            return name != null ? name.Name : value.ToString();
         }
 
         public EnumMemberInfoHashtable Members
