@@ -74,28 +74,30 @@ namespace Agilent.SA.InstInterfaces
             SetStatusBit(bit, null);
         }
 
+        /// <summary>Sets the register bit; an alias sets its base bit, with the alias's message.</summary>
         public void SetStatusBit(StatusBit bit, string customMessage)
         {
             lock (_setBits)
             {
-                _setBits[bit] = customMessage;
+                _setBits[bit.BaseStatusBit] = customMessage ?? bit.AliasMsg;
             }
         }
 
+        /// <summary>Clears the register bit; an alias clears its base bit.</summary>
         public void ClearStatusBit(StatusBit bit)
         {
             lock (_setBits)
             {
-                _setBits.Remove(bit);
+                _setBits.Remove(bit.BaseStatusBit);
             }
         }
 
-        /// <summary>True while the bit is set.</summary>
+        /// <summary>True while the register bit of the bit (the base bit of an alias) is set.</summary>
         public bool IsStatusBitSet(StatusBit bit)
         {
             lock (_setBits)
             {
-                return _setBits.ContainsKey(bit);
+                return _setBits.ContainsKey(bit.BaseStatusBit);
             }
         }
     }

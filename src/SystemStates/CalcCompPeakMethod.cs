@@ -282,7 +282,7 @@ namespace Agilent.SA.Application
 
             if (traceDataLength < ddataLength)
             {
-                return PeaksList;
+                return new double[1];
             }
             PeaksList[0] = 0;
             PeaksList[1] = threshold;

@@ -328,7 +328,7 @@ namespace Agilent.SA.Application
                 long completed = _acquisitionsCompleted;
                 while (true)
                 {
-                    if (_stateMachine.ContinuousMode ? _acquisitionsCompleted > completed : _stateMachine.IsIdleState)
+                    if (_stateMachine.ContinuousMode ? _acquisitionsCompleted > completed : _stateMachine.IsIdle)
                     {
                         return true;
                     }

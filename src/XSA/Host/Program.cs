@@ -46,9 +46,18 @@ namespace Xsa.Host
             return 0;
         }
 
-        /// <summary>Does the host's part of the start and returns the running instrument.</summary>
+        private static Instrument _running;
+
+        /// <summary>
+        /// Does the host's part of the start and returns the running instrument. The host services are the
+        /// process's, so an instrument started before is stopped.
+        /// </summary>
         public static Instrument Setup(string signalFile, TextWriter output)
         {
+            if (_running != null && _running.Application != null)
+            {
+                _running.Application.Stop();
+            }
             InstrumentServiceProvider.Clear();
             ParameterSchema schema = ParameterSchema.Default;
 
@@ -86,6 +95,7 @@ namespace Xsa.Host
             tree.AddLxiMdnsNodes();
             tree.AddNetworkNodes();
             instrument.Application.Start();
+            _running = instrument;
             return instrument;
         }
 
