@@ -1,6 +1,8 @@
 // Stand-in for the firmware's trace-memory manager (Agilent.Common.MemoryManager): array managers hand out
-// segments of trace memory; here a manager is a list of segments handed down from a provider to its observers.
+// segments of trace memory; here a manager is a list of segments handed down from a provider to its observers,
+// and a segment (ArraySegmentEx) an array of samples read by length, index, enumeration and copy.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 
 namespace Agilent.Common.MemoryManager
@@ -79,6 +81,36 @@ namespace Agilent.Common.MemoryManager
                 return _provider.FloatManager as ArrayManager<T>;
             }
             return typeof(T) == typeof(double) ? _provider.DoubleManager as ArrayManager<T> : null;
+        }
+    }
+
+    public class ArraySegmentEx<T> : IEnumerable
+    {
+        private readonly T[] _values;
+
+        public ArraySegmentEx(T[] values)
+        {
+            _values = values;
+        }
+
+        public int Length
+        {
+            get { return _values.Length; }
+        }
+
+        public T this[int index]
+        {
+            get { return _values[index]; }
+        }
+
+        public T[] ToArray()
+        {
+            return (T[])_values.Clone();
+        }
+
+        public IEnumerator GetEnumerator()
+        {
+            return _values.GetEnumerator();
         }
     }
 }

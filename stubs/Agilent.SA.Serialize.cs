@@ -1,5 +1,6 @@
 // Stand-in for the instrument's serialization library (Agilent.SA.Serialize): the save/recall flags,
-// the file types and the service that writes and reads the state tables.
+// the file types, the service that writes and reads the state tables, and the base of the data serializers
+// that export results and traces to files.
 using System;
 using System.Collections;
 using System.IO;
@@ -53,6 +54,55 @@ namespace Agilent.SA.Serialize
 
     /// <summary>Exports (and imports) one kind of data to and from a file.</summary>
     public interface IDataSerializer
+    {
+        /// <summary>Writes the data to the file; false when there is nothing to write or the file type is not served.</summary>
+        bool Export(string path, int index);
+        bool Import(string path, int index);
+
+        /// <summary>A file name without a folder lies in the serializer's data folder.</summary>
+        string GetAbsolutePath(string fileName);
+    }
+
+    /// <summary>
+    /// The base of the serializers: the file dialog's extension, filter, prefix and folder (relative to the
+    /// instrument's data root), and the export and import entries that call the serializer's own DoExport/DoImport.
+    /// </summary>
+    public abstract class DataSerializerBase : IDataSerializer
+    {
+        protected bool _importable = true;
+
+        public bool IsImportable
+        {
+            get { return _importable; }
+        }
+
+        public string FileExtension { get; set; }
+        public string FileNameFilter { get; set; }
+        public string FilePrefix { get; set; }
+        public string InitialDirectory { get; set; }
+
+        public bool Export(string path, int index)
+        {
+            return DoExport(path, index);
+        }
+
+        public bool Import(string path, int index)
+        {
+            return DoImport(path, index);
+        }
+
+        protected abstract bool DoExport(string path, int index);
+        protected abstract bool DoImport(string path, int index, System.Collections.Generic.List<IRecallWarning> warnings = null);
+
+        public string GetAbsolutePath(string fileName)
+        {
+            return Path.IsPathRooted(fileName) ? fileName : Path.Combine(Agilent.SA.Utils.SaveRecallHelper.DataRoot,
+                (InitialDirectory ?? string.Empty).Replace('\\', Path.DirectorySeparatorChar), fileName);
+        }
+    }
+
+    /// <summary>A warning an import reports about the data it read.</summary>
+    public interface IRecallWarning
     {
     }
 

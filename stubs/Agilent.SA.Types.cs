@@ -17,6 +17,13 @@ namespace Agilent.SA.Types
         CoupleOnPowRngTypeOn,
         UsingGlobal,
     }
+
+    /// <summary>The kind of data an exported file holds, written as its first header line.</summary>
+    public enum DataFileType
+    {
+        MeasResult,
+        TraceMeas,
+    }
 }
 
 namespace Agilent.SA.Types

@@ -268,10 +268,12 @@ namespace Agilent.SA.Application
                 string key = de.Key.ToString();
                 if (de.Value is IParameterArray)
                 {
+                    ArrayList values = new ArrayList();
                     foreach (IParameter param in (IParameterArray)de.Value)
                     {
-                        output.Add(key, ConvertToScpiEquivalent(param.Value));
+                        values.Add(ConvertToScpiEquivalent(param.Value));
                     }
+                    output.Add(key, values.ToArray());
                 }
 
                 else if (de.Value is ListValue)
@@ -524,7 +526,7 @@ namespace Agilent.SA.Application
                     {
                         if (element < ((IParameterArray)de.Value).Size)
                         {
-                            tw.Write(ConvertToScpiEquivalent(((IParameterArray)de.Value)[element]));
+                            tw.Write(ConvertToScpiEquivalent(((IParameterArray)de.Value)[element].Value));
                         }
                     }
 

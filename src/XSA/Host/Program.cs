@@ -78,6 +78,7 @@ namespace Xsa.Host
             ScpiServer scpiServer = new ScpiServer();
             InstrumentServiceProvider.AddService<IScpiServer>(scpiServer);
             InstrumentServiceProvider.AddService<IScpiInfo>(scpiServer);
+            InstrumentServiceProvider.AddService<ISaveRecallService>(new SaveRecallService(container, messages));
             InstrumentServiceProvider.AddService(new SignalReceiver(signalFile, (double)schema.Table("platform")["ReceiverNoiseFloor"]));
 
             Instrument instrument = new Instrument(output, messages);

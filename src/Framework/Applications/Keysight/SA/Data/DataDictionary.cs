@@ -58,6 +58,12 @@ namespace Keysight.SA.Data
             }
         }
 
+        /// <summary>The entry under a key held as an object, as the export serializers look keys up.</summary>
+        public object this[object key]
+        {
+            get { return this[(string)key]; }
+        }
+
         public void Add(string key, object value)
         {
             _table.Add(key, value);
@@ -282,6 +288,41 @@ namespace Keysight.SA.Data
         }
 
         #endregion
+
+        /// <summary>
+        /// The entries under the keys that dic or its parents hold: a parameter's value, any other entry (a parameter
+        /// array too) as it is stored; the context is not used.
+        /// </summary>
+        public static Hashtable GetDataCollectionWithNoConversion(DataDictionary dic, ICollection keys, object context)
+        {
+            Hashtable data = new Hashtable();
+            foreach (string key in keys)
+            {
+                object entry = dic.SafeGet(key, true);
+                if (entry != null)
+                {
+                    data[key] = entry is IParameter ? ((IParameter)entry).Value : entry;
+                }
+            }
+            return data;
+        }
+
+        /// <summary>The same entries, with each parameter array as the array of its values.</summary>
+        public static Hashtable GetDataCollection(DataDictionary dic, ICollection keys)
+        {
+            Hashtable data = GetDataCollectionWithNoConversion(dic, keys, null);
+            foreach (string key in keys)
+            {
+                IParameterArray array = data[key] as IParameterArray;
+                if (array != null)
+                {
+                    object[] values = new object[array.Size];
+                    array.Value.CopyTo(values, 0);
+                    data[key] = values;
+                }
+            }
+            return data;
+        }
 
         public override string ToString()
         {
