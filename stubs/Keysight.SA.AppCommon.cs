@@ -182,12 +182,12 @@ namespace Keysight.SA.AppCommon
                 if (command)
                 {
                     node.Command = new ScpiCommand(new ScpiParameter[] { element },
-                        new CommandUIAction(new Action<object, int>((v, i) => ParameterElement.Set(array[i - 1], v)), null, element, index));
+                        new CommandUIAction(new Action<object, int>((v, i) => ParameterElement.Set(Current(array)[i - 1], v)), null, element, index));
                 }
                 if (query)
                 {
                     node.Query = new ScpiQuery(null,
-                        new QueryUIAction(new Func<int, object>(i => array[i - 1].Value), element, index), element);
+                        new QueryUIAction(new Func<int, object>(i => Current(array)[i - 1].Value), element, index), element);
                 }
                 return;
             }
@@ -197,13 +197,27 @@ namespace Keysight.SA.AppCommon
                 if (command)
                 {
                     node.Command = new ScpiCommand(new ScpiParameter[] { element },
-                        new CommandUIAction(new Action<object>(v => ParameterElement.Set(parameter, v)), null, element));
+                        new CommandUIAction(new Action<object>(v => ParameterElement.Set(Current(parameter), v)), null, element));
                 }
                 if (query)
                 {
-                    node.Query = new ScpiQuery(null, new QueryUIAction(new Func<object>(() => parameter.Value), element), element);
+                    node.Query = new ScpiQuery(null, new QueryUIAction(new Func<object>(() => Current(parameter).Value), element), element);
                 }
             }
+        }
+
+        /// <summary>
+        /// The object a node of several measurements' SCPI acts on: the current measurement's object of the same key
+        /// and kind (found through its dictionary and its parents), else the object the node was made for.
+        /// </summary>
+        private static T Current<T>(T bound) where T : class
+        {
+            string key = bound is IParameter ? ((IParameter)bound).Key : ((IParameterArray)bound).Key;
+            IApplicationContainer container = InstrumentServiceProvider.GetService<IApplicationContainer>();
+            Agilent.SA.Application.IApplication app = container == null ? null : container.CurrentApplication as Agilent.SA.Application.IApplication;
+            Agilent.SA.Application.IMeasurement measurement = app == null ? null : app.CurrentMeasurement;
+            T current = measurement == null || key == null ? null : measurement.DataDictionary.SafeGet(key) as T;
+            return current != null && current.GetType() == bound.GetType() ? current : bound;
         }
 
         /// <summary>Creates the nodes of the path that are missing and sets the command and query of the last one.</summary>

@@ -70,6 +70,17 @@ namespace Xsa.Tests
         }
 
         [Fact]
+        public void SettingsAtTheConsoleReachTheCurrentMeasurement()
+        {
+            _instrument.Execute(":FREQ:SPAN 1e6;:FREQ:CENT 1.5e9");
+            MeasureOnce();
+            Assert.Equal("1,-34.999998626640483,1500000000", Query(":CALC:DATA1:PEAK? -60,3"));
+
+            _instrument.Execute(":CONF:LPL");
+            Assert.Equal("3000000000", Query(":FREQ:SPAN?"));
+        }
+
+        [Fact]
         public void SingleAveragedAndContinuousRunsComplete()
         {
             MeasureOnce();
