@@ -263,12 +263,14 @@ namespace Agilent.SA.Application
             Stop();
         }
 
+        /// <summary>Aborts the measurement and waits until the abort is complete.</summary>
         public virtual void Abort()
         {
             if (_started)
             {
                 LastControlEvent = MeasControlEv.AbortMeas;
                 _stateMachine.Abort();
+                SpinWait.SpinUntil(() => _stateMachine.CurState != MeasStateMachine.MeasState.Abort, 5000);
             }
         }
 
