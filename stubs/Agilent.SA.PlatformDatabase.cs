@@ -5,6 +5,7 @@ namespace Agilent.SA.PlatformDatabase
     public interface IPlatformDatabase
     {
         object this[string key] { get; }
+        System.Collections.Hashtable Items { get; }
     }
 }
 
@@ -23,6 +24,12 @@ namespace Agilent.SA.PlatformDatabase
         public object this[string key]
         {
             get { return _items[key]; }
+        }
+
+        /// <summary>All facts and flags, by name.</summary>
+        public System.Collections.Hashtable Items
+        {
+            get { return _items; }
         }
     }
 }

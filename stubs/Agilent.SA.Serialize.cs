@@ -88,7 +88,7 @@ namespace Agilent.SA.Serialize
 {
     /// <summary>
     /// Writes and reads state tables (nested Hashtables of values) to and from files or streams; XML files are
-    /// written for export only.
+    /// written for export only. Paths written with backslashes, as on the instrument, name the same files here.
     /// </summary>
     public static class SerializeService
     {
@@ -109,6 +109,7 @@ namespace Agilent.SA.Serialize
 
         public static bool Save(Hashtable table, string path, FileType fileType)
         {
+            path = path.Replace('\\', Path.DirectorySeparatorChar);
             string directory = Path.GetDirectoryName(Path.GetFullPath(path));
             Directory.CreateDirectory(directory);
             using (FileStream stream = File.Create(path))
@@ -135,6 +136,7 @@ namespace Agilent.SA.Serialize
 
         public static Hashtable Recall(string path)
         {
+            path = path.Replace('\\', Path.DirectorySeparatorChar);
             using (FileStream stream = File.OpenRead(path))
             {
                 Hashtable table = (Hashtable)new BinaryFormatter().Deserialize(stream);

@@ -1,6 +1,7 @@
 // Stand-ins for the instrument host's part in running an SA application (Agilent.SA.InstInterfaces): the hosted
 // application contract, the application and measurement descriptions, the view manager, the undo history, the
-// internal source, alignment, remote-measurement and sequencer services, and the registry of static resets.
+// internal source, alignment, remote-measurement and sequencer services, and the registry of static resets; the
+// measurement server finds any loaded application's measurement, the internal source keeps its list sequence.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -356,6 +357,71 @@ namespace Agilent.SA.InstInterfaces
             item.Redo();
             _undo.Push(item);
             return true;
+        }
+    }
+}
+
+namespace Agilent.SA.InstInterfaces
+{
+    /// <summary>Finds a measurement of the applications the container knows, by "application:measurement".</summary>
+    public class MeasurementServer : IMeasurementServer
+    {
+        private readonly IApplicationContainer _container;
+
+        public MeasurementServer(IApplicationContainer container)
+        {
+            _container = container;
+        }
+
+        public object GetMeasurement(string name)
+        {
+            string[] parts = name.Split(new[] { ':' }, 2);
+            Agilent.SA.Application.IApplication app = _container.GetApplication(parts[0]) as Agilent.SA.Application.IApplication;
+            Agilent.SA.Application.IMeasurement measurement = null;
+            if (app != null && parts.Length == 2)
+            {
+                app.Measurements.TryGetValue(parts[1], out measurement);
+            }
+            return measurement;
+        }
+    }
+
+    /// <summary>
+    /// The internal source: started or stopped; its list sequence is the lines of the source part of a sequence
+    /// file, written back under the file's "### Source ###" header.
+    /// </summary>
+    public class InternalSourceCtrl : IInternalSourceCtrl
+    {
+        private readonly List<string> _sequence = new List<string>();
+
+        public bool IsStarted { get; private set; }
+
+        /// <summary>The lines of the source sequence.</summary>
+        public IList<string> Sequence
+        {
+            get { return _sequence.AsReadOnly(); }
+        }
+
+        public void Start()
+        {
+            IsStarted = true;
+        }
+
+        public void Stop()
+        {
+            IsStarted = false;
+        }
+
+        public void DoImportSequence(List<string> lines)
+        {
+            _sequence.Clear();
+            _sequence.AddRange(lines);
+        }
+
+        public void DoExportSequence(StreamWriter writer)
+        {
+            writer.WriteLine("### Source ###");
+            _sequence.ForEach(writer.WriteLine);
         }
     }
 }

@@ -38,6 +38,7 @@ namespace Keysight.Ccl.Api
 
         // The instrument's own number for this message is not known here; it reports missing hardware.
         ERROR_EXT2_TRIG_NOT_AVAILABLE = -241,
+        MassStorageError = -250,
         FileNameNotFound = -256,
         SCPI_ERROR_PROGRAM_RUNTIME_ERROR = -286,
         SystemError = -310,

@@ -258,6 +258,11 @@ namespace Keysight.SA.AppCommon
             {
                 if (c == '[')
                 {
+                    if (current.Length > 0)
+                    {
+                        segments.Add(current);
+                        current = string.Empty;
+                    }
                     optional = true;
                 }
                 else if (c == ']')

@@ -51,3 +51,8 @@ namespace Agilent.PSA.X10.ModNet.XAP.SA.HardwareMgmt { }
 namespace Agilent.SA.Apps.PerformStatusChecks { }
 namespace Agilent.SA.Instrument.Shared.Api { }
 namespace Agilent.SA.Api { }
+namespace Agilent.SA.Utils.Licensing { }
+namespace Agilent.SA.Input { }
+namespace Agilent.SA.LocalApi { }
+namespace Keysight.SA.Input { }
+namespace Sa.Instrument.Shared { }

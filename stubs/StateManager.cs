@@ -1,11 +1,14 @@
 // Stand-in for the instrument host's state manager (Agilent.SA.InstInterfaces.IStateManager): saves and recalls
 // the power-on settings, the last state, the power-on persistent values and saved states as files under
-// SaveRecallHelper.DataRoot.
+// SaveRecallHelper.DataRoot; a file that is missing or no state file is reported as an error.
+using System;
 using System.Collections;
 using System.IO;
+using System.Runtime.Serialization;
 
 using Agilent.SA.Serialize;
 using Agilent.SA.Utils;
+using Keysight.Ccl.Api;
 
 namespace Agilent.SA.InstInterfaces
 {
@@ -61,10 +64,15 @@ namespace Agilent.SA.InstInterfaces
             {
                 return;
             }
+            Hashtable values = Recall(path);
+            if (values == null)
+            {
+                return;
+            }
             RecallingPonPersistent = true;
             try
             {
-                dictionary.SetDataCollection(SerializeService.Recall(path));
+                dictionary.SetDataCollection(values);
             }
             finally
             {
@@ -85,7 +93,11 @@ namespace Agilent.SA.InstInterfaces
 
         public void RecallState(string path)
         {
-            Hashtable state = SerializeService.Recall(path);
+            Hashtable state = Recall(path);
+            if (state == null)
+            {
+                return;
+            }
             Agilent.SA.Application.IApplication application = CurrentApplication;
             if (application != null)
             {
@@ -93,6 +105,25 @@ namespace Agilent.SA.InstInterfaces
                 return;
             }
             _system.DataDictionary.SetDataCollection(state);
+        }
+
+        /// <summary>The table the file holds; null, with an error posted, when it is missing or holds no state.</summary>
+        private static Hashtable Recall(string path)
+        {
+            try
+            {
+                return SerializeService.Recall(path);
+            }
+            catch (Exception e) when (e is IOException || e is SerializationException || e is InvalidCastException)
+            {
+                IMessageService messages = InstrumentServiceProvider.GetService<IMessageService>();
+                if (messages != null)
+                {
+                    messages.PostErrorMsg(e is FileNotFoundException ? ScpiStatusNumber.FileNameNotFound : ScpiStatusNumber.MassStorageError,
+                        (e is FileNotFoundException ? "File name not found;" : "Mass storage error;not a state file ") + path);
+                }
+                return null;
+            }
         }
 
         private static Agilent.SA.Application.IApplication CurrentApplication

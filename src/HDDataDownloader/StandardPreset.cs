@@ -59,8 +59,7 @@ namespace Agilent.SA.Application
                 IEnumParameter<Types.RadioDevice> radioDeviceParam = dataDictionary["Radio Device"] as IEnumParameter<Types.RadioDevice>;
                 if (radioDeviceParam != null)
                 {
-                    stdFileName = stdFileName + "_" + ((radioDeviceParam.Value == Types.RadioDevice.RadioDeviceBase) ? "BTS" : "MS");
-                    fullPath = Path.Combine(standardPath, stdFileName + ".BIN");
+                    fullPath = Path.Combine(standardPath, stdFileName + "_" + ((radioDeviceParam.Value == Types.RadioDevice.RadioDeviceBase) ? "BTS" : "MS") + ".BIN");
 
                     if (File.Exists(fullPath))
                     {

@@ -118,6 +118,8 @@ namespace Xsa.Measurement.Core
                         {
                             appCenterFreq.Value = globalFreq.GetFreqParm(SignalInput.RF1).Value;
                         }
+                        if (freqOffset != null && freqOffset.Value != 0.0)  // the offset is the app's: take it out of the global frequency again
+                            globalFreq.GetFreqParm(SignalInput.RF1).Value -= freqOffset.Value;
                     }
                 }
             }

@@ -926,7 +926,7 @@ namespace Agilent.SA.Application
 
             if (null != meas)
             {
-                this.DataDictionary.Remove(key);
+                this.DataDictionary.Remove(meas.Name);
                 _viewAdapter.RemoveMeasurementViewAdapter(meas);
             }
         }

@@ -12,7 +12,8 @@ namespace Xsa.Host
 {
     /// <summary>
     /// Reads the parameter schema (ParameterSchema.tsv beside the program): one line per parameter,
-    /// tab-separated: dictionary, key, type, default, enum type, min, max. A type ending in [n] makes an
+    /// tab-separated: dictionary, key, type, default, enum type, min, max, and optionally the save/recall flags
+    /// (SaveRecallType names joined by '|'; State|Preset when absent). A type ending in [n] makes an
     /// array of n elements; a list default is comma-separated numbers. The dictionary "platform" holds the hardware
     /// capability flags.
     /// </summary>
@@ -80,6 +81,10 @@ namespace Xsa.Host
             SetLimits(parameter, row);
             parameter.DefaultValue = ParseValue(type, row[3], enumType);
             parameter.Value = parameter.DefaultValue;
+            if (row.Length > 7 && row[7].Length > 0)
+            {
+                parameter.SaveRecallType = (int)Enum.Parse(typeof(Agilent.SA.Serialize.SaveRecallType), row[7].Replace('|', ','));
+            }
             return parameter;
         }
 

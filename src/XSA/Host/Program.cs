@@ -8,9 +8,11 @@ using Agilent.SA.Components;
 using Agilent.SA.InstInterfaces;
 using Agilent.SA.Physics;
 using Agilent.SA.PlatformDatabase;
+using Agilent.SA.Types;
 using Agilent.SA.Utils;
 using Agilent.SAPhysics;
 using Keysight.Ccl.Api.UI.Scpi;
+using Keysight.Ccl.Api.UI.UIAdapters;
 using Keysight.SA.Ccl.ScpiCommands;
 using Keysight.SA.Ccl.SystemManagement;
 using Keysight.SA.Data;
@@ -79,10 +81,15 @@ namespace Xsa.Host
             InstrumentServiceProvider.AddService<IScpiServer>(scpiServer);
             InstrumentServiceProvider.AddService<IScpiInfo>(scpiServer);
             InstrumentServiceProvider.AddService(new SignalReceiver(signalFile, (double)schema.Table("platform")["ReceiverNoiseFloor"]));
+            InstrumentServiceProvider.AddService<IMeasurementServer>(new MeasurementServer(container));
+            InstrumentServiceProvider.AddService<IInternalSourceCtrl>(new InternalSourceCtrl());
+            systemDictionary.Add("Global Center Frequency", new InputFreqSetParameter(new[] { SignalInput.RF1 }, "Global Center Frequency"));
 
             Instrument instrument = new Instrument(output, messages);
             ScpiTree tree = instrument.Tree;
             instrument.Application = CreateApplication(schema, systemDictionary, container, tree);
+            tree.AddNodeToRoot(new ScpiNode("*RST",
+                new ScpiCommand(null, new CommandUIAction(new Action(() => instrument.Application.Preset(true)), null, null)), null));
             tree.AddLxiMdnsNodes();
             tree.AddNetworkNodes();
             instrument.Application.Start();
@@ -91,12 +98,13 @@ namespace Xsa.Host
 
         /// <summary>
         /// Creates the SA application with its measurements, as the host loads it: attached to the system
-        /// dictionary, initialized, preset at first loading, with its SCPI in the tree.
+        /// dictionary, initialized, its measurements sharing state before one is made current, preset at first
+        /// loading, its power-on persistent values recalled, with its SCPI in the tree.
         /// </summary>
         private static ApplicationBase CreateApplication(ParameterSchema schema, IDataDictionary systemDictionary,
             ApplicationContainer container, ScpiTree tree)
         {
-            ApplicationBase app = new ApplicationBase();
+            XsaApplication app = new XsaApplication();
             app.Name = "SA";
             systemDictionary.Add(app.Name, app.DataDictionary);
             app.Initialize(new ApplicationInfo(app.Name, "SA"), null);
@@ -106,11 +114,11 @@ namespace Xsa.Host
             app.AddMeasurement(swept);
             app.AddMeasurement(new SweptMeasurement("Log Plot", "LPLot", app, schema));
             app.AddMeasurement(new VirtualMeasurement("Virtual", app, swept, new MeasConfig()));
-            app.DefaultMeasurement = swept;
-            app.CurrentMeasurement = swept;
             app.PostInitialize();
             container.Add(app.Name, app);
             container.CurrentApplication = app;
+            app.DefaultMeasurement = swept;
+            app.CurrentMeasurement = swept;
 
             ((IHostedApplication)app).CreateScpi(tree);
             new CalcDataCompPeak(6, false, app).AddScpi(tree);
@@ -118,6 +126,7 @@ namespace Xsa.Host
             climits.InitializeDataObject();
             climits.AddScpi(tree);
             app.PresetAtFirstLoading();
+            app.LoadPonPersistents();
             return app;
         }
     }
@@ -144,10 +153,23 @@ namespace Xsa.Host
         public ConsoleHostUI HostUI { get; private set; }
         public HostLifeCycleAppOnly LifeCycle { get; private set; }
 
-        /// <summary>Runs one line of SCPI and prints each query's reply on a line of its own.</summary>
+        /// <summary>
+        /// Runs one line of SCPI as one user action, which can be undone, and prints each query's reply on a line of
+        /// its own.
+        /// </summary>
         public IList<string> Execute(string line)
         {
-            IList<string> replies = _parser.Execute(line);
+            UndoRedoManager undo = (UndoRedoManager)InstrumentServiceProvider.GetService<IUndoRedoManager>();
+            undo.Begin(new UndoRedoItem(line, Application.CurrentMeasurement, () => line));
+            IList<string> replies;
+            try
+            {
+                replies = _parser.Execute(line);
+            }
+            finally
+            {
+                undo.End();
+            }
             foreach (string reply in replies)
             {
                 _output.WriteLine(reply);

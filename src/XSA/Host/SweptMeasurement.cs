@@ -35,6 +35,7 @@ namespace Xsa.Host
             ScpiExtender.SetScpiQuery(DataDictionary.SafeGet<IParameter>("Center Frequency"), "[:SENSe]:FREQuency:CENTer");
             ScpiExtender.SetScpiCommand(DataDictionary.SafeGet<IParameter>("Span"), "[:SENSe]:FREQuency:SPAN");
             ScpiExtender.SetScpiQuery(DataDictionary.SafeGet<IParameter>("Span"), "[:SENSe]:FREQuency:SPAN");
+            ViewAdapter.InitializeDisplayTitle(string.Empty, MeasurementViewAdapter.DisplayTitleScpi.MeasNodeRequired);
 
             IMessageService messages = InstrumentServiceProvider.GetService<IMessageService>();
             NoResultsStatusBits = new NoResultsStatusBitsManager(Name, messages);

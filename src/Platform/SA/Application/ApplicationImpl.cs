@@ -69,7 +69,9 @@ namespace Agilent.SA.Application
             IParameter param = sender as IParameter;
             if (param != null)
             {
-                base.RaisePropertyChanged(param.Key, param.Value);
+                foreach (DictionaryEntry prop in _propsMetadata)
+                    if (prop.Value is Hashtable && (string)((Hashtable)prop.Value)["DicKey"] == param.Key)
+                        base.RaisePropertyChanged((string)prop.Key, param.Value);
             }
         }
 
@@ -240,7 +242,7 @@ namespace Agilent.SA.Application
         void Save()
         {
             var stateMgr = InstrumentServiceProvider.GetService<IStateManager>();
-            if (stateMgr != null && _stateFile != null && Directory.Exists(_stateFile))
+            if (stateMgr != null && _stateFile != null && Directory.Exists(Path.GetDirectoryName(Path.GetFullPath(_stateFile))))
             {
                 stateMgr.SaveState(_stateFile, FileType.SaRegisterState);
             }

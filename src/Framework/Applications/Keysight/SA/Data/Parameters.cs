@@ -410,7 +410,7 @@ namespace Keysight.SA.Data
         }
     }
 
-    /// <summary>A numeric parameter whose value is kept within [MinValue, MaxValue].</summary>
+    /// <summary>A numeric parameter whose value is kept within [MinValue, MaxValue]; a limit raises its event when it changes.</summary>
     public abstract class NumericParameter<T> : Parameter<T>, INumericParameter<T> where T : struct, IComparable<T>
     {
         private T _min;
@@ -431,8 +431,9 @@ namespace Keysight.SA.Data
                 {
                     throw new ArgumentOutOfRangeException("MinValue", Key + ": minimum above maximum");
                 }
+                bool changed = value.CompareTo(_min) != 0;
                 _min = value;
-                if (MinValueChanged != null)
+                if (changed && MinValueChanged != null)
                 {
                     MinValueChanged(this, EventArgs.Empty);
                 }
@@ -449,8 +450,9 @@ namespace Keysight.SA.Data
                 {
                     throw new ArgumentOutOfRangeException("MaxValue", Key + ": maximum below minimum");
                 }
+                bool changed = value.CompareTo(_max) != 0;
                 _max = value;
-                if (MaxValueChanged != null)
+                if (changed && MaxValueChanged != null)
                 {
                     MaxValueChanged(this, EventArgs.Empty);
                 }
@@ -584,7 +586,7 @@ namespace Keysight.SA.Data
         }
     }
 
-    /// <summary>A parameter whose value is a member of the enum T.</summary>
+    /// <summary>A parameter whose value is a member of the enum T; a member's SCPI mnemonic is its [ScpiName], else its name.</summary>
     public class EnumParameter<T> : Parameter<T>, IEnumParameter<T> where T : struct
     {
         private EnumMemberInfoHashtable _members;
@@ -602,7 +604,9 @@ namespace Keysight.SA.Data
                 {
                     if (_members[value] == null)
                     {
-                        _members.Add(new EnumMemberInfo(value, value.ToString()));
+                        Keysight.Ccl.Api.UI.ScpiNameAttribute scpiName = (Keysight.Ccl.Api.UI.ScpiNameAttribute)Attribute.GetCustomAttribute(
+                            typeof(T).GetField(value.ToString()), typeof(Keysight.Ccl.Api.UI.ScpiNameAttribute));
+                        _members.Add(new EnumMemberInfo(value, scpiName != null ? scpiName.Name : value.ToString()));
                     }
                 }
             }

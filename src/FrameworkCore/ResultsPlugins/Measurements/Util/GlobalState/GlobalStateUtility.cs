@@ -4,6 +4,7 @@ using Agilent.SA.PlatformDatabase;
 using Common.DR;
 using Keysight.SA.Data;
 using Agilent.SA.Types;
+using Agilent.SA.Serialize;
 
 namespace Agilent.SA.Measurements
 {
