@@ -171,6 +171,9 @@ namespace Keysight.SA.AppCommon
                 node.CustomerVisible = action.CustomerVisible;
                 return;
             }
+            // A path that another object answers already is shared by several measurements: it acts on the
+            // current measurement's object.
+            bool shared = (command && node.Command != null) || (query && node.Query != null);
             if (array != null)
             {
                 if (suffix == null)
@@ -179,29 +182,31 @@ namespace Keysight.SA.AppCommon
                 }
                 NumericSuffixDataElement index = suffix;
                 ParameterElement element = new ParameterElement(array.Size > 0 ? array[0] : null);
+                Func<IParameterArray> target = () => shared ? Current(array) : array;
                 if (command)
                 {
                     node.Command = new ScpiCommand(new ScpiParameter[] { element },
-                        new CommandUIAction(new Action<object, int>((v, i) => ParameterElement.Set(Current(array)[i - 1], v)), null, element, index));
+                        new CommandUIAction(new Action<object, int>((v, i) => ParameterElement.Set(target()[i - 1], v)), null, element, index));
                 }
                 if (query)
                 {
                     node.Query = new ScpiQuery(null,
-                        new QueryUIAction(new Func<int, object>(i => Current(array)[i - 1].Value), element, index), element);
+                        new QueryUIAction(new Func<int, object>(i => target()[i - 1].Value), element, index), element);
                 }
                 return;
             }
             if (parameter != null)
             {
                 ParameterElement element = new ParameterElement(parameter);
+                Func<IParameter> target = () => shared ? Current(parameter) : parameter;
                 if (command)
                 {
                     node.Command = new ScpiCommand(new ScpiParameter[] { element },
-                        new CommandUIAction(new Action<object>(v => ParameterElement.Set(Current(parameter), v)), null, element));
+                        new CommandUIAction(new Action<object>(v => ParameterElement.Set(target(), v)), null, element));
                 }
                 if (query)
                 {
-                    node.Query = new ScpiQuery(null, new QueryUIAction(new Func<object>(() => Current(parameter).Value), element), element);
+                    node.Query = new ScpiQuery(null, new QueryUIAction(new Func<object>(() => target().Value), element), element);
                 }
             }
         }
