@@ -4,15 +4,18 @@ using System.Diagnostics;
 using System.Threading;
 
 using Agilent.SA.InstInterfaces;
+using Keysight.SA.Data;
 
 namespace Common.DR
 {
     /// <summary>
     /// Keeps a set of dependency rules consistent. A change of a rule's object outside a resolve makes that
     /// rule the instigator: its FirstChange runs, then Adjust runs on every rule with a changed superior,
-    /// transitively, superiors before dependents; a rule already visited in the resolve is not adjusted again.
-    /// Changes made during the resolve mark their rules changed without a FirstChange of their own.
-    /// While deferred, changes are only collected; Resolve adjusts every rule.
+    /// superiors before dependents; a rule already visited in the resolve is not adjusted again. A rule is
+    /// changed when its object changes: changes made during the resolve mark their rules changed, without a
+    /// FirstChange of their own, and reach those rules' dependents in turn. One set of a parameter starts one
+    /// resolve, though the rule hears both its change and its touch. While deferred, changes are not resolved;
+    /// Resolve adjusts every rule.
     /// </summary>
     public class DependencyResolver
     {
@@ -29,10 +32,12 @@ namespace Common.DR
         private Dictionary<DependencyInfo, int> _adjustCount;
         private int _sequence;
         private Thread _resolvingThread;
+        private DependencyInfo _lastInstigator;
+        private int _lastSet;
 
         public DependencyResolver()
         {
-            DefaultResolveType = DependencyResolveType.MaintainingDependency;
+            DefaultResolveType = DependencyResolveType.External;
             DeferType = DependencyDeferType.NoDefer;
         }
 
@@ -110,8 +115,10 @@ namespace Common.DR
                 {
                     MarkChanged(info);
                 }
-                else if (!IsDeferResolve)
+                else if (!IsDeferResolve && !(info == _lastInstigator && _lastSet != 0 && _lastSet == ParameterSet.Current))
                 {
+                    _lastInstigator = info;
+                    _lastSet = ParameterSet.Current;
                     Trace.WriteLineIf(_traceSwitch.TraceVerbose, "Resolve from " + info.DebugFormatter.Describe(info, sender));
                     Run(info, DefaultResolveType);
                 }
@@ -152,7 +159,6 @@ namespace Common.DR
                 {
                     next.Visited = true;
                     _adjustedAt[next] = ++_sequence;
-                    _changedAt[next] = _sequence;
                     int count;
                     _adjustCount.TryGetValue(next, out count);
                     _adjustCount[next] = count + 1;

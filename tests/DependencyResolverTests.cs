@@ -63,13 +63,28 @@ namespace Xsa.Tests
         {
             Add("D", "A", "C");
             Add("C", "B");
-            Add("B", "A");
+            Rule b = Add("B", "A");
             Add("A");
             Add("Other");
+            Add("E", "C");
+            b.OnAdjust = () => Set("B", 2);
 
             Set("A", 1);
 
             Assert.Equal(new[] { "A.FirstChange by A", "B.Adjust by A", "C.Adjust by A", "D.Adjust by A" }, _log);
+        }
+
+        [Fact]
+        public void OneSetStartsOneResolveThoughTheRuleHearsChangeAndTouch()
+        {
+            Rule a = Add("A");
+            Add("B", "A");
+            a.ConnectDataTouchedEvent();
+
+            Set("A", 1);
+            Set("A", 1);
+
+            Assert.Equal(new[] { "A.FirstChange by A", "B.Adjust by A", "A.FirstChange by A", "B.Adjust by A" }, _log);
         }
 
         [Fact]

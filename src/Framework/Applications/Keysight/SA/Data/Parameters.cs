@@ -29,6 +29,40 @@ namespace Keysight.SA.Data
         public override string ToString() { return ((SaveRecallType)_flags).ToString(); }
     }
 
+    /// <summary>
+    /// Numbers the outermost parameter set in progress on this thread, so that the events one set raises can be
+    /// told apart from those of another set.
+    /// </summary>
+    public sealed class ParameterSet : IDisposable
+    {
+        [ThreadStatic]
+        private static int _depth;
+        [ThreadStatic]
+        private static int _current;
+        private static int _count;
+        private static readonly ParameterSet _instance = new ParameterSet();
+
+        /// <summary>The number of the outermost set in progress on this thread; 0 when there is none.</summary>
+        public static int Current
+        {
+            get { return _depth > 0 ? _current : 0; }
+        }
+
+        public static IDisposable Begin()
+        {
+            if (_depth++ == 0)
+            {
+                _current = System.Threading.Interlocked.Increment(ref _count);
+            }
+            return _instance;
+        }
+
+        public void Dispose()
+        {
+            _depth--;
+        }
+    }
+
     /// <summary>Save/recall flag sets used by the state factories.</summary>
     public static class SaveTypes
     {
@@ -321,6 +355,14 @@ namespace Keysight.SA.Data
         }
 
         protected void SetValue(T value)
+        {
+            using (ParameterSet.Begin())
+            {
+                SetValueCore(value);
+            }
+        }
+
+        private void SetValueCore(T value)
         {
             value = Coerce(value);
             bool changed = !EqualityComparer<T>.Default.Equals(_value, value);
