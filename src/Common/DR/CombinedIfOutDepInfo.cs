@@ -58,7 +58,7 @@ namespace Agilent.SA.Measurements
 
         private void UpdateCombinedValue()
         {
-            if (ModeMeasSwitchEventDepInfo.IsThisMeasActive(_meas))
+            if (!ModeMeasSwitchEventDepInfo.IsThisMeasActive(_meas))
             {
                 return;
             }

@@ -43,7 +43,7 @@ namespace Agilent.SA.Measurements
 
         public override void FirstChange()
         {
-            if (ModeMeasSwitchEventDepInfo.IsThisMeasActive(_meas))
+            if (!ModeMeasSwitchEventDepInfo.IsThisMeasActive(_meas))
             {
                 return;
             }
@@ -61,7 +61,7 @@ namespace Agilent.SA.Measurements
 
         public override void Adjust()
         {
-            if (ModeMeasSwitchEventDepInfo.IsThisMeasActive(_meas))
+            if (!ModeMeasSwitchEventDepInfo.IsThisMeasActive(_meas))
             {
                 return;
             }

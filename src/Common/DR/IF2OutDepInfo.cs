@@ -58,7 +58,7 @@ namespace Agilent.SA.Measurements
 
         public override void FirstChange()
         {
-            if (ModeMeasSwitchEventDepInfo.IsThisMeasActive(_meas))
+            if (!ModeMeasSwitchEventDepInfo.IsThisMeasActive(_meas))
             {
                 return;
             }
@@ -79,7 +79,7 @@ namespace Agilent.SA.Measurements
 
         public override void Adjust()
         {
-            if (ModeMeasSwitchEventDepInfo.IsThisMeasActive(_meas))
+            if (!ModeMeasSwitchEventDepInfo.IsThisMeasActive(_meas))
             {
                 return;
             }

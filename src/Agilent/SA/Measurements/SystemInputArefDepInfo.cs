@@ -21,7 +21,7 @@ namespace Agilent.SA.Measurements
         /// </summary>
         /// <param name="info">Data Dictionary</param>
         public SystemInputArefDepInfo(IDataDictionary info)
-            : base(info["Input Aref"], info, new Type[] { typeof(InputPortDepInfo) }, null)
+            : base(info["Input Aref"], info, new Type[] { typeof(SystemInputPortDepInfo) }, null)
         {
             _inputAref = (IEnumParameter<RFCalibrator>)this.ExternalObject;
             _inputPort = info.SafeGet<IEnumParameter<SignalInput>>("Input Port");
