@@ -32,6 +32,20 @@ namespace Agilent.SA.InstInterfaces
                 _resets[type] = reset;
             }
         }
+
+        /// <summary>Resets the static state of every registered type, as a restart of the applications does.</summary>
+        public static void ResetAll()
+        {
+            List<StaticResetDelegate> resets;
+            lock (_resets)
+            {
+                resets = new List<StaticResetDelegate>(_resets.Values);
+            }
+            foreach (StaticResetDelegate reset in resets)
+            {
+                reset();
+            }
+        }
     }
 
     /// <summary>The description of a loaded application.</summary>

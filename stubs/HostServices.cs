@@ -197,6 +197,12 @@ namespace Agilent.SA.InstInterfaces
             object application;
             return _applications.TryGetValue(name, out application) ? application : null;
         }
+
+        /// <summary>The applications added.</summary>
+        public IEnumerable<object> Applications
+        {
+            get { return _applications.Values; }
+        }
     }
 
     public class SystemDataService : ISystemDataService
@@ -251,9 +257,18 @@ namespace Agilent.SA.InstInterfaces
 
         public DependencyResolver Resolver { get; private set; }
 
+        /// <summary>Defers the resolves of the system's rules and of every application's (a preset or recall is under way).</summary>
         public void DependencyDeferResolve()
         {
             Resolver.DeferResolve();
+            ApplicationContainer container = InstrumentServiceProvider.GetService<IApplicationContainer>() as ApplicationContainer;
+            if (container != null)
+            {
+                foreach (object application in container.Applications)
+                {
+                    ((Agilent.SA.Application.IApplication)application).DependencyDeferResolve();
+                }
+            }
         }
 
         public void DependencyResolve(DependencyResolveType type)

@@ -50,6 +50,7 @@ namespace Xsa.Host
         public static Instrument Setup(string signalFile, TextWriter output)
         {
             InstrumentServiceProvider.Clear();
+            StaticResetHandler.ResetAll();
             ParameterSchema schema = ParameterSchema.Default;
 
             DataDictionary systemDictionary = new DataDictionary("System");
