@@ -61,6 +61,7 @@ namespace Xsa.Host
                 _running.Application.Stop();
             }
             InstrumentServiceProvider.Clear();
+            StaticResetHandler.ResetAll();
             ParameterSchema schema = ParameterSchema.Default;
 
             DataDictionary systemDictionary = new DataDictionary("System");
