@@ -92,7 +92,7 @@ namespace Agilent.SA.Measurements
                     CenterFreqBoundary.SafeSetFreqMinMaxValue(_centerFrequency, CenterFreqBoundary.IfBottomBoundary, CenterFreqBoundary.IfTopBoundary);
                     _centerFrequency.Value = ifs.Value;
                 }
-                if (!LicenseUtil.IsInputOutputDifFreqSupport)
+                if (!LicenseUtil.IsInputOutputDifFreqSupport && _sourceFreqency != null)
                 {
                     if ((RfInputPort)_rfInputPort.Value != RfInputPort.Rf1
                         && (RfInputPort)_rfInputPort.Value != RfInputPort.Rf2

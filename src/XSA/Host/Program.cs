@@ -8,6 +8,7 @@ using Agilent.SA.Components;
 using Agilent.SA.InstInterfaces;
 using Agilent.SA.Physics;
 using Agilent.SA.PlatformDatabase;
+using Agilent.SA.Types;
 using Agilent.SA.Utils;
 using Agilent.SAPhysics;
 using Keysight.Ccl.Api.UI.Scpi;
@@ -79,6 +80,10 @@ namespace Xsa.Host
             InstrumentServiceProvider.AddService<IScpiServer>(scpiServer);
             InstrumentServiceProvider.AddService<IScpiInfo>(scpiServer);
             InstrumentServiceProvider.AddService(new SignalReceiver(signalFile, (double)schema.Table("platform")["ReceiverNoiseFloor"]));
+            DutDtmControl dut = new DutDtmControl(systemDictionary);
+            InstrumentServiceProvider.AddService<IDutDtmControl>(dut);
+            SweptMeasurement.AddSystemOptionRules(systemApplication.Resolver, systemDictionary, dut);
+            systemDictionary.Add("ActiveDB", CreateActiveDatabase(systemDictionary, container));
 
             Instrument instrument = new Instrument(output, messages);
             ScpiTree tree = instrument.Tree;
@@ -87,6 +92,36 @@ namespace Xsa.Host
             tree.AddNetworkNodes();
             instrument.Application.Start();
             return instrument;
+        }
+
+        /// <summary>
+        /// The instrument's active database, over the hardware table and following the applications: its current
+        /// center-frequency limits are the RF ones, or the external mixer's while the mixer is the input.
+        /// </summary>
+        private static ActiveDatabase CreateActiveDatabase(IDataDictionary systemDictionary, ApplicationContainer container)
+        {
+            ActiveDatabase adb = new InstrumentActiveDatabase(InstrumentServiceProvider.GetService<IPlatformDatabase>());
+            adb.Initialize(container);
+            IEnumParameter input = systemDictionary.SafeGet<IEnumParameter>("Input Port");
+            Func<string, string, Func<double>> current =
+                (rf, mixer) => () => (double)adb[SignalInput.ExternalMixer.Equals(input.Value) ? mixer : rf];
+            adb.SubscribeToGlobalParameter(input, ActiveDatabase.NameStrings.CurrentCfHwClipMin,
+                current(ActiveDatabase.NameStrings.RfCfHwClipMin, ActiveDatabase.NameStrings.ExmCfHwClipMin));
+            adb.SubscribeToGlobalParameter(input, ActiveDatabase.NameStrings.CurrentCfHwClipMax,
+                current(ActiveDatabase.NameStrings.RfCfHwClipMax, ActiveDatabase.NameStrings.ExmCfHwClipMax));
+            return adb;
+        }
+
+        /// <summary>
+        /// One active database for each instrument the start builds: ActiveDatabase.CreateActiveDatabase keeps one for
+        /// the process, which would carry an earlier instrument's subscribers into the next.
+        /// </summary>
+        private class InstrumentActiveDatabase : ActiveDatabase
+        {
+            public InstrumentActiveDatabase(IPlatformDatabase pdb)
+                : base(pdb)
+            {
+            }
         }
 
         /// <summary>

@@ -13,6 +13,7 @@ namespace Agilent.SA.Measurements
             base(pa)
         {
             ConnectDataTouchedEvent();
+            _name = "MPAdapterAmpcorDelete";
         }
     }
 }
