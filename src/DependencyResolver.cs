@@ -11,11 +11,10 @@ namespace Common.DR
     /// <summary>
     /// Keeps a set of dependency rules consistent. A change of a rule's object outside a resolve makes that
     /// rule the instigator: its FirstChange runs, then Adjust runs on every rule with a changed superior,
-    /// superiors before dependents; a rule already visited in the resolve is not adjusted again. A rule is
-    /// changed when its object changes: changes made during the resolve mark their rules changed, without a
-    /// FirstChange of their own, and reach those rules' dependents in turn. One set of a parameter starts one
-    /// resolve, though the rule hears both its change and its touch. While deferred, changes are not resolved;
-    /// Resolve adjusts every rule.
+    /// transitively, superiors before dependents; a rule already visited in the resolve is not adjusted again.
+    /// Changes made during the resolve mark their rules changed without a FirstChange of their own. One set of a
+    /// parameter starts one resolve, though the rule hears both its change and its touch. While deferred, changes
+    /// are only collected; Resolve adjusts every rule.
     /// </summary>
     public class DependencyResolver
     {
@@ -159,6 +158,7 @@ namespace Common.DR
                 {
                     next.Visited = true;
                     _adjustedAt[next] = ++_sequence;
+                    _changedAt[next] = _sequence;
                     int count;
                     _adjustCount.TryGetValue(next, out count);
                     _adjustCount[next] = count + 1;

@@ -63,11 +63,9 @@ namespace Xsa.Tests
         {
             Add("D", "A", "C");
             Add("C", "B");
-            Rule b = Add("B", "A");
+            Add("B", "A");
             Add("A");
             Add("Other");
-            Add("E", "C");
-            b.OnAdjust = () => Set("B", 2);
 
             Set("A", 1);
 

@@ -38,7 +38,9 @@ namespace Xsa.Host
                 }
             }
 
-            Instrument instrument = Setup(signalFile, Console.Out);
+            // One byte a char, so that a binary block reply (FORMat REAL) reaches the output as its bytes.
+            TextWriter output = new StreamWriter(Console.OpenStandardOutput(), System.Text.Encoding.GetEncoding(28591)) { AutoFlush = true };
+            Instrument instrument = Setup(signalFile, output);
             string line;
             while ((line = Console.ReadLine()) != null)
             {
@@ -95,6 +97,10 @@ namespace Xsa.Host
             InstrumentServiceProvider.AddService<IMeasurementServer>(new MeasurementServer(container));
             InstrumentServiceProvider.AddService<IInternalSourceCtrl>(new InternalSourceCtrl());
             systemDictionary.Add("Global Center Frequency", new InputFreqSetParameter(new[] { SignalInput.RF1 }, "Global Center Frequency"));
+            DutDtmControl dut = new DutDtmControl(systemDictionary);
+            InstrumentServiceProvider.AddService<IDutDtmControl>(dut);
+            SweptMeasurement.AddSystemOptionRules(systemApplication.Resolver, systemDictionary, dut);
+            systemDictionary.Add("ActiveDB", CreateActiveDatabase(systemDictionary, container));
 
             Instrument instrument = new Instrument(output, messages);
             ScpiTree tree = instrument.Tree;
@@ -106,6 +112,36 @@ namespace Xsa.Host
             instrument.Application.Start();
             _running = instrument;
             return instrument;
+        }
+
+        /// <summary>
+        /// The instrument's active database, over the hardware table and following the applications: its current
+        /// center-frequency limits are the RF ones, or the external mixer's while the mixer is the input.
+        /// </summary>
+        private static ActiveDatabase CreateActiveDatabase(IDataDictionary systemDictionary, ApplicationContainer container)
+        {
+            ActiveDatabase adb = new InstrumentActiveDatabase(InstrumentServiceProvider.GetService<IPlatformDatabase>());
+            adb.Initialize(container);
+            IEnumParameter input = systemDictionary.SafeGet<IEnumParameter>("Input Port");
+            Func<string, string, Func<double>> current =
+                (rf, mixer) => () => (double)adb[SignalInput.ExternalMixer.Equals(input.Value) ? mixer : rf];
+            adb.SubscribeToGlobalParameter(input, ActiveDatabase.NameStrings.CurrentCfHwClipMin,
+                current(ActiveDatabase.NameStrings.RfCfHwClipMin, ActiveDatabase.NameStrings.ExmCfHwClipMin));
+            adb.SubscribeToGlobalParameter(input, ActiveDatabase.NameStrings.CurrentCfHwClipMax,
+                current(ActiveDatabase.NameStrings.RfCfHwClipMax, ActiveDatabase.NameStrings.ExmCfHwClipMax));
+            return adb;
+        }
+
+        /// <summary>
+        /// One active database for each instrument the start builds: ActiveDatabase.CreateActiveDatabase keeps one for
+        /// the process, which would carry an earlier instrument's subscribers into the next.
+        /// </summary>
+        private class InstrumentActiveDatabase : ActiveDatabase
+        {
+            public InstrumentActiveDatabase(IPlatformDatabase pdb)
+                : base(pdb)
+            {
+            }
         }
 
         /// <summary>
@@ -126,11 +162,11 @@ namespace Xsa.Host
             app.AddMeasurement(swept);
             app.AddMeasurement(new SweptMeasurement("Log Plot", "LPLot", app, schema));
             app.AddMeasurement(new VirtualMeasurement("Virtual", app, swept, new MeasConfig()));
+            app.DefaultMeasurement = swept;
+            app.CurrentMeasurement = swept;
             app.PostInitialize();
             container.Add(app.Name, app);
             container.CurrentApplication = app;
-            app.DefaultMeasurement = swept;
-            app.CurrentMeasurement = swept;
 
             ((IHostedApplication)app).CreateScpi(tree);
             new CalcDataCompPeak(6, false, app).AddScpi(tree);

@@ -18,8 +18,6 @@ namespace Xsa.Host
         /// </summary>
         private void AddSystemIORules()
         {
-            // The rules read system settings through the measurement's dictionary, so it reaches them from now on.
-            ((DataDictionary)DataDictionary).Parent = ParentApplication.DataDictionary;
             DependencyResolver resolver = DependencyResolver;
             SystemIOProperties = OutputDepFactory.AddDeps(this, resolver, NoResultsStatusBits);
             if (ParentApplication.Measurements.Count > 0)

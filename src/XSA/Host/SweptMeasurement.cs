@@ -41,6 +41,9 @@ namespace Xsa.Host
             NoResultsStatusBits = new NoResultsStatusBitsManager(Name, messages);
             StatusBitsManager = new MeasurementStatusBitsManager(Name, messages, NoResultsStatusBits);
 
+            // The rules read system settings through the measurement's dictionary, so it reaches the application's
+            // and the system's from now on (the application adds it later).
+            ((DataDictionary)DataDictionary).Parent = ParentApplication.DataDictionary;
             AddSystemIORules();
             AddSourceRules();
             AddOptionRules();
