@@ -145,9 +145,10 @@ namespace Agilent.SA.Types
 
     public enum SourceMode { Off, On, Tracking }
 
-    public enum ExternalSourceInterface { Gpib, Lan, Usb, Vxi11, Ethernet }
+    // Ethernet: the name SourceScpiAddressDepInfo and SourceResolutionRpgDepInfo give the LAN (socket) interface.
+    public enum ExternalSourceInterface { Gpib, Lan, Usb, Vxi11, Ethernet = Lan }
 
-    public enum VisaInterfaceType { None, Gpib, Usb, Sock, Vxi11, Ethernet }
+    public enum VisaInterfaceType { None, Gpib, Usb, Sock, Vxi11, Ethernet = Sock }
 
     public enum ExternallSourceState { Unknown, Verified, Multiple }
 }

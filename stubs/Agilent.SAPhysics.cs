@@ -1,6 +1,6 @@
 // Stand-in for the instrument's physics layer (Agilent.SAPhysics): the system resource locks, the physics
 // request factory and its compatible-sources request, which looks for external sources on the instrument's
-// buses. This machine has no VISA buses: the sources "connected" are the stand-in's list, empty until set.
+// buses. This machine has no VISA buses: the sources "connected" are the ones a setting names (platform "External Sources").
 using System;
 using System.Collections.Generic;
 
@@ -83,6 +83,16 @@ namespace Agilent.SAPhysics
         public IList<CompatibleSources.CompatibleSource> ConnectedSources
         {
             get { return _connectedSources; }
+        }
+
+        /// <summary>Adds the sources a setting names: "manufacturer,model,serial number,VISA address,type" entries separated by ';'.</summary>
+        public void AddSources(string setting)
+        {
+            foreach (string entry in setting.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                string[] f = entry.Split(',');
+                _connectedSources.Add(new CompatibleSources.CompatibleSource(f[0].Trim(), f[1].Trim(), f[2].Trim(), f[3].Trim(), f[4].Trim()));
+            }
         }
 
         public object ConstructRequest(string name)

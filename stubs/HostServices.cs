@@ -298,6 +298,12 @@ namespace Agilent.SA.InstInterfaces
     {
         private readonly PhysicsRequestFactory _factory = new PhysicsRequestFactory();
 
+        /// <param name="externalSources">The external sources connected, as PhysicsRequestFactory.AddSources reads them.</param>
+        public PhysicsRequestFactories(string externalSources)
+        {
+            _factory.AddSources(externalSources);
+        }
+
         public object SAPhysicsRequestFactory
         {
             get { return _factory; }

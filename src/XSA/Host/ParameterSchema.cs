@@ -87,6 +87,7 @@ namespace Xsa.Host
         {
             IParameterArray array = type == "enum" ? (IParameterArray)Activator.CreateInstance(typeof(EnumParameterArray<>).MakeGenericType(enumType), size)
                 : type == "bool" ? new BooleanParameterArray(size)
+                : type == "string" ? new StringParameterArray(size)
                 : type == "list" ? new ListParameterArray(size)
                 : new ParameterArray(size, () => CreateParameter(type, enumType));
             array.Key = row[1];

@@ -74,7 +74,7 @@ namespace Xsa.Host
             InstrumentServiceProvider.AddService<IPhysicsResourceLockProvider>(new PhysicsResourceLockProvider());
             InstrumentServiceProvider.AddService<IPlatformDatabase>(new PlatformDatabase(schema.Table("platform")));
             InstrumentServiceProvider.AddService<IPhysicsStatusProvider>(new PhysicsStatusProvider());
-            InstrumentServiceProvider.AddService<IPhysicsRequestFactories>(new PhysicsRequestFactories());
+            InstrumentServiceProvider.AddService<IPhysicsRequestFactories>(new PhysicsRequestFactories((string)schema.Table("platform")["External Sources"]));
             ScpiServer scpiServer = new ScpiServer();
             InstrumentServiceProvider.AddService<IScpiServer>(scpiServer);
             InstrumentServiceProvider.AddService<IScpiInfo>(scpiServer);

@@ -272,9 +272,9 @@ namespace Agilent.SA.Application
                     _serialNumber.Value = string.Empty;
                 }
 
-                for (int i = index; i < _visaAddressList.Size - 1; i++)
+                for (int i = index; i < _visaAddressList.Size; i++)
                 {
-                    if (_visaAddressList[i + 1].Value == string.Empty)
+                    if (i + 1 == _visaAddressList.Size || _visaAddressList[i + 1].Value == string.Empty)
                     {
                         _visaAddressList[i].Value = string.Empty;
                         _modelList[i].Value = string.Empty;
@@ -294,6 +294,8 @@ namespace Agilent.SA.Application
                         _verifyStateList[i].Value = _verifyStateList[i + 1].Value;
                     }
                 }
+                if (_sourceSelected.Value > index)
+                    _sourceSelected.Value--;
 
                 _sourceOrder.Value = index - 1;
             }
