@@ -53,7 +53,7 @@ namespace Agilent.SA.Instrument.Shared
             Agilent.SA.InstInterfaces.ISystemDataService system =
                 Agilent.SA.InstInterfaces.InstrumentServiceProvider.GetService<Agilent.SA.InstInterfaces.ISystemDataService>();
             System.Collections.Hashtable platform = system == null ? null : system.DataDictionary.SafeGet<System.Collections.Hashtable>("PlatformDatabase");
-            return platform != null && platform[attribute.ToString()] is bool && (bool)platform[attribute.ToString()];
+            return Agilent.SA.Types.ExtensionMethods.SafeGet<bool>(platform, attribute.ToString());
         }
     }
 }

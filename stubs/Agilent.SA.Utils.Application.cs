@@ -104,19 +104,20 @@ namespace Agilent.SA.Utils
 
         public void Remove(object target, string eventName)
         {
-            foreach (EventBindingInfo info in _infoList.FindAll(i => ReferenceEquals(i.Target, target) && i.EventName == eventName))
-            {
-                info.Unbind();
-                _infoList.Remove(info);
-            }
+            RemoveWhere(i => ReferenceEquals(i.Target, target) && i.EventName == eventName);
         }
 
         public void Remove(EventBindingInfo info)
         {
-            foreach (EventBindingInfo match in _infoList.FindAll(i => i.SameAs(info)))
+            RemoveWhere(i => i.SameAs(info));
+        }
+
+        private void RemoveWhere(Predicate<EventBindingInfo> match)
+        {
+            foreach (EventBindingInfo info in _infoList.FindAll(match))
             {
-                match.Unbind();
-                _infoList.Remove(match);
+                info.Unbind();
+                _infoList.Remove(info);
             }
         }
 
@@ -362,9 +363,7 @@ namespace Agilent.SA.Utils
         public static string GetScpiName(Enum value, object context)
         {
             FieldInfo field = value.GetType().GetField(value.ToString());
-            Keysight.Ccl.Api.UI.ScpiNameAttribute name = field == null ? null
-                : (Keysight.Ccl.Api.UI.ScpiNameAttribute)Attribute.GetCustomAttribute(field, typeof(Keysight.Ccl.Api.UI.ScpiNameAttribute));
-            return (name != null ? name.Name : value.ToString()).ToUpperInvariant();
+            return (field == null ? value.ToString() : Keysight.Ccl.Api.UI.ScpiText.ScpiNameOf(field)).ToUpperInvariant();
         }
     }
 
@@ -373,11 +372,10 @@ namespace Agilent.SA.Utils
         /// <summary>The dB to add to 10·log10(V²) to get dBm for the current input.</summary>
         public static double GetVoltsSqToDbmForInput()
         {
-            IDataDictionary system = InstrumentServiceProvider.GetService<ISystemDataService>().DataDictionary;
-            return IoUtilsCalcs.GetVoltsSqToDbmForInput(system.SafeGetValue<Agilent.SA.Types.SignalInput>("Input Port"),
-                system.SafeGetValue<Agilent.SA.Types.RfInputPort>("RF Input Port"),
-                system.SafeGetValue<Agilent.SA.Types.BbiqSignalInput>("BBIQ SignalInput"),
-                system.SafeGetValue<double>("BBIQ RefImpedance"));
+            return IoUtilsCalcs.GetVoltsSqToDbmForInput(SystemData.SafeGetValue<Agilent.SA.Types.SignalInput>("Input Port"),
+                SystemData.SafeGetValue<Agilent.SA.Types.RfInputPort>("RF Input Port"),
+                SystemData.SafeGetValue<Agilent.SA.Types.BbiqSignalInput>("BBIQ SignalInput"),
+                SystemData.SafeGetValue<double>("BBIQ RefImpedance"));
         }
     }
 }

@@ -4,11 +4,12 @@ using System.Collections;
 
 namespace Keysight.NativeMemory.Arrays
 {
-    public class SingleArray : IEnumerable
+    /// <summary>The samples of a native array, held in a managed array.</summary>
+    public abstract class ManagedArray<T> : IEnumerable
     {
-        private readonly float[] _values;
+        private readonly T[] _values;
 
-        public SingleArray(float[] values)
+        protected ManagedArray(T[] values)
         {
             _values = values;
         }
@@ -18,12 +19,12 @@ namespace Keysight.NativeMemory.Arrays
             get { return _values.Length; }
         }
 
-        public float this[int index]
+        public T this[int index]
         {
             get { return _values[index]; }
         }
 
-        public void CopyTo(float[] destination)
+        public void CopyTo(T[] destination)
         {
             _values.CopyTo(destination, 0);
         }
@@ -34,33 +35,19 @@ namespace Keysight.NativeMemory.Arrays
         }
     }
 
-    public class DoubleArray : IEnumerable
+    public class SingleArray : ManagedArray<float>
     {
-        private readonly double[] _values;
+        public SingleArray(float[] values)
+            : base(values)
+        {
+        }
+    }
 
+    public class DoubleArray : ManagedArray<double>
+    {
         public DoubleArray(double[] values)
+            : base(values)
         {
-            _values = values;
-        }
-
-        public int Length
-        {
-            get { return _values.Length; }
-        }
-
-        public double this[int index]
-        {
-            get { return _values[index]; }
-        }
-
-        public void CopyTo(double[] destination)
-        {
-            _values.CopyTo(destination, 0);
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return _values.GetEnumerator();
         }
     }
 }

@@ -26,7 +26,6 @@ namespace Keysight.SA.AppCommon
 
         public string Command { get; set; }
         public string Query { get; set; }
-        public bool UseMinimumAsDefault { get; set; }
 
         /// <summary>ScpiAlias entries: an alias path answering as command and/or query.</summary>
         public ArrayList Aliases { get; private set; }
@@ -83,14 +82,12 @@ namespace Keysight.SA.AppCommon
         {
             ScpiEntry entry = Entry(obj);
             entry.Command = node;
-            entry.UseMinimumAsDefault = useMinimumAsDefault;
         }
 
         public void SetArrayScpiQuery(IParameterArray obj, string node, bool useMinimumAsDefault)
         {
             ScpiEntry entry = Entry(obj);
             entry.Query = node;
-            entry.UseMinimumAsDefault = useMinimumAsDefault;
         }
 
         public void SetArrayScpiAlias(IParameterArray obj, string node, bool isCommand, bool isQuery, bool useMinimumAsDefault)
@@ -369,9 +366,7 @@ namespace Keysight.SA.AppCommon
             IEnumParameter enumParameter = _parameter as IEnumParameter;
             if (enumParameter != null)
             {
-                EnumMemberInfo member = enumParameter.GetEnumMemberInfo(value);
-                string shortForm = new string(member.ScpiMnemonic.Where(c => char.IsUpper(c) || char.IsDigit(c)).ToArray());
-                return shortForm.Length > 0 ? shortForm : member.ScpiMnemonic.ToUpperInvariant();
+                return ScpiText.ShortForm(enumParameter.GetEnumMemberInfo(value).ScpiMnemonic);
             }
             return base.Format(value);
         }

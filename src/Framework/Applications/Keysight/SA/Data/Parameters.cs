@@ -415,12 +415,6 @@ namespace Keysight.SA.Data
         {
             return Convert.ToString(value, CultureInfo.InvariantCulture);
         }
-
-        /// <summary>Sets the value back to the default.</summary>
-        public virtual void Preset()
-        {
-            Value = _defaultValue;
-        }
     }
 
     public class BooleanParameter : Parameter<bool>, IBooleanParameter
@@ -655,9 +649,7 @@ namespace Keysight.SA.Data
         /// <summary>The member's [ScpiName], else its name.</summary>
         private static string ScpiNameOf(T value)
         {
-            System.Reflection.FieldInfo field = typeof(T).GetField(value.ToString());
-            ScpiNameAttribute name = field == null ? null : (ScpiNameAttribute)Attribute.GetCustomAttribute(field, typeof(ScpiNameAttribute));
-            return name != null ? name.Name : value.ToString();
+            return ScpiText.ScpiNameOf(typeof(T).GetField(value.ToString()));
         }
 
         public EnumMemberInfoHashtable Members
@@ -714,15 +706,7 @@ namespace Keysight.SA.Data
             {
                 return true;
             }
-            string shortForm = string.Empty;
-            foreach (char c in mnemonic)
-            {
-                if (char.IsUpper(c) || char.IsDigit(c))
-                {
-                    shortForm += c;
-                }
-            }
-            return shortForm.Length > 0 && string.Equals(shortForm, text, StringComparison.OrdinalIgnoreCase);
+            return string.Equals(ScpiText.ShortForm(mnemonic), text, StringComparison.OrdinalIgnoreCase);
         }
 
         public IParameter CreateSimilarEnumParameter(bool copyValue, bool copyMembers, object key)
