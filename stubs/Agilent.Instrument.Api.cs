@@ -20,12 +20,6 @@ namespace Agilent.Instrument.Api
         /// <summary>Raised with the API name and the new value of a changed property.</summary>
         public event Action<string, object> PropertyChanged;
 
-        /// <summary>The names of the properties a client may get and set.</summary>
-        public IList<string> Properties
-        {
-            get { return _settables.AsReadOnly(); }
-        }
-
         /// <summary>The names of the actions a client may run.</summary>
         public IList<string> Actions
         {

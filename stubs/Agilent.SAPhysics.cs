@@ -23,13 +23,6 @@ namespace Agilent.SAPhysics
     public class PhysicsResourceLockProvider : IPhysicsResourceLockProvider
     {
         private readonly HashSet<Enum> _held = new HashSet<Enum>();
-        private readonly List<string> _calls = new List<string>();
-
-        /// <summary>The calls made, oldest first, e.g. "Acquire AUX_IF_RESOURCE".</summary>
-        public IList<string> Calls
-        {
-            get { return _calls; }
-        }
 
         public bool IsHeld(Enum resource)
         {
@@ -45,7 +38,6 @@ namespace Agilent.SAPhysics
             {
                 foreach (Enum resource in resources)
                 {
-                    _calls.Add("Acquire " + resource);
                     _held.Add(resource);
                 }
             }
@@ -66,7 +58,6 @@ namespace Agilent.SAPhysics
             {
                 foreach (Enum resource in resources)
                 {
-                    _calls.Add("Release " + resource);
                     _held.Remove(resource);
                 }
             }
@@ -78,12 +69,6 @@ namespace Agilent.SAPhysics
     public class PhysicsRequestFactory
     {
         private readonly List<CompatibleSources.CompatibleSource> _connectedSources = new List<CompatibleSources.CompatibleSource>();
-
-        /// <summary>The external sources connected to the instrument's buses.</summary>
-        public IList<CompatibleSources.CompatibleSource> ConnectedSources
-        {
-            get { return _connectedSources; }
-        }
 
         /// <summary>Adds the sources a setting names: "manufacturer,model,serial number,VISA address,type" entries separated by ';'.</summary>
         public void AddSources(string setting)

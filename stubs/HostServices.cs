@@ -38,12 +38,8 @@ namespace Agilent.SA.InstInterfaces
             get { return _advisories; }
         }
 
-        /// <summary>The message line; empty once cleared.</summary>
-        public string MessageLine { get; private set; }
-
         public void PostErrorMsg(ScpiStatusNumber number, string message)
         {
-            MessageLine = message;
             if (ErrorPosted != null)
             {
                 ErrorPosted((int)number, message);
@@ -57,7 +53,6 @@ namespace Agilent.SA.InstInterfaces
 
         public void PostAdvisoryMsg(string message)
         {
-            MessageLine = message;
             lock (_advisories)
             {
                 _advisories.Add(message);
@@ -66,7 +61,6 @@ namespace Agilent.SA.InstInterfaces
 
         public void ClearMsgLine()
         {
-            MessageLine = string.Empty;
         }
 
         public void SetStatusBit(StatusBit bit)

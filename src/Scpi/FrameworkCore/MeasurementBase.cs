@@ -31,7 +31,6 @@ namespace Agilent.SA.Application
 
         private readonly IApplication _parent;
         private readonly MeasStateMachine _stateMachine;
-        private readonly EventConnectionManager _eventsManager = new EventConnectionManager(false, false);
         private readonly ArrayManagerObserver _arrayManagerObserver = new ArrayManagerObserver();
         private readonly ArrayManagerProvider _arrayManagerProvider = new ArrayManagerProvider();
         private readonly object _completedLock = new object();
@@ -173,11 +172,6 @@ namespace Agilent.SA.Application
         protected MeasStateMachine StateMachine
         {
             get { return _stateMachine; }
-        }
-
-        protected EventConnectionManager EventsManager
-        {
-            get { return _eventsManager; }
         }
 
         /// <summary>True when this is the current measurement of the selected application.</summary>
@@ -428,12 +422,10 @@ namespace Agilent.SA.Application
 
         public virtual void ConnectEvents()
         {
-            _eventsManager.ConnectEvents();
         }
 
         public virtual void DisconnectEvents()
         {
-            _eventsManager.DisconnectEvents();
         }
 
         public virtual void PresetAutoFilenameInfo()

@@ -74,17 +74,8 @@ namespace Xsa.Host
             _start = center - span / 2;
             _step = span / (points - 1);
             _sweep = new double[points];
-            SetIfPresent("Start Frequency", _start);
-            SetIfPresent("Stop Frequency", center + span / 2);
-        }
-
-        private void SetIfPresent(string key, double value)
-        {
-            IFrequencyParameter parameter = DataDictionary.SafeGet<IFrequencyParameter>(key);
-            if (parameter != null)
-            {
-                parameter.Value = value;
-            }
+            DataDictionary.SafeGet<IFrequencyParameter>("Start Frequency").Value = _start;
+            DataDictionary.SafeGet<IFrequencyParameter>("Stop Frequency").Value = center + span / 2;
         }
 
         /// <summary>Sweeps the receiver; with averaging on, each sweep is averaged into the trace.</summary>
