@@ -118,7 +118,10 @@ namespace Common.DR
                 {
                     _lastInstigator = info;
                     _lastSet = ParameterSet.Current;
-                    Trace.WriteLineIf(_traceSwitch.TraceVerbose, "Resolve from " + info.DebugFormatter.Describe(info, sender));
+                    if (_traceSwitch.TraceVerbose)
+                    {
+                        Trace.WriteLine("Resolve from " + info.DebugFormatter.Describe(info, sender));
+                    }
                     Run(info, DefaultResolveType);
                 }
             }

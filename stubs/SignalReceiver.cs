@@ -41,9 +41,10 @@ namespace Agilent.SA.Physics
         public double[] Sweep(double start, double stop, int points)
         {
             double[] milliwatts = new double[points];
+            double noiseFloor = Math.Pow(10.0, NoiseFloorDbm / 10.0);
             for (int i = 0; i < points; i++)
             {
-                milliwatts[i] = Math.Pow(10.0, NoiseFloorDbm / 10.0);
+                milliwatts[i] = noiseFloor;
             }
             double step = points > 1 ? (stop - start) / (points - 1) : 0;
             foreach (KeyValuePair<double, double> tone in _tones)

@@ -166,10 +166,13 @@ namespace Xsa.Host
             }
         }
 
+        /// <summary>The program's enum types, read once.</summary>
+        private static readonly Lazy<Type[]> Enums =
+            new Lazy<Type[]>(() => typeof(ParameterSchema).Assembly.GetTypes().Where(t => t.IsEnum).ToArray());
+
         private static Type FindEnum(string name)
         {
-            Type[] found = typeof(ParameterSchema).Assembly.GetTypes()
-                .Where(t => t.IsEnum && (t.FullName == name || t.Name == name)).ToArray();
+            Type[] found = Enums.Value.Where(t => t.FullName == name || t.Name == name).ToArray();
             if (found.Length != 1)
             {
                 throw new InvalidDataException(FileName + ": enum type " + name + (found.Length == 0 ? " not found" : " is ambiguous"));

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
@@ -86,14 +87,15 @@ namespace Xsa.Host
             InstrumentServiceProvider.AddService<IVirtualViewManager>(new VirtualViewManager());
             InstrumentServiceProvider.AddService<IPresentation>(new Presentation());
             InstrumentServiceProvider.AddService<IPhysicsResourceLockProvider>(new PhysicsResourceLockProvider());
-            InstrumentServiceProvider.AddService<IPlatformDatabase>(new PlatformDatabase(schema.Table("platform")));
+            Hashtable platform = schema.Table("platform");
+            InstrumentServiceProvider.AddService<IPlatformDatabase>(new PlatformDatabase(platform));
             InstrumentServiceProvider.AddService<IPhysicsStatusProvider>(new PhysicsStatusProvider());
-            InstrumentServiceProvider.AddService<IPhysicsRequestFactories>(new PhysicsRequestFactories((string)schema.Table("platform")["External Sources"]));
+            InstrumentServiceProvider.AddService<IPhysicsRequestFactories>(new PhysicsRequestFactories((string)platform["External Sources"]));
             ScpiServer scpiServer = new ScpiServer();
             InstrumentServiceProvider.AddService<IScpiServer>(scpiServer);
             InstrumentServiceProvider.AddService<IScpiInfo>(scpiServer);
             InstrumentServiceProvider.AddService<ISaveRecallService>(new SaveRecallService(container, messages));
-            InstrumentServiceProvider.AddService(new SignalReceiver(signalFile, (double)schema.Table("platform")["ReceiverNoiseFloor"]));
+            InstrumentServiceProvider.AddService(new SignalReceiver(signalFile, (double)platform["ReceiverNoiseFloor"]));
             InstrumentServiceProvider.AddService<IMeasurementServer>(new MeasurementServer(container));
             InstrumentServiceProvider.AddService<IInternalSourceCtrl>(new InternalSourceCtrl());
             systemDictionary.Add("Global Center Frequency", new InputFreqSetParameter(new[] { SignalInput.RF1 }, "Global Center Frequency"));
