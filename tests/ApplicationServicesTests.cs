@@ -47,7 +47,7 @@ namespace Xsa.Tests
 
         private string[] Errors()
         {
-            return _output.ToString().Split('\n').Trim().Where(l => l.StartsWith("ERROR")).ToArray();
+            return _output.Errors();
         }
 
         private static IDataDictionary System

@@ -18,45 +18,14 @@ using Xunit;
 namespace Xsa.Tests
 {
     /// <summary>The dependency rules of corrections, adapters and options, as the program's measurement registers them.</summary>
-    public class OptionRulesTests
+    public class OptionRulesTests : CurrentMeasurementTest
     {
-        private readonly StringWriter _output = new StringWriter();
         private readonly MeasurementBase _meas;
-        private readonly IDataDictionary _data;
-        private readonly Hashtable[] _platform;
 
         public OptionRulesTests()
         {
-            Xsa.Host.Instrument instrument = Xsa.Host.Program.Setup(null, _output);
-            _meas = (MeasurementBase)instrument.Application.CurrentMeasurement;
-            _data = _meas.DataDictionary;
-            _platform = new[] { _data.SafeGet<Hashtable>("PlatformDatabase"),
-                InstrumentServiceProvider.GetService<ISystemDataService>().DataDictionary.SafeGet<Hashtable>("PlatformDatabase") };
+            _meas = Current;
             AmpcorPhysicsUtil.Calls.Clear();
-        }
-
-        /// <summary>Sets a hardware flag or fact, in the system's table and in the application's copy of it.</summary>
-        private void Platform(string key, object value)
-        {
-            foreach (Hashtable table in _platform)
-            {
-                table[key] = value;
-            }
-        }
-
-        private T Get<T>(string key)
-        {
-            return _data.SafeGet<T>(key);
-        }
-
-        private object Value(string key)
-        {
-            return Get<IParameter>(key).Value;
-        }
-
-        private void Set(string key, object value)
-        {
-            Get<IParameter>(key).Value = value;
         }
 
         private bool Restarts(Action change)
@@ -72,11 +41,6 @@ namespace Xsa.Tests
             AmpcorPhysicsUtil.Calls.Clear();
             change();
             return AmpcorPhysicsUtil.Calls.FirstOrDefault();
-        }
-
-        private string[] Errors()
-        {
-            return _output.ToString().Split('\n').Select(l => l.TrimEnd('\r')).Where(l => l.StartsWith("ERROR")).ToArray();
         }
 
         [Fact]
@@ -316,13 +280,14 @@ namespace Xsa.Tests
         public void TheActiveDatabaseCarriesTheInputsFrequencyLimitsToTheMeasurement()
         {
             IFrequencyParameter center = Get<IFrequencyParameter>("Center Frequency");
+            Hashtable platform = Get<Hashtable>("PlatformDatabase");
             Set("Input Port", SignalInput.ExternalMixer);
-            Assert.Equal(new[] { _platform[0]["ExtMixExtendMinFreq"], _platform[0]["ExtMixExtendMaxFreq"] },
+            Assert.Equal(new[] { platform["ExtMixExtendMinFreq"], platform["ExtMixExtendMaxFreq"] },
                 new object[] { center.MinValue, center.MaxValue });
             Assert.False(_meas.DependencyResolver.IsDeferResolve);
 
             Set("Input Port", SignalInput.RF);
-            Assert.Equal(new[] { _platform[0]["FreqMin"], _platform[0]["FreqMax"] }, new object[] { center.MinValue, center.MaxValue });
+            Assert.Equal(new[] { platform["FreqMin"], platform["FreqMax"] }, new object[] { center.MinValue, center.MaxValue });
         }
     }
 }

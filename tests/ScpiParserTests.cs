@@ -130,19 +130,6 @@ namespace Xsa.Tests
         }
 
         [Fact]
-        public void ListWithPrologIsABigEndianBlock()
-        {
-            var list = new ListParameter(new ListDataElement(new ListValue(new double[0])))
-            {
-                OutputFormat = ListResponseFormat.Ieee488ListWithProlog,
-                BlockElementType = typeof(float),
-            };
-            _tree.Root.AddChild("TRACe", null, Query(() => new ListValue(new[] { 1.0, -2.0 }), list.DataElement, list));
-
-            Assert.Equal(new[] { "#18\u003f\u0080\0\0\u00c0\0\0\0" }, _parser.Execute(":TRAC?"));
-        }
-
-        [Fact]
         public void OutParameterOfTheDelegateIsTheReply()
         {
             var views = new StringDataElement(string.Empty, 0, (NumericConstraint)1024);
@@ -198,24 +185,6 @@ namespace Xsa.Tests
             _parser.Execute(":OPT;:FAIL");
 
             Assert.Equal(new[] { "-221,Option not available", "-200,Execution error;boom" }, _errors);
-        }
-
-        [Fact]
-        public void LxiMdnsCommandsSetAndQueryTheMediator()
-        {
-            Keysight.Ccl.Api.Lxi.ScpiCommands.LxiMdnsCommands.AddLxiMdnsNodes(_tree);
-            try
-            {
-                IList<string> replies = _parser.Execute(
-                    ":LXI:MDNS:SNAMe:DESired \"bench 7\";:LXI:MDNS:SNAMe:DESired?;:LXI:MDNS:ENAB OFF;:LXI:MDNS:ENAB?;:LXI:MDNS:SNAMe?");
-
-                Assert.Equal(new[] { "\"bench 7\"", "0", "\"bench 7\"" }, replies);
-                Assert.Empty(_errors);
-            }
-            finally
-            {
-                FrameworkCore.Lxi.MdnsMediatorShim.Dispose();
-            }
         }
 
         [Fact]

@@ -13,40 +13,20 @@ using Xunit;
 namespace Xsa.Tests
 {
     /// <summary>The external source control rules as the program's measurement registers them.</summary>
-    public class SourceRulesTests : IDisposable
+    public class SourceRulesTests : CurrentMeasurementTest, IDisposable
     {
         private const string Clipped = "ERROR -222,\"Clipped to source max/min\"";
-        private readonly StringWriter _output = new StringWriter();
-        private readonly Instrument _instrument;
-        private readonly IDataDictionary _data;
 
         public SourceRulesTests()
         {
-            _instrument = Program.Setup(null, _output);
             // EscUtils keeps the system parameters of the first start of the process: this start's are read anew
             typeof(EscUtils).GetField("_parametersLoaded", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
             _instrument.Execute(":INIT:CONT OFF;:INIT");
-            _data = Current.DataDictionary;
         }
 
         public void Dispose()
         {
             Current.Stop();
-        }
-
-        private MeasurementBase Current
-        {
-            get { return (MeasurementBase)_instrument.Application.CurrentMeasurement; }
-        }
-
-        private IParameter this[string key]
-        {
-            get { return _data.SafeGet<IParameter>(key); }
-        }
-
-        private void Set(string key, object value)
-        {
-            this[key].Value = value;
         }
 
         private string ListEntry(string key, int index)
@@ -102,7 +82,7 @@ namespace Xsa.Tests
 
             Set("SourceFreqMultiNumerator", 1000);
             Assert.Equal(196, this["SourceFreqMultiNumerator"].Value);
-            Assert.Equal(3, _output.ToString().Split('\n').Count(l => l.Trim() == Clipped));
+            Assert.Equal(3, Errors().Count(e => e == Clipped));
         }
 
         [Fact]
@@ -120,7 +100,7 @@ namespace Xsa.Tests
             Set("SourcePowerSweepStateAlias", ExternalSourceSweepMode.Ramp);
             Assert.Equal(ExternalSourceSweepMode.Step, this["SourcePowerSweepStateAlias"].Value);
             Assert.Equal(false, this["SourcePowerSweepState"].Value);
-            Assert.Equal(3, _output.ToString().Split('\n').Count(l => l.Trim() == Clipped));
+            Assert.Equal(3, Errors().Count(e => e == Clipped));
         }
 
         [Fact]

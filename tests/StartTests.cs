@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Xunit;
 
 // The program's services are process-wide, so tests run one at a time.
@@ -42,6 +43,12 @@ namespace Xsa.Tests
 
     internal static class LineExtensions
     {
+        /// <summary>The ERROR lines the program printed.</summary>
+        public static string[] Errors(this StringWriter output)
+        {
+            return output.ToString().Split('\n').Trim().Where(l => l.StartsWith("ERROR")).ToArray();
+        }
+
         public static string[] Trim(this string[] lines)
         {
             for (int i = 0; i < lines.Length; i++)

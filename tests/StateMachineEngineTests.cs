@@ -161,16 +161,23 @@ namespace Xsa.Tests
                          _sm.Log.Skip(4).ToArray());
         }
 
-        [Fact]
-        public void SuspendBlocksUntilResume()
+        /// <summary>Switches on, pauses inside a Work step and pushes a ping, which waits behind the pause.</summary>
+        private PingEvent PingWhilePaused()
         {
-            _sm.Processor.Resume(); // nothing suspended: harmless
             PushAndWait(new SwitchOnEvent());
             _sm.Processor.IsPauseRequested = true;
             _sm.Push(new WorkEvent());
             Assert.True(SpinWait.SpinUntil(() => _sm.Log.Contains("paused"), 5000));
             var ping = new PingEvent();
             _sm.Push(ping);
+            return ping;
+        }
+
+        [Fact]
+        public void SuspendBlocksUntilResume()
+        {
+            _sm.Processor.Resume(); // nothing suspended: harmless
+            PingEvent ping = PingWhilePaused();
             Assert.False(Handled(ping, 300));
             _sm.Processor.Resume();
             WaitDone(ping);
@@ -180,12 +187,7 @@ namespace Xsa.Tests
         [Fact]
         public void StopEndsTheThreadAndReleasesWaiters()
         {
-            PushAndWait(new SwitchOnEvent());
-            _sm.Processor.IsPauseRequested = true;
-            _sm.Push(new WorkEvent());
-            Assert.True(SpinWait.SpinUntil(() => _sm.Log.Contains("paused"), 5000));
-            var ping = new PingEvent();
-            _sm.Push(ping);
+            PingEvent ping = PingWhilePaused();
             Assert.True(_sm.StopStateMachine(5000));
             Assert.False(_sm.Processor.Thread.IsAlive);
             WaitDone(ping);

@@ -18,45 +18,8 @@ using Xunit;
 namespace Xsa.Tests
 {
     /// <summary>The dependency rules of system inputs and outputs as the program registers them (issue 4).</summary>
-    public class SystemIORulesTests
+    public class SystemIORulesTests : CurrentMeasurementTest
     {
-        private readonly StringWriter _output = new StringWriter();
-        private readonly Xsa.Host.Instrument _instrument;
-        private readonly IDataDictionary _data;
-
-        public SystemIORulesTests()
-        {
-            _instrument = Xsa.Host.Program.Setup(null, _output);
-            _data = ((MeasurementBase)_instrument.Application.CurrentMeasurement).DataDictionary;
-        }
-
-        private T Get<T>(string key)
-        {
-            return _data.SafeGet<T>(key);
-        }
-
-        private object Value(string key)
-        {
-            return _data.SafeGet<IParameter>(key).Value;
-        }
-
-        private void Set(string key, object value)
-        {
-            _data.SafeGet<IParameter>(key).Value = value;
-        }
-
-        /// <summary>Sets a hardware flag in the system's table and in the application's copy of it.</summary>
-        private void Hardware(string flag, bool value)
-        {
-            InstrumentServiceProvider.GetService<ISystemDataService>().DataDictionary.SafeGet<Hashtable>("PlatformDatabase")[flag] = value;
-            _data.SafeGet<Hashtable>("PlatformDatabase")[flag] = value;
-        }
-
-        private string[] Errors()
-        {
-            return _output.ToString().Split('\n').Select(l => l.TrimEnd('\r')).Where(l => l.StartsWith("ERROR")).ToArray();
-        }
-
         [Fact]
         public void AnalogOutAutoPicksTheModeAndTheConflictFollowsTheSupportTable()
         {
@@ -95,7 +58,7 @@ namespace Xsa.Tests
             Set("RF Input Port", RfInputPort.OnePort1);
             Assert.Equal(50.0, Value("Impedance"));
 
-            Hardware("RFInput2_75ohm_Available", true);
+            Platform("RFInput2_75ohm_Available", true);
             Set("RF Input Port", RfInputPort.OnePort0);
             Set("RF Input Port", RfInputPort.OnePort1);
             Assert.Equal(75.0, Value("Impedance"));
@@ -132,7 +95,7 @@ namespace Xsa.Tests
         public void AuxIfOutputGoesToTheCombinedOutputAndHoldsTheAuxIfResource()
         {
             PhysicsResourceLockProvider locks = (PhysicsResourceLockProvider)InstrumentServiceProvider.GetService<IPhysicsResourceLockProvider>();
-            Hardware("AuxIFOutAvailable", true);
+            Platform("AuxIFOutAvailable", true);
 
             Set("Aux IF Out", AuxIFOutMode.IF_32_MSAMPLES);
             Assert.Equal(AuxIFOutMode.IF_32_MSAMPLES, Value("Combined IF Out"));
@@ -147,8 +110,8 @@ namespace Xsa.Tests
         public void ExtIfAndIf2OutputsStayOffAndDisabledAsTheOptionIsMissing()
         {
             Xsa.Host.SweptMeasurement meas = (Xsa.Host.SweptMeasurement)_instrument.Application.CurrentMeasurement;
-            Hardware("ExtIFOutAvailable", true);
-            Hardware("IF2OutAvailable", true);
+            Platform("ExtIFOutAvailable", true);
+            Platform("IF2OutAvailable", true);
 
             Set("ExtIFOut", true);
             Set("IF2Out", true);
@@ -187,8 +150,8 @@ namespace Xsa.Tests
         public void LvdsAndWidebandDigitalBusOutputsTakeOverFromEachOther()
         {
             MessageService messages = (MessageService)InstrumentServiceProvider.GetService<IMessageService>();
-            Hardware("DigBusLvdsAvail", true);
-            Hardware("DigBusWidebandAvail", true);
+            Platform("DigBusLvdsAvail", true);
+            Platform("DigBusWidebandAvail", true);
 
             Set("Digital Bus Wideband", true);
             Set("Digital Bus LVDS Out", true);
@@ -298,12 +261,12 @@ namespace Xsa.Tests
             Assert.Equal(ReferenceOscillator.Internal, Value("Reference Oscillator"));
             Assert.Equal(new[] { "ERROR -221,\"Reference not available with this hardware\"" }, Errors());
 
-            Hardware("PulseRefAvailable", true);
+            Platform("PulseRefAvailable", true);
             Set("Reference Oscillator", ReferenceOscillator.Pulse);
             Assert.Equal(AlignTimebaseMode.User, Value("Timebase DAC"));
             Assert.Equal(ReferenceOscAlias.Pulse, Value("ReferenceOscillatorAlias"));
 
-            Hardware("ExternalRefOnly", true);
+            Platform("ExternalRefOnly", true);
             Set("Reference Oscillator", ReferenceOscillator.External);
             Assert.Equal(ReferenceOscillator.Pulse, Value("Reference Oscillator"));
             Set("Reference Oscillator", ReferenceOscillator.ExternalWithPrompt);
