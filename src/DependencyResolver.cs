@@ -11,8 +11,9 @@ namespace Common.DR
     /// <summary>
     /// Keeps a set of dependency rules consistent. A change of a rule's object outside a resolve makes that
     /// rule the instigator: its FirstChange runs, then Adjust runs on every rule with a changed superior,
-    /// transitively, superiors before dependents; a rule already visited in the resolve is not adjusted again.
-    /// Changes made during the resolve mark their rules changed without a FirstChange of their own. One set of a
+    /// superiors before dependents; a rule already visited in the resolve is not adjusted again. A rule is
+    /// changed when it instigates or when its object changes (or is touched, where it hears touches) during
+    /// the resolve, without a FirstChange of its own; only then are its dependents adjusted. One set of a
     /// parameter starts one resolve, though the rule hears both its change and its touch. While deferred, changes
     /// are only collected; Resolve adjusts every rule.
     /// </summary>
@@ -161,7 +162,6 @@ namespace Common.DR
                 {
                     next.Visited = true;
                     _adjustedAt[next] = ++_sequence;
-                    _changedAt[next] = _sequence;
                     int count;
                     _adjustCount.TryGetValue(next, out count);
                     _adjustCount[next] = count + 1;

@@ -59,13 +59,15 @@ namespace Xsa.Tests
         }
 
         [Fact]
-        public void InstigatorChangesFirstThenDependentsAdjustSuperiorsFirst()
+        public void InstigatorChangesFirstThenDependentsOfChangedRulesAdjustSuperiorsFirst()
         {
             Add("D", "A", "C");
             Add("C", "B");
-            Add("B", "A");
+            Rule b = Add("B", "A");
             Add("A");
             Add("Other");
+            Add("E", "C");
+            b.OnAdjust = () => Set("B", 2);
 
             Set("A", 1);
 

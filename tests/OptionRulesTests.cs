@@ -76,6 +76,7 @@ namespace Xsa.Tests
             Platform("RFIOHDAvailable", true);
             IEnumParameterArray<RfCorrectionPort> ports = Get<IEnumParameterArray<RfCorrectionPort>>("AmpcorRfPort");
             IListParameterArray y = Get<IListParameterArray>("AmpcorY");
+            Get<IBooleanParameterArray>("AmpcorState")[5].Value = true;
 
             Assert.True(Restarts(() => y[5].Value = new ListValue(new[] { 1.0 })));
             Assert.True(Restarts(() => ports[5].Value = RfCorrectionPort.RFHD));
@@ -87,6 +88,21 @@ namespace Xsa.Tests
             ports[6].Value = RfCorrectionPort.RFIO1;
             Assert.Equal(RfCorrectionPort.RF1, ports[6].Value);
             Assert.Single(Errors());
+        }
+
+        [Fact]
+        public void AnEditedCorrectionRestartsTheMeasurementOnlyWhileItIsApplied()
+        {
+            ListValue list = new ListValue(new[] { 1.0 });
+            Assert.False(Restarts(() => Get<IListParameterArray>("AmpcorX")[3].Value = list));
+            Assert.False(Restarts(() => Set("AmpcorGroupRangeCompositeX", list)));
+            Assert.False(Restarts(() => Get<IListParameterArray>("MPAdapterAmpcorX")[3].Value = list));
+            Get<IBooleanParameterArray>("AmpcorState")[3].Value = true;
+            Set("AmpcorApplyCorrections", false);
+            Assert.False(Restarts(() => Get<IListParameterArray>("AmpcorY")[3].Value = list));
+
+            Set("AmpcorApplyCorrections", true);
+            Assert.True(Restarts(() => Get<IListParameterArray>("AmpcorY")[3].Value = new ListValue(new[] { 2.0 })));
         }
 
         [Fact]

@@ -165,6 +165,17 @@ namespace Xsa.Tests
         }
 
         [Fact]
+        public void AnOutputRefusedForMissingHardwareStaysOffWhenSetOff()
+        {
+            Set("Digital Bus LVDS Out", true);
+            Assert.False((bool)Value("Digital Bus LVDS Out"));
+            Assert.Single(Errors());
+
+            Set("Digital Bus LVDS Out", false);
+            Assert.False((bool)Value("Digital Bus LVDS Out"));
+        }
+
+        [Fact]
         public void TriggerOutputChangeRestartsTheMeasurementExceptAnUnusedAdapterPreamp()
         {
             Xsa.Host.SweptMeasurement meas = (Xsa.Host.SweptMeasurement)_instrument.Application.CurrentMeasurement;

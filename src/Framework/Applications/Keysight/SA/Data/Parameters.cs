@@ -237,7 +237,7 @@ namespace Keysight.SA.Data
 
     /// <summary>
     /// A parameter holding one value of type T. A set that changes the value raises ValueChanged, then
-    /// AfterValueChanged; every set raises DataTouched. Until the value is first set, setting the default
+    /// AfterValueChanged; every set raises DataTouched and keeps the value it replaced as PreviousValue. Until the value is first set, setting the default
     /// value sets the value too.
     /// </summary>
     public class Parameter<T> : DataObject, IParameter<T>, IArrayElement
@@ -367,9 +367,9 @@ namespace Keysight.SA.Data
             value = Coerce(value);
             bool changed = !EqualityComparer<T>.Default.Equals(_value, value);
             _valueSet = true;
+            _previousValue = _value;
             if (changed)
             {
-                _previousValue = _value;
                 _value = value;
                 _formattedValue = null;
                 if (ValueChanged != null)
