@@ -310,8 +310,11 @@ namespace Agilent.SA.Types
 
     public enum AdjustAttenType
     {
+        [Keysight.Ccl.Api.UI.ScpiName("AUTO")]
         Auto,
+        [Keysight.Ccl.Api.UI.ScpiName("MECHanical")]
         Mechanical,
+        [Keysight.Ccl.Api.UI.ScpiName("ELECtrical")]
         Electrical,
     }
 

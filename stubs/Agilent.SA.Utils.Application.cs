@@ -234,9 +234,10 @@ namespace Agilent.SA.Utils
             return new MixerSetup(LatestIFType);
         }
 
+        /// <summary>The system setting "ExtMixIFType".</summary>
         public static IFTypes LatestIFType
         {
-            get { return IFTypes.Normal; }
+            get { return (IFTypes)InstrumentServiceProvider.GetService<ISystemDataService>().DataDictionary.SafeGet<IEnumParameter>("ExtMixIFType").Value; }
         }
     }
 }

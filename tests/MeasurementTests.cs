@@ -150,6 +150,8 @@ namespace Xsa.Tests
             IEnumParameter optimize = Current.DataDictionary.SafeGet<IEnumParameter>("Optimize Mechanical Atten Range");
             _instrument.Execute("[:SENSe]:POWer:RANGe:OPTimize IMMediate");
             Assert.Equal(PowRfRangeOptCommandType.Nothing, optimize.Value);
+            _instrument.Execute(":POW:RANG:OPT:TYPE ELEC");
+            Assert.Equal("ELEC", Query(":POW:RANG:OPT:TYPE?"));
 
             BooleanParameter rbwAuto = new BooleanParameter { Key = "RBW Auto", Value = false };
             Current.DataDictionary.Add("RBW Auto", rbwAuto);

@@ -137,6 +137,16 @@ namespace Xsa.Tests
         }
 
         [Fact]
+        public void TheEmbeddedAdapterGpsOutFollowsTheRfOutputPort()
+        {
+            Platform("IsEmbeddedMpa", true);
+            Set("RF Output Port", RfOutputPort.GpsOut);
+            Assert.True((bool)Value("Multiport Adapter GPS Out"));
+            Set("RF Output Port", RfOutputPort.NA);
+            Assert.False((bool)Value("Multiport Adapter GPS Out"));
+        }
+
+        [Fact]
         public void MultiportAdapterIsUsedOnlyWhenLicensedAndItsOutputPortsPackIntoTheBitmask()
         {
             Platform("IsEmbeddedMpa", true);
@@ -144,7 +154,6 @@ namespace Xsa.Tests
             Set("Multiport Adapter Ready", true);
             Assert.False((bool)Value("Multiport Adapter Used"));
             Assert.False(Get<IParameter>("Multiport Adapter Used").Enabled);
-            Assert.True((bool)Value("Multiport Adapter GPS Out"));
 
             Set("Multiport Adapter Output Port RFIO3", OnOffValue.ON);
             Set("Multiport Adapter Output Port RFIO5", OnOffValue.ON);

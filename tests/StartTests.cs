@@ -1,5 +1,8 @@
+using System.Collections;
 using System.IO;
 using System.Linq;
+using Agilent.SA.InstInterfaces;
+using Agilent.SA.PlatformDatabase;
 using Xunit;
 
 // The program's services are process-wide, so tests run one at a time.
@@ -25,6 +28,25 @@ namespace Xsa.Tests
             Assert.Equal(new[] { "\"bench 7\"", "0", "ERROR -113,\"Undefined header;:LXI:MDNS:BOGus\"", "\"bench 7\"" },
                 output.ToString().TrimEnd().Split('\n').Trim());
             instrument.Execute(":LXI:MDNS:ENAB ON");
+        }
+
+        [Fact]
+        public void TheViewsAnswerFromTheStart()
+        {
+            Xsa.Host.Instrument instrument = Xsa.Host.Program.Setup(null, new StringWriter());
+
+            Assert.Equal(new[] { "\"Normal\"" }, instrument.Execute(":DISP:VIEW:ADV:CAT?"));
+        }
+
+        [Fact]
+        public void TheInstrumentHasOneHardwareTable()
+        {
+            Xsa.Host.Program.Setup(null, new StringWriter());
+            IDataDictionary system = InstrumentServiceProvider.GetService<ISystemDataService>().DataDictionary;
+
+            system.SafeGet<Hashtable>("PlatformDatabase")["IsEmbeddedMpa"] = true;
+
+            Assert.Equal(true, InstrumentServiceProvider.GetService<IPlatformDatabase>()["IsEmbeddedMpa"]);
         }
 
         [Fact]

@@ -266,6 +266,18 @@ namespace Xsa.Tests
         }
 
         [Fact]
+        public void TheGpsaFixedIfMixerPathIsNotAllowedOutsideGpsaAtStartAndAfterASwitch()
+        {
+            EnumMemberInfo gpsaPath = Get<IEnumParameter>("ExternalMixerIFPath").Members[MixerIFPath.MixerGPSAFixIFPath];
+            Assert.False(gpsaPath.Enabled);
+            Assert.Equal("Not allowed for this measurement", gpsaPath.DisabledErrorMessage);
+
+            gpsaPath.Enabled = true;
+            _instrument.Execute(":CONF:LPL");
+            Assert.False(gpsaPath.Enabled);
+        }
+
+        [Fact]
         public void ReferenceOscillatorRevertsWhatTheHardwareLacksAndSlotBasedPortsForceA10MHzReference()
         {
             Set("Reference Oscillator", ReferenceOscillator.Pulse);
@@ -312,6 +324,8 @@ namespace Xsa.Tests
             Assert.False(properties.RfIsActive);
             Assert.True(properties.RequiresImpedanceCorrection);
             Assert.Equal(AnalogOutMode.ScreenVideo, properties.AnalogOut);
+            Set("ExtMixIFType", Agilent.Physics.IFTypes.Wide);
+            Assert.Equal(Agilent.Physics.IFTypes.Wide, properties.MixerSetupIFType);
         }
     }
 }

@@ -503,7 +503,12 @@ namespace Agilent.SA.Application
                         _sequencer.Pause();
 
                     bool restart = AppState == AppStateType.Running && value != _currentMeas;
-                    if (restart) Stop();
+                    if (restart)
+                    {
+                        Stop();
+                        // Resolve again at once, so that the switch's "Active Measurement" set instigates its rules.
+                        DependencyResolve(DependencyResolveType.ConnectEvents);
+                    }
                     SetCurrentMeasurement(value);
                     if (restart) Start();
 

@@ -69,7 +69,8 @@ namespace Xsa.Host
 
             DataDictionary systemDictionary = new DataDictionary("System");
             schema.Fill("system", systemDictionary);
-            systemDictionary.Add("PlatformDatabase", schema.Table("platform"));
+            Hashtable platform = schema.Table("platform");
+            systemDictionary.Add("PlatformDatabase", platform);
 
             MessageService messages = new MessageService();
             InstrumentServiceProvider.AddService<IMessageService>(messages);
@@ -87,7 +88,6 @@ namespace Xsa.Host
             InstrumentServiceProvider.AddService<IVirtualViewManager>(new VirtualViewManager());
             InstrumentServiceProvider.AddService<IPresentation>(new Presentation());
             InstrumentServiceProvider.AddService<IPhysicsResourceLockProvider>(new PhysicsResourceLockProvider());
-            Hashtable platform = schema.Table("platform");
             InstrumentServiceProvider.AddService<IPlatformDatabase>(new PlatformDatabase(platform));
             InstrumentServiceProvider.AddService<IPhysicsStatusProvider>(new PhysicsStatusProvider());
             InstrumentServiceProvider.AddService<IPhysicsRequestFactories>(new PhysicsRequestFactories((string)platform["External Sources"]));
@@ -164,11 +164,12 @@ namespace Xsa.Host
             app.AddMeasurement(swept);
             app.AddMeasurement(new SweptMeasurement("Log Plot", "LPLot", app, schema));
             app.AddMeasurement(new VirtualMeasurement("Virtual", app, swept, new MeasConfig()));
-            app.DefaultMeasurement = swept;
             app.CurrentMeasurement = swept;
+            app.DefaultMeasurement = swept;
             app.PostInitialize();
             container.Add(app.Name, app);
             container.CurrentApplication = app;
+            InstrumentServiceProvider.GetService<IVirtualViewManager>().Update();
 
             ((IHostedApplication)app).CreateScpi(tree);
             new CalcDataCompPeak(6, false, app).AddScpi(tree);

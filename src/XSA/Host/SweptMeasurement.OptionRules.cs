@@ -109,6 +109,7 @@ namespace Xsa.Host
             systemResolver.Add(new MPAdapterReadyDepInfo(system));
             systemResolver.Add(new MPAdapterUsedDepInfo(system));
             systemResolver.Add(new MPAdapterGPSOutDepInfo(system));
+            systemResolver.Add(new PureSuperiorDepInfo(system, "RF Output Port", "SystemRFOutputPortDepInfo"));
             systemResolver.Add(new MPAdapterInputPortDepInfo(system));
             systemResolver.Add(new MPAdapterPreampDepInfo(system));
             systemResolver.Add(new MPAdapterOutputPortDepInfo(system));
