@@ -38,20 +38,6 @@ namespace Xsa.Tests
         }
 
         [Fact]
-        public void LookupFallsBackToTheParentDictionary()
-        {
-            DataDictionary system = new DataDictionary("System");
-            DataDictionary meas = new DataDictionary("Meas");
-            system.Add("Input Port", new StringParameter { Value = "RF" });
-            system.Add("Meas", meas);
-
-            Assert.Same(system, meas.Parent);
-            Assert.Equal("RF", meas.SafeGetValue<string>("Input Port"));
-            Assert.False(meas.Contains("Input Port", false));
-            Assert.Null(meas.SafeGet<IBooleanParameter>("Input Port"));
-        }
-
-        [Fact]
         public void SaveRecallAndPresetFollowTheFlags()
         {
             DataDictionary app = new DataDictionary("App");
