@@ -57,6 +57,8 @@ namespace Xsa.Tests
         {
             _instrument.Execute(":CONFigure:LPLot");
             Assert.Equal("LPL", Query(":CONF?"));
+            MeasureOnce();
+            Assert.StartsWith("2,", Query(":CALC:DATA1:PEAK? -60,3"));
 
             _instrument.Execute(":CONF:SAN:NDEF");
             Assert.Equal("Swept SA", Current.Name);
