@@ -237,7 +237,7 @@ namespace Agilent.SA.Utils
         /// <summary>The system setting "ExtMixIFType".</summary>
         public static IFTypes LatestIFType
         {
-            get { return (IFTypes)InstrumentServiceProvider.GetService<ISystemDataService>().DataDictionary.SafeGet<IEnumParameter>("ExtMixIFType").Value; }
+            get { return IoUtils.SystemData.SafeGetValue<IFTypes>("ExtMixIFType"); }
         }
     }
 }

@@ -140,7 +140,7 @@ namespace Agilent.SA.Utils
         /// <summary>The nominal impedance of RF input 2, the 75 ohm input.</summary>
         public const double RF2_Impedance = 75.0;
 
-        private static IDataDictionary SystemData
+        internal static IDataDictionary SystemData
         {
             get { return InstrumentServiceProvider.GetService<ISystemDataService>().DataDictionary; }
         }

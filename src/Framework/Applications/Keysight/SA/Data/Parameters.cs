@@ -237,8 +237,8 @@ namespace Keysight.SA.Data
 
     /// <summary>
     /// A parameter holding one value of type T. A set that changes the value raises ValueChanged, then
-    /// AfterValueChanged; every set raises DataTouched and keeps the value it replaced as PreviousValue. Until the value is first set, setting the default
-    /// value sets the value too.
+    /// AfterValueChanged; every set raises DataTouched and keeps the value it replaced as PreviousValue. Until the
+    /// value is first set, setting the default value sets the value too.
     /// </summary>
     public class Parameter<T> : DataObject, IParameter<T>, IArrayElement
     {
