@@ -223,6 +223,20 @@ namespace Xsa.Tests
         }
 
         [Fact]
+        public void SharedActionCallsTheMeasurementsCallbackUntilDisconnected()
+        {
+            Action callback = () => { };
+            ImmediateAction common = _app.StateSharingManager.Add(new ImmediateAction(), "Shared Action", ":SHARed:ACTion");
+            Meas("Log Plot").Add("Shared Action", new ImmediateAction { CallbackDelegate = callback });
+
+            _instrument.Execute(":CONF:LPL:NDEF");
+            Assert.Same(callback, common.CallbackDelegate);
+            _app.StateSharingManager.DisconnectEventWiring();
+
+            Assert.Null(common.CallbackDelegate);
+        }
+
+        [Fact]
         public void GlobalCenterFrequencyCarriesOverStopAndStartAndOffsetIsAddedOnce()
         {
             _app.UnbindPonPersistentHandlers();

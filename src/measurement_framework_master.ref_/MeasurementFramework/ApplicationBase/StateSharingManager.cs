@@ -233,6 +233,12 @@ namespace Agilent.SA.Application
             if (this._local != obj)
             {
                 this._local = obj;
+                if (this._local == null)
+                {
+                    // disconnected: the common action no longer calls the old measurement's callback
+                    this._common.CallbackDelegate = null;
+                    return;
+                }
 
                 this._common.IsArray = this._local.IsArray;
                 this._common.CallbackDelegate = this._local.CallbackDelegate;
