@@ -223,6 +223,21 @@ namespace Xsa.Tests
         }
 
         [Fact]
+        public void SharedNumericFollowsTheLimitsOfAMeasurementsSetParameterUntilDisconnected()
+        {
+            IFrequencyParameter common = (IFrequencyParameter)_app.StateSharingManager.Add(new FrequencyParameter { Key = "Shared Span" }, "Shared Span");
+            FrequencySetParameter local = new FrequencySetParameter(new[] { SignalInput.RF }, "Shared Span");
+            Meas("Log Plot").Add("Shared Span", local);
+
+            _instrument.Execute(":CONF:LPL:NDEF");
+            local.GetFreqParm(SignalInput.RF).MaxValue = 2.5e9;
+            _app.StateSharingManager.DisconnectEventWiring();
+            local.GetFreqParm(SignalInput.RF).MaxValue = 2e9;
+
+            Assert.Equal(2.5e9, common.MaxValue);
+        }
+
+        [Fact]
         public void SharedActionCallsTheMeasurementsCallbackUntilDisconnected()
         {
             Action callback = () => { };

@@ -516,7 +516,7 @@ namespace Agilent.SA.Application
                 // need to do a "cast" ... using it as a strategy for less pain.
                 if (_isNumeric) // _isNumeric wont be true for a setParam .. 
                 {
-                    INumericParameter num = Local as INumericParameter;
+                    INumericParameter num = new_local as INumericParameter;
                     num.MaxValueChanged += _localMaxValueChanged;
                     num.MinValueChanged += _localMinValueChanged;
                 }
