@@ -168,6 +168,7 @@ namespace Agilent.SA.Application
             {
                 src.Common.ValueChanged -= new System.EventHandler(src.OnCommonValueChanged);
                 src.Common.DataTouched -= new System.EventHandler(src.OnCommonDataTouched);
+                src.Common.EnabledChanged -= new System.EventHandler(src.OnCommonEnabledChanged);
                 if (_isNumeric)
                 {
                     INumericParameter src_num = src.Common as INumericParameter;
@@ -527,7 +528,18 @@ namespace Agilent.SA.Application
         {
             IParameter p = GetLocalSubscribeToParameter();
             if (p != null)
+            {
                 p.ValueChanged -= _localValueChanged;
+                p.DefaultValueChanged -= _localDefaultValueChanged;
+                p.EnabledChanged -= _localEnabledChanged;
+
+                if (_isNumeric)
+                {
+                    INumericParameter num = p as INumericParameter;
+                    num.MaxValueChanged -= _localMaxValueChanged;
+                    num.MinValueChanged -= _localMinValueChanged;
+                }
+            }
 
             // get rid of the nested wrappers (if any)
             if (_setParameterWrappers != null)
