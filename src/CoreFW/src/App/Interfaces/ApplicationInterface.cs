@@ -54,8 +54,6 @@ namespace Agilent.SA.Application
             {
                 Hashtable singleProp = (Hashtable)apiPropTable[propName];
 
-                propTable.Add(propName);
-                
                 string dataKey = (string)singleProp["DicKey"];
                 IParameter para = data[dataKey] as IParameter;
                 if (para == null)
@@ -66,6 +64,7 @@ namespace Agilent.SA.Application
 
                 para.AfterValueChanged += eh;
 
+                propTable.Add(propName);
                 propMetaData.Add(propName, singleProp);
             }
         }
@@ -82,8 +81,6 @@ namespace Agilent.SA.Application
                 string gpName = singleProp["GroupName"] as string;
                 if (!string.IsNullOrEmpty(gpName) && gpName == groupName)
                 {
-                    propTable.Add(propName);
-
                     string dataKey = (string)singleProp["DicKey"];
                     IParameter para = data[dataKey] as IParameter;
                     if (para == null)
@@ -94,6 +91,7 @@ namespace Agilent.SA.Application
 
                     para.AfterValueChanged += eh;
 
+                    propTable.Add(propName);
                     propMetaData.Add(propName, singleProp);
                 }
             }
