@@ -133,21 +133,24 @@ namespace Agilent.SA.Application
         {
 
             string assName = System.Reflection.Assembly.GetCallingAssembly().GetName().Name;
-            if (!mCalledAssem.Contains(assName))
+            lock(myLock)
             {
+                if (!mCalledAssem.Contains(assName))
+                {
+                    return new CalledInfo(null, assName);
+                }
+
+                ArrayList calledMethods = (ArrayList)mCalledAssem[assName];
+                for (int i = 0; i < calledMethods.Count; i++)
+                {
+                    CalledInfo info = (CalledInfo)calledMethods[i];
+                    if (methodName.Equals(info.Method))
+                    {
+                        return info;
+                    }
+                }
                 return new CalledInfo(null, assName);
             }
-
-            ArrayList calledMethods = (ArrayList)mCalledAssem[assName];
-            for (int i = 0; i < calledMethods.Count; i++)
-            {
-                CalledInfo info = (CalledInfo)calledMethods[i];
-                if (methodName.Equals(info.Method))
-                {
-                    return info;
-                }
-            }
-            return new CalledInfo(null, assName);
 
         }
 
