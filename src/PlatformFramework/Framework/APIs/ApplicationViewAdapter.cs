@@ -208,7 +208,7 @@ namespace Agilent.SA.Application
                 try
                 {
                     IMeasurement currentMeas = _application.CurrentMeasurement;
-                    if (_measurementViewAdapters.ContainsKey(currentMeas) &&
+                    if (currentMeas != null && _measurementViewAdapters.ContainsKey(currentMeas) &&
                         _measurementViewAdapters[currentMeas].ValuesRefCounts != null)
                             valueStrings = _measurementViewAdapters[currentMeas].ValuesRefCounts();
                 }
@@ -246,7 +246,7 @@ namespace Agilent.SA.Application
         }
         public MeasurementViewAdapter GetViewAdapter(IMeasurement meas)
         {
-            if (_measurementViewAdapters.ContainsKey(meas))
+            if (meas != null && _measurementViewAdapters.ContainsKey(meas))
                 return _measurementViewAdapters[meas];
             return null;
         }
