@@ -153,6 +153,20 @@ namespace Xsa.Tests
             Assert.Equal("CDCD", log);
         }
 
+        [Fact]
+        public void AHandlerAddedWhileConnectedIsBoundAtOnce()
+        {
+            EventConnectionManager manager = new EventConnectionManager();
+            BooleanParameter p = new BooleanParameter();
+            int calls = 0;
+            manager.ConnectEvents();
+
+            manager.Add(p, (s, e) => calls++, "EnabledChanged");
+            p.Enabled = false;
+
+            Assert.Equal(1, calls);
+        }
+
         private class Steps : INumericStepProvider
         {
         }

@@ -178,7 +178,7 @@ namespace Agilent.SA.Application
         {
             lock (_lockValue)
             {
-                _eventManager.Add(new EventBindingManager.EventBindingInfo(evtObject, handler, evtName), false);
+                _eventManager.Add(new EventBindingManager.EventBindingInfo(evtObject, handler, evtName), _isConnected);
             }
         }
         public void Remove(object evtObject, EventHandler handlerToRemove, string evtName = "ValueChanged")
