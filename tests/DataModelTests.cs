@@ -1,5 +1,7 @@
 using System.Collections;
+using Agilent.SA.Application;
 using Agilent.SA.Serialize;
+using Keysight.SA.AppCommon;
 using Keysight.SA.Data;
 using Xunit;
 
@@ -60,6 +62,26 @@ namespace Xsa.Tests
 
             app.SetDataCollection(state);
             Assert.False(saved.Value);
+        }
+
+        [Fact]
+        public void RemovingAFactoryLeavesTheStatesAnotherPutInItsPlace()
+        {
+            DataDictionary app = new DataDictionary("App");
+            ScpiExtender scpi = new ScpiExtender();
+            StateFactoryBase first = new StateFactoryBase("First"), second = new StateFactoryBase("Second");
+            IntParameter older = new IntParameter { Key = "Points" }, newer = new IntParameter { Key = "Points" };
+            first.DataDictionary.Add("Points", older);
+            second.DataDictionary.Add("Points", newer);
+            second.SetScpiCommand(newer, ":SWEep:POINts");
+            StateFactoryManager manager = new StateFactoryManager(app, scpi);
+            manager.Add(first);
+            manager.Add(second);
+
+            manager.Remove("First");
+
+            Assert.Same(newer, app["Points"]);
+            Assert.True(scpi.ScpiTable.Contains(newer));
         }
     }
 }

@@ -43,7 +43,12 @@ namespace Agilent.SA.Application
         {
             if (_factories.ContainsKey(factoryName))
             {
-                Unsubscribe(_factories[factoryName].DataDictionary.Keys);
+                IDataDictionary states = _factories[factoryName].DataDictionary;
+                foreach (string key in states.Keys)
+                {
+                    if (_dictionary.Contains(key, false) && Object.ReferenceEquals(states[key], _dictionary[key]))
+                        Unsubscribe(key);
+                }
 		        _factories.Remove(factoryName);
             }
         }
