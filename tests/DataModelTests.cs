@@ -65,6 +65,20 @@ namespace Xsa.Tests
         }
 
         [Fact]
+        public void ChildrenOfAClearedDictionaryJoinTheNextOne()
+        {
+            DataDictionary old = new DataDictionary("Old"), app = new DataDictionary("App"), meas = new DataDictionary("Meas");
+            old.Add("Meas", meas);
+            app.Add("Span", new IntParameter { Value = 5 });
+
+            old.Clear();
+            app.Add("Meas", meas);
+
+            Assert.Same(app, meas.Parent);
+            Assert.NotNull(meas.SafeGet("Span"));
+        }
+
+        [Fact]
         public void RemovingAFactoryLeavesTheStatesAnotherPutInItsPlace()
         {
             DataDictionary app = new DataDictionary("App");

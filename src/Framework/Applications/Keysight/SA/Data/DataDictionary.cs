@@ -96,6 +96,10 @@ namespace Keysight.SA.Data
 
         public void Clear()
         {
+            foreach (object key in _order.ToArray())
+            {
+                Remove((string)key);
+            }
             _table.Clear();
             _order.Clear();
         }
