@@ -40,6 +40,17 @@ namespace Xsa.Tests
         }
 
         [Fact]
+        public void ASimilarArrayIsOfTheSameKind()
+        {
+            BooleanParameterArray flags = new BooleanParameterArray(2);
+            flags[1].Value = true;
+
+            IBooleanParameterArray copy = Assert.IsAssignableFrom<IBooleanParameterArray>(flags.CreateSimilarParameterArray(true, true));
+
+            Assert.True(copy[1].Value);
+        }
+
+        [Fact]
         public void SaveRecallAndPresetFollowTheFlags()
         {
             DataDictionary app = new DataDictionary("App");

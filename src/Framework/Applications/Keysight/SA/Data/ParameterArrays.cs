@@ -140,7 +140,8 @@ namespace Keysight.SA.Data
         /// <summary>A new array of the same kind and size, with the values and/or the enabled states copied.</summary>
         public IParameterArray CreateSimilarParameterArray(bool copyValues, bool copyAttributes)
         {
-            ParameterArray copy = new ParameterArray(0, _createElement);
+            ParameterArray copy = GetType().GetConstructor(new[] { typeof(int) }) != null
+                ? (ParameterArray)Activator.CreateInstance(GetType(), 0) : new ParameterArray(0, _createElement);
             copy.Key = Key;
             copy.SaveRecallType = SaveRecallType;
             copy.Size = _elements.Count;
