@@ -40,6 +40,21 @@ namespace Xsa.Tests
         }
 
         [Fact]
+        public void LimitsSetBeforeTheDefaultLeaveTheValueToTheDefault()
+        {
+            FrequencyParameter f = new FrequencyParameter();
+            int touches = 0;
+            f.DataTouched += (s, e) => touches++;
+
+            f.MinValue = 1e6;
+            f.MaxValue = 3e9;
+            f.DefaultValue = 1e9;
+
+            Assert.Equal(1e9, f.Value);
+            Assert.Equal(0, touches);
+        }
+
+        [Fact]
         public void ASimilarArrayIsOfTheSameKind()
         {
             BooleanParameterArray flags = new BooleanParameterArray(2);

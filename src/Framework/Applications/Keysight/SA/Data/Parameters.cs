@@ -306,6 +306,12 @@ namespace Keysight.SA.Data
 
         public SaveRecallFlags SaveRecallType { get; set; }
 
+        /// <summary>True once the value has been set; until then the default value sets it.</summary>
+        protected bool ValueSet
+        {
+            get { return _valueSet; }
+        }
+
         public IParameterArray ParameterArray { get; private set; }
 
         IParameterArray IArrayElement.Owner
@@ -473,7 +479,14 @@ namespace Keysight.SA.Data
                 {
                     MinValueChanged(this, EventArgs.Empty);
                 }
-                Value = Value;
+                if (ValueSet)
+                {
+                    Value = Value;
+                }
+                else
+                {
+                    DefaultValue = DefaultValue;
+                }
             }
         }
 
@@ -492,7 +505,14 @@ namespace Keysight.SA.Data
                 {
                     MaxValueChanged(this, EventArgs.Empty);
                 }
-                Value = Value;
+                if (ValueSet)
+                {
+                    Value = Value;
+                }
+                else
+                {
+                    DefaultValue = DefaultValue;
+                }
             }
         }
 
