@@ -55,6 +55,16 @@ namespace Xsa.Tests
         }
 
         [Fact]
+        public void EnumParseTakesAMemberNumber()
+        {
+            OnOffParameter p = new OnOffParameter();
+
+            p.Parse("1");
+
+            Assert.Equal(OnOffValue.ON, p.Value);
+        }
+
+        [Fact]
         public void ASimilarArrayIsOfTheSameKind()
         {
             BooleanParameterArray flags = new BooleanParameterArray(2);

@@ -712,6 +712,13 @@ namespace Keysight.SA.Data
                     return (T)Enum.Parse(typeof(T), name);
                 }
             }
+            foreach (EnumMemberInfo info in _members)
+            {
+                if (info.Number.ToString(CultureInfo.InvariantCulture) == t)
+                {
+                    return (T)info.Value;
+                }
+            }
             throw new ArgumentException("'" + text + "' is not a member of " + typeof(T).Name, "text");
         }
 
