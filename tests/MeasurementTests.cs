@@ -146,6 +146,17 @@ namespace Xsa.Tests
         }
 
         [Fact]
+        public void FormatQueryAnswersThePresetFormAfterAReset()
+        {
+            _instrument.Execute(":FORM REAL,64");
+            Assert.Equal("REAL,64", Query(":FORM?"));
+
+            _instrument.Execute("*RST");
+
+            Assert.Equal("ASC,8", Query(":FORM?"));
+        }
+
+        [Fact]
         public void PowerRangeOptimizeAndCoupleAll()
         {
             MeasureOnce();

@@ -831,7 +831,7 @@ namespace Keysight.SA.Data
 {
     /// <summary>
     /// A parameter's SCPI data element: a CCL element of the parameter's kind, made once with the parameter's
-    /// value, which SCPI commands fill and queries read.
+    /// value and given each new value of the parameter, which SCPI commands fill and queries read.
     /// </summary>
     public class ParameterDataElement
     {
@@ -845,7 +845,15 @@ namespace Keysight.SA.Data
 
         public DataElement InnerDataElement
         {
-            get { return _inner ?? (_inner = Create(_parameter.Value)); }
+            get
+            {
+                if (_inner == null)
+                {
+                    _inner = Create(_parameter.Value);
+                    _parameter.ValueChanged += (s, e) => _inner.Value = _parameter.Value;
+                }
+                return _inner;
+            }
         }
 
         /// <summary>The parameter's value; setting it sets the parameter and its SCPI element.</summary>
