@@ -163,7 +163,9 @@ namespace Keysight.SA.Data
                 var annServ = InstrumentServiceProvider.GetService<IStateManager>();
                 if (annServ == null)
                     return;
-                _stateFile = Path.GetTempFileName().Replace(".tmp", ".state");
+                string tempFile = Path.GetTempFileName();
+                _stateFile = tempFile.Replace(".tmp", ".state");
+                File.Delete(tempFile);
                 annServ.SaveState(_stateFile, FileType.Binary);
             }
         }
@@ -174,7 +176,9 @@ namespace Keysight.SA.Data
             _action = action;
             if (LicenseUtil.IsDiskAccessAllowed)
             {
-                _stateFile = Path.GetTempFileName().Replace(".tmp", ".state");
+                string tempFile = Path.GetTempFileName();
+                _stateFile = tempFile.Replace(".tmp", ".state");
+                File.Delete(tempFile);
                 meas.SaveState(MeasStates.ALL, _stateFile, FileType.Binary);
             }
         }
