@@ -1,5 +1,7 @@
 using System.Collections;
+using Agilent.SA.Application;
 using Agilent.SA.Serialize;
+using Keysight.SA.AppCommon;
 using Keysight.SA.Data;
 using Xunit;
 
@@ -38,6 +40,42 @@ namespace Xsa.Tests
         }
 
         [Fact]
+        public void LimitsSetBeforeTheDefaultLeaveTheValueToTheDefault()
+        {
+            FrequencyParameter f = new FrequencyParameter();
+            int touches = 0;
+            f.DataTouched += (s, e) => touches++;
+
+            f.MinValue = 1e6;
+            f.MaxValue = 3e9;
+            f.DefaultValue = 1e9;
+
+            Assert.Equal(1e9, f.Value);
+            Assert.Equal(0, touches);
+        }
+
+        [Fact]
+        public void EnumParseTakesAMemberNumber()
+        {
+            OnOffParameter p = new OnOffParameter();
+
+            p.Parse("1");
+
+            Assert.Equal(OnOffValue.ON, p.Value);
+        }
+
+        [Fact]
+        public void ASimilarArrayIsOfTheSameKind()
+        {
+            BooleanParameterArray flags = new BooleanParameterArray(2);
+            flags[1].Value = true;
+
+            IBooleanParameterArray copy = Assert.IsAssignableFrom<IBooleanParameterArray>(flags.CreateSimilarParameterArray(true, true));
+
+            Assert.True(copy[1].Value);
+        }
+
+        [Fact]
         public void SaveRecallAndPresetFollowTheFlags()
         {
             DataDictionary app = new DataDictionary("App");
@@ -60,6 +98,40 @@ namespace Xsa.Tests
 
             app.SetDataCollection(state);
             Assert.False(saved.Value);
+        }
+
+        [Fact]
+        public void ChildrenOfAClearedDictionaryJoinTheNextOne()
+        {
+            DataDictionary old = new DataDictionary("Old"), app = new DataDictionary("App"), meas = new DataDictionary("Meas");
+            old.Add("Meas", meas);
+            app.Add("Span", new IntParameter { Value = 5 });
+
+            old.Clear();
+            app.Add("Meas", meas);
+
+            Assert.Same(app, meas.Parent);
+            Assert.NotNull(meas.SafeGet("Span"));
+        }
+
+        [Fact]
+        public void RemovingAFactoryLeavesTheStatesAnotherPutInItsPlace()
+        {
+            DataDictionary app = new DataDictionary("App");
+            ScpiExtender scpi = new ScpiExtender();
+            StateFactoryBase first = new StateFactoryBase("First"), second = new StateFactoryBase("Second");
+            IntParameter older = new IntParameter { Key = "Points" }, newer = new IntParameter { Key = "Points" };
+            first.DataDictionary.Add("Points", older);
+            second.DataDictionary.Add("Points", newer);
+            second.SetScpiCommand(newer, ":SWEep:POINts");
+            StateFactoryManager manager = new StateFactoryManager(app, scpi);
+            manager.Add(first);
+            manager.Add(second);
+
+            manager.Remove("First");
+
+            Assert.Same(newer, app["Points"]);
+            Assert.True(scpi.ScpiTable.Contains(newer));
         }
     }
 }

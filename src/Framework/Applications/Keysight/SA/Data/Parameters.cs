@@ -306,6 +306,12 @@ namespace Keysight.SA.Data
 
         public SaveRecallFlags SaveRecallType { get; set; }
 
+        /// <summary>True once the value has been set; until then the default value sets it.</summary>
+        protected bool ValueSet
+        {
+            get { return _valueSet; }
+        }
+
         public IParameterArray ParameterArray { get; private set; }
 
         IParameterArray IArrayElement.Owner
@@ -473,7 +479,14 @@ namespace Keysight.SA.Data
                 {
                     MinValueChanged(this, EventArgs.Empty);
                 }
-                Value = Value;
+                if (ValueSet)
+                {
+                    Value = Value;
+                }
+                else
+                {
+                    DefaultValue = DefaultValue;
+                }
             }
         }
 
@@ -492,7 +505,14 @@ namespace Keysight.SA.Data
                 {
                     MaxValueChanged(this, EventArgs.Empty);
                 }
-                Value = Value;
+                if (ValueSet)
+                {
+                    Value = Value;
+                }
+                else
+                {
+                    DefaultValue = DefaultValue;
+                }
             }
         }
 
@@ -692,6 +712,13 @@ namespace Keysight.SA.Data
                     return (T)Enum.Parse(typeof(T), name);
                 }
             }
+            foreach (EnumMemberInfo info in _members)
+            {
+                if (info.Number.ToString(CultureInfo.InvariantCulture) == t)
+                {
+                    return (T)info.Value;
+                }
+            }
             throw new ArgumentException("'" + text + "' is not a member of " + typeof(T).Name, "text");
         }
 
@@ -804,7 +831,7 @@ namespace Keysight.SA.Data
 {
     /// <summary>
     /// A parameter's SCPI data element: a CCL element of the parameter's kind, made once with the parameter's
-    /// value, which SCPI commands fill and queries read.
+    /// value and given each new value of the parameter, which SCPI commands fill and queries read.
     /// </summary>
     public class ParameterDataElement
     {
@@ -818,7 +845,15 @@ namespace Keysight.SA.Data
 
         public DataElement InnerDataElement
         {
-            get { return _inner ?? (_inner = Create(_parameter.Value)); }
+            get
+            {
+                if (_inner == null)
+                {
+                    _inner = Create(_parameter.Value);
+                    _parameter.ValueChanged += (s, e) => _inner.Value = _parameter.Value;
+                }
+                return _inner;
+            }
         }
 
         /// <summary>The parameter's value; setting it sets the parameter and its SCPI element.</summary>
