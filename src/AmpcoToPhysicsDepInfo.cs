@@ -80,6 +80,9 @@ namespace Agilent.SA.Measurements
                         _ampcorApplyInPhysics[changedIndex + AmpcorPhysicsUtil.AmpcorDefaultNumber].Value = ampcorSetAvailable;
                     }
                 }
+
+                // reload the correction group too
+                _ampcorApplyInPhysics[AmpcorPhysicsUtil.AmpcorDefaultNumber + 16].Value = AmpcorPhysicsUtil.LoadNewAmpcorGroupSetup(_data);
                 return;
             }
 

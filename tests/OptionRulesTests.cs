@@ -122,6 +122,15 @@ namespace Xsa.Tests
         }
 
         [Fact]
+        public void AMeasurementSwitchReloadsTheCorrectionGroupWithTheOthers()
+        {
+            Set("AmpcorGroupState", true);
+            _instrument.Execute(":CONF:LPL");
+            Assert.Contains("RemoveAmpcorSetup 32", AmpcorPhysicsUtil.Calls);
+            Assert.True(Get<IBooleanParameterArray>("AmpcorInPhysics")[AmpcorPhysicsUtil.AmpcorDefaultNumber + 16].Value);
+        }
+
+        [Fact]
         public void MultiportAdapterCorrectionsUseTheirOwnPhysicsSlotsAndTableEditor()
         {
             Get<IListParameterArray>("MPAdapterAmpcorX")[1].Value = new ListValue(new[] { 1e9 });
