@@ -146,6 +146,20 @@ namespace Xsa.Tests
         }
 
         [Fact]
+        public void TheMultiportAdapterTableEditorTurnsThePeakTableOff()
+        {
+            IDataDictionary system = InstrumentServiceProvider.GetService<ISystemDataService>().DataDictionary;
+            OnOffParameter peakTable = new OnOffParameter { Value = OnOffValue.ON };
+            system.Add("PeakTableOn", peakTable);
+            DependencyResolver resolver = new DependencyResolver();
+            resolver.Add(new PureSuperiorDepInfo(system, "MPAdapterAmpcorTableEditorState"));
+            resolver.Add(new MPAdapterCorrectionStateDepInfo(system));
+
+            Set("MPAdapterAmpcorTableEditorState", true);
+            Assert.Equal(OnOffValue.OFF, peakTable.Value);
+        }
+
+        [Fact]
         public void TheEmbeddedAdapterGpsOutFollowsTheRfOutputPort()
         {
             Platform("IsEmbeddedMpa", true);

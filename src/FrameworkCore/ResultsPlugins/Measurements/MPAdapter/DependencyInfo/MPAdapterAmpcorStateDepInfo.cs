@@ -56,9 +56,9 @@ namespace Agilent.SA.Measurements
                 }
 
                 // Mutually exclusive peak results
-                if (_peakTableState != null && _peakTableState.Value == OnOffValue.Off) // there may not be a peak table
+                if (_peakTableState != null && _peakTableState.Value == OnOffValue.On) // there may not be a peak table
                 {
-                    _peakTableState.Value = OnOffValue.On;
+                    _peakTableState.Value = OnOffValue.Off;
                 }
             }
         }
