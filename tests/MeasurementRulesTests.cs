@@ -67,6 +67,13 @@ namespace Xsa.Tests
         }
 
         [Fact]
+        public void AClonedConfigurationKeepsTheRadioDeviceSupport()
+        {
+            MeasConfig config = new LogPlotMeasConfig { SupportRadioDeviceBtsMs = true };
+            Assert.True(((MeasConfig)config.Clone()).SupportRadioDeviceBtsMs);
+        }
+
+        [Fact]
         public void CompressTypesOnAKnownTrace()
         {
             double[] trace = { 1, 4, -2, 3, 0, 6 };

@@ -216,6 +216,7 @@ namespace Xsa.Measurement.Core
             SupportVideoGating = source.SupportVideoGating;
             SupportAuxWB = source.SupportAuxWB;
             UseAutoIFType = source.UseAutoIFType;
+            SupportRadioDeviceBtsMs = source.SupportRadioDeviceBtsMs;
             UseExtGainBtsMs = source.UseExtGainBtsMs;
             UseCFStep = source.UseCFStep;
             SupportSteppedBuckets = source.SupportSteppedBuckets;
