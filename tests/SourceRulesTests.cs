@@ -86,6 +86,22 @@ namespace Xsa.Tests
         }
 
         [Fact]
+        public void AnOffsetTurnedOnWithBothSourceFrequenciesBelowTheMinimumIsClippedAtTheStart()
+        {
+            Set("Center Frequency", 205e6);
+            Set("Span", 200e6);
+            _instrument.Execute(":INIT");
+            Set("SourceFreqMultiDenominator", 10);
+            Set("SourceFreqOffset", -25e6);
+            Set("SourceFreqOffsetState", false);
+            Set("SourceTrackingEnabled", true);
+
+            Set("SourceFreqOffsetState", true);
+            Assert.Equal(-0.5e6, (double)this["SourceFreqOffset"].Value, 3);
+            Assert.Equal(10e6, (double)this["SourceStartFrequency"].Value, 3);
+        }
+
+        [Fact]
         public void SettingsTheSourceCannotTakeAreReverted()
         {
             Set("SourceTrackingEnabled", true);
