@@ -210,6 +210,17 @@ namespace Xsa.Tests
         }
 
         [Fact]
+        public void ASourceAtATcpAddressWithoutAHostHasNoLanAddress()
+        {
+            PhysicsRequestFactory factory = (PhysicsRequestFactory)InstrumentServiceProvider.GetService<IPhysicsRequestFactories>().SAPhysicsRequestFactory;
+            factory.AddSources("Keysight,M1,S1,TCPIP0::,MXG");
+            Set("SourceAddressSCPI", "TCPIP0::");
+
+            Assert.Equal("TCPIP0::", this["SourceAddress"].Value);
+            Assert.Equal("0.0.0.0", this["SourceLanAddressSCPI"].Value);
+        }
+
+        [Fact]
         public void DeletingFromAFullListShiftsTheRestAndKeepsTheSelection()
         {
             ConnectSources(7);

@@ -60,7 +60,7 @@ namespace Agilent.SA.Measurements
         {
             string address = "0.0.0.0";
             string[] tokens = _sourceAddressScpi.Value.Split(new string[] { "::" }, StringSplitOptions.RemoveEmptyEntries);
-            if (tokens.Length != 0 && tokens[0].Substring(0, 3) == "TCP")
+            if (tokens.Length > 1 && tokens[0].Substring(0, 3) == "TCP")
             {
                 string remoteAddress = tokens[1];
                 if (SourceLanAddressDepInfo.IsFakeSource(remoteAddress))
