@@ -92,8 +92,7 @@ namespace Agilent.SA.Measurements
 
 		public override void FirstChange()
 		{
-			base.FirstChange();
-			if (_wbOut != null && _wbOut.Value) 
+			if (CheckHardware() && _wbOut != null && _wbOut.Value)
 			{
 				_wbOut.Value = false;
 				IMessageService msgSvc = InstrumentServiceProvider.GetService<IMessageService>();
@@ -115,8 +114,7 @@ namespace Agilent.SA.Measurements
 		}
 		public override void FirstChange()
 		{
-			base.FirstChange();
-			if (_lvdsBusOut != null && _lvdsBusOut.Value)
+			if (CheckHardware() && _lvdsBusOut != null && _lvdsBusOut.Value)
 			{
 				_lvdsBusOut.Value = false;
 				IMessageService msgSvc = InstrumentServiceProvider.GetService<IMessageService>();
