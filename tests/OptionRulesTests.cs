@@ -122,6 +122,15 @@ namespace Xsa.Tests
         }
 
         [Fact]
+        public void AMeasurementSwitchReloadsTheCorrectionGroupWithTheOthers()
+        {
+            Set("AmpcorGroupState", true);
+            _instrument.Execute(":CONF:LPL");
+            Assert.Contains("RemoveAmpcorSetup 32", AmpcorPhysicsUtil.Calls);
+            Assert.True(Get<IBooleanParameterArray>("AmpcorInPhysics")[AmpcorPhysicsUtil.AmpcorDefaultNumber + 16].Value);
+        }
+
+        [Fact]
         public void MultiportAdapterCorrectionsUseTheirOwnPhysicsSlotsAndTableEditor()
         {
             Get<IListParameterArray>("MPAdapterAmpcorX")[1].Value = new ListValue(new[] { 1e9 });
@@ -134,6 +143,20 @@ namespace Xsa.Tests
             Set("MPAdapterAmpcorTableEditorState", true);
             Assert.True(Get<IBooleanParameterArray>("MPAdapterAmpcorState")[2].Value);
             Assert.True((bool)Value("MPAdapterAmpcorOn"));
+        }
+
+        [Fact]
+        public void TheMultiportAdapterTableEditorTurnsThePeakTableOff()
+        {
+            IDataDictionary system = InstrumentServiceProvider.GetService<ISystemDataService>().DataDictionary;
+            OnOffParameter peakTable = new OnOffParameter { Value = OnOffValue.ON };
+            system.Add("PeakTableOn", peakTable);
+            DependencyResolver resolver = new DependencyResolver();
+            resolver.Add(new PureSuperiorDepInfo(system, "MPAdapterAmpcorTableEditorState"));
+            resolver.Add(new MPAdapterCorrectionStateDepInfo(system));
+
+            Set("MPAdapterAmpcorTableEditorState", true);
+            Assert.Equal(OnOffValue.OFF, peakTable.Value);
         }
 
         [Fact]

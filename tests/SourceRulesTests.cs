@@ -86,6 +86,22 @@ namespace Xsa.Tests
         }
 
         [Fact]
+        public void AnOffsetTurnedOnWithBothSourceFrequenciesBelowTheMinimumIsClippedAtTheStart()
+        {
+            Set("Center Frequency", 205e6);
+            Set("Span", 200e6);
+            _instrument.Execute(":INIT");
+            Set("SourceFreqMultiDenominator", 10);
+            Set("SourceFreqOffset", -25e6);
+            Set("SourceFreqOffsetState", false);
+            Set("SourceTrackingEnabled", true);
+
+            Set("SourceFreqOffsetState", true);
+            Assert.Equal(-0.5e6, (double)this["SourceFreqOffset"].Value, 3);
+            Assert.Equal(10e6, (double)this["SourceStartFrequency"].Value, 3);
+        }
+
+        [Fact]
         public void SettingsTheSourceCannotTakeAreReverted()
         {
             Set("SourceTrackingEnabled", true);
@@ -191,6 +207,17 @@ namespace Xsa.Tests
             Assert.Equal("0.0.0.0", this["SourceLanAddress"].Value);
             Assert.Equal(new[] { "ERROR -310,\"No source found at the LAN address\"", "ERROR -200,\"Invalid IP address\"" },
                 _output.ToString().Trim().Split('\n').Trim());
+        }
+
+        [Fact]
+        public void ASourceAtATcpAddressWithoutAHostHasNoLanAddress()
+        {
+            PhysicsRequestFactory factory = (PhysicsRequestFactory)InstrumentServiceProvider.GetService<IPhysicsRequestFactories>().SAPhysicsRequestFactory;
+            factory.AddSources("Keysight,M1,S1,TCPIP0::,MXG");
+            Set("SourceAddressSCPI", "TCPIP0::");
+
+            Assert.Equal("TCPIP0::", this["SourceAddress"].Value);
+            Assert.Equal("0.0.0.0", this["SourceLanAddressSCPI"].Value);
         }
 
         [Fact]
