@@ -74,6 +74,10 @@ namespace Common.DR
                 info.Resolver = this;
                 _infos.Add(info);
                 _superiors = null;
+                if (IsResolving)
+                {
+                    BuildGraph();
+                }
             }
         }
 

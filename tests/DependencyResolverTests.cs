@@ -127,6 +127,18 @@ namespace Xsa.Tests
         }
 
         [Fact]
+        public void ARuleAddedByAnAdjustJoinsTheRunningResolve()
+        {
+            Add("A");
+            Rule b = Add("B", "A");
+            b.OnAdjust = () => { b.OnAdjust = null; Add("E", "A"); };
+
+            Set("A", 1);
+
+            Assert.Equal(new[] { "A.FirstChange by A", "B.Adjust by A", "E.Adjust by A" }, _log);
+        }
+
+        [Fact]
         public void AResolveWithoutInstigatorAdjustsEveryRuleAfterADeferral()
         {
             Add("B", "A");
