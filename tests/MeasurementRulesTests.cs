@@ -25,6 +25,8 @@ namespace Xsa.Tests
 
             public BlockingMeasurement(IApplication app) : base("Blocking", app, false, new MeasConfig()) { }
 
+            public MeasStateMachine Machine { get { return StateMachine; } }
+
             protected override void OnSetup() { }
             protected override void OnProcessResults() { }
 
@@ -40,14 +42,21 @@ namespace Xsa.Tests
             }
         }
 
-        [Fact]
-        public void AbortDuringAcquisitionEndsIdleAfterTheAcquisitionHook()
+        /// <summary>A blocking measurement added to the program's application and started, measuring single.</summary>
+        private static BlockingMeasurement StartBlocking(Instrument instrument)
         {
-            Instrument instrument = Program.Setup(null, new StringWriter());
             BlockingMeasurement blocking = new BlockingMeasurement(instrument.Application);
             instrument.Application.AddMeasurement(blocking);
             instrument.Execute(":INIT:CONT OFF");
             blocking.Start();
+            return blocking;
+        }
+
+        [Fact]
+        public void AbortDuringAcquisitionEndsIdleAfterTheAcquisitionHook()
+        {
+            Instrument instrument = Program.Setup(null, new StringWriter());
+            BlockingMeasurement blocking = StartBlocking(instrument);
             blocking.InitiateMeasurement();
             Assert.True(blocking.InAcquisition.Wait(5000));
 
@@ -62,6 +71,32 @@ namespace Xsa.Tests
             Assert.True(SpinWait.SpinUntil(() => blocking.MeasState == "Idle", 5000));
             Assert.Equal(MeasStateMachine.MeasState.Acquisition, blocking.Aborted);
             Assert.Equal(1, blocking.AcquisitionsAborted);
+            blocking.Stop();
+            instrument.Application.CurrentMeasurement.Stop();
+        }
+
+        [Fact]
+        public void ForcedRestartWhileIdleWaitsForTheMeasurementLockBeforeTheStateLock()
+        {
+            Instrument instrument = Program.Setup(null, new StringWriter());
+            BlockingMeasurement blocking = StartBlocking(instrument);
+            blocking.Release.Set();
+            Thread restart = new Thread(() => blocking.AbortAndRestart(true));
+
+            // Reprocess and a change of the average number hold the measurement lock, then take the state lock.
+            lock (blocking.Machine.MrfLock)
+            {
+                restart.Start();
+                Assert.True(SpinWait.SpinUntil(() => blocking.LastControlEvent == MeasControlEv.AbortMeas, 5000));
+                Thread.Sleep(100);
+                Thread query = new Thread(() => { bool idle = blocking.Machine.IsIdle; });
+                query.Start();
+                Assert.True(query.Join(2000));
+            }
+
+            Assert.True(restart.Join(5000));
+            Assert.True(blocking.WaitMeasureDone(5000));
+            Assert.True(blocking.InAcquisition.IsSet);
             blocking.Stop();
             instrument.Application.CurrentMeasurement.Stop();
         }

@@ -744,19 +744,22 @@ namespace Agilent.SA.StateMachine
         /// </summary>
         public virtual void SignalAbortAndRestart(bool forceRestart)
         {
-            lock (_synchRoot)
+            lock (MrfLock)
             {
-                IsDirty = true;
-                if (_currentState != MeasState.Idle
-                    && _currentState != MeasState.MeasOff)
+                lock (_synchRoot)
                 {
-                    if (!ContinuousMode)
-                        _restartPending = true;
-                    SignalAbortMeas();
-                }
-                else if(forceRestart)
-                {
-                    SignalInitiateMeas();
+                    IsDirty = true;
+                    if (_currentState != MeasState.Idle
+                        && _currentState != MeasState.MeasOff)
+                    {
+                        if (!ContinuousMode)
+                            _restartPending = true;
+                        SignalAbortMeas();
+                    }
+                    else if(forceRestart)
+                    {
+                        SignalInitiateMeas();
+                    }
                 }
             }
         }
