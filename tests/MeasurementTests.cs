@@ -126,6 +126,8 @@ namespace Xsa.Tests
             Assert.Equal("-100,-19.999999956570552,-100", Query(":CALC:DATA1:COMP? BLOC,332,3"));
             Assert.Equal("2,-19.999999956570552,999000000,-34.999998626640483,1500000000", Query(":CALC:DATA1:PEAKs? -60,3"));
             Assert.Equal("1,-19.999999956570552,999000000", Query(":CALC:DATA1:PEAK? -30,3"));
+            // A negative excursion lets a peak at or below the threshold in; sorted by amplitude, it goes after the others.
+            Assert.Equal("2,-19.999999956570552,999000000,-34.999998626640483,1500000000", Query(":CALC:DATA1:PEAK? -34,-2,AMPLitude"));
             Assert.Equal("0", Query(":CALCulate:CLIMits:FAIL?"));
         }
 

@@ -363,7 +363,7 @@ namespace Agilent.SA.Application
             if (peakOrder == (int)CalcDataPeakType.Amplitude)
             {
                 insertPosition = 1;
-                while (peakValue <= peaksList[insertPosition])
+                while (insertPosition < 2 * (int)peaksList[0] + 1 && peakValue <= peaksList[insertPosition])
                 {
                     insertPosition += 2;
                 }
