@@ -305,6 +305,8 @@ namespace Agilent.SA.StateMachine
             {
                 lock (_synchRoot)
                 {
+                    if (StateMachineProcessor == null)
+                        return false;
                     lock (StateMachineProcessor.JobQueue.SyncRoot)
                     {
                         return _currentState == MeasState.Idle
