@@ -38,6 +38,7 @@ namespace Agilent.SA.Application
         private DataSerializerDictionary _dataSerializers;
         private long _acquisitionsCompleted;
         private long _acquisitionsAborted;
+        private long _stepsFailed;
         private bool _started;
 
         #endregion
@@ -83,9 +84,13 @@ namespace Agilent.SA.Application
             ViewAdapter = new MeasurementViewAdapter(this);
         }
 
-        /// <summary>Runs one step of the measurement on the state machine's thread, then signals it complete.</summary>
+        /// <summary>
+        /// Runs one step of the measurement on the state machine's thread, then signals it complete. A step that throws
+        /// posts its error and aborts the measurement instead; a failed abort step still completes the abort.
+        /// </summary>
         private void RunStep(Action step, Action complete, MeasStateMachine.MeasState state)
         {
+            bool failed = false;
             try
             {
                 step();
@@ -93,6 +98,13 @@ namespace Agilent.SA.Application
             catch (Exception e)
             {
                 AssertUtil.DebugAssert("MeasurementBase." + state, false, "Measurement step failed", e.Message, e);
+                failed = state != MeasStateMachine.MeasState.Abort;
+                Keysight.Ccl.Api.InstrumentException error = e as Keysight.Ccl.Api.InstrumentException;
+                IMessageService messages = InstrumentServiceProvider.GetService<IMessageService>();
+                if (messages != null)
+                {
+                    messages.PostErrorMsg(error != null ? error.StatusNumber : Keysight.Ccl.Api.ScpiStatusNumber.ExecutionError, e.Message);
+                }
             }
             finally
             {
@@ -100,7 +112,19 @@ namespace Agilent.SA.Application
                 {
                     _lastState = state;
                 }
-                complete();
+                if (failed)
+                {
+                    _stateMachine.SignalAbortMeas();
+                    lock (_completedLock)
+                    {
+                        _stepsFailed++;
+                        Monitor.PulseAll(_completedLock);
+                    }
+                }
+                else
+                {
+                    complete();
+                }
             }
         }
 
@@ -310,7 +334,7 @@ namespace Agilent.SA.Application
 
         /// <summary>
         /// Waits until a single measurement is idle again, or, in continuous mode, until the measurement in
-        /// progress completes. False on timeout.
+        /// progress completes or fails. False on timeout.
         /// </summary>
         public bool WaitMeasureDone(int msTimeout)
         {
@@ -321,10 +345,10 @@ namespace Agilent.SA.Application
             Stopwatch watch = Stopwatch.StartNew();
             lock (_completedLock)
             {
-                long completed = _acquisitionsCompleted;
+                long completed = _acquisitionsCompleted + _stepsFailed;
                 while (true)
                 {
-                    if (_stateMachine.ContinuousMode ? _acquisitionsCompleted > completed : _stateMachine.IsIdle)
+                    if (_stateMachine.ContinuousMode ? _acquisitionsCompleted + _stepsFailed > completed : _stateMachine.IsIdle)
                     {
                         return true;
                     }
