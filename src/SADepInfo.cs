@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
 using Agilent.SA.InstInterfaces;
@@ -125,6 +126,7 @@ namespace Common.DR
 		#region Fields
 		protected IDataDictionary _data;
 		protected IParameter _externalObj;
+		private readonly List<IParameter> _parms = new List<IParameter>();
 		#endregion
 
 		#region Inheritance
@@ -169,7 +171,10 @@ namespace Common.DR
 				var p = dict[param] as IParameter;
 
                 if (p != null)
+                {
                     p.ValueChanged += OnChanged;
+                    _parms.Add(p);
+                }
 			}
 		}
 		#endregion 
@@ -187,6 +192,8 @@ namespace Common.DR
                 _externalObj.DataTouched -= OnChanged;
                 _externalObj.ValueChanged -= OnChanged;
 			}
+			foreach (var p in _parms)
+				p.ValueChanged -= OnChanged;
 		}
         #endregion
 
@@ -197,12 +204,18 @@ namespace Common.DR
             get { return _externalObj; }
             set
             {
-                _externalObj.ValueChanged -= OnChanged; // Disconnect from the old object, regardless of what it is
-                _externalObj.DataTouched -= OnChanged;
+                if (_externalObj != null)
+                {
+                    _externalObj.ValueChanged -= OnChanged; // Disconnect from the old object, regardless of what it is
+                    _externalObj.DataTouched -= OnChanged;
+                }
 
                 _externalObj = value;
-                _externalObj.ValueChanged += OnChanged; // Append the new object, regardless of what it is
-                _externalObj.DataTouched += OnChanged;
+                if (_externalObj != null)
+                {
+                    _externalObj.ValueChanged += OnChanged; // Append the new object, regardless of what it is
+                    _externalObj.DataTouched += OnChanged;
+                }
             }
         }
         #endregion
@@ -764,6 +777,16 @@ namespace Common.DR
             if (IsThisMeasActive(_meas))
             {
                 OnChanged(this, null);
+            }
+        }
+
+        public override void DisconnectEvents()
+        {
+            var notifier = InstrumentServiceProvider.GetService<IModeMeasSwitchNotifier>();
+            if (notifier != null)
+            {
+                notifier.RemoveListener(NotificationCategory.MeasurementActivated, OnModeMeasSwitched);
+                notifier.RemoveListener(NotificationCategory.MeasurementDeactivated, OnModeMeasSwitched);
             }
         }
     }

@@ -197,6 +197,7 @@ namespace Agilent.SA.InstInterfaces
     public interface IModeMeasSwitchNotifier
     {
         void AddListener(NotificationCategory category, Action listener);
+        void RemoveListener(NotificationCategory category, Action listener);
     }
 }
 
