@@ -305,6 +305,8 @@ namespace Agilent.SA.StateMachine
             {
                 lock (_synchRoot)
                 {
+                    if (StateMachineProcessor == null)
+                        return false;
                     lock (StateMachineProcessor.JobQueue.SyncRoot)
                     {
                         return _currentState == MeasState.Idle
@@ -744,19 +746,22 @@ namespace Agilent.SA.StateMachine
         /// </summary>
         public virtual void SignalAbortAndRestart(bool forceRestart)
         {
-            lock (_synchRoot)
+            lock (MrfLock)
             {
-                IsDirty = true;
-                if (_currentState != MeasState.Idle
-                    && _currentState != MeasState.MeasOff)
+                lock (_synchRoot)
                 {
-                    if (!ContinuousMode)
-                        _restartPending = true;
-                    SignalAbortMeas();
-                }
-                else if(forceRestart)
-                {
-                    SignalInitiateMeas();
+                    IsDirty = true;
+                    if (_currentState != MeasState.Idle
+                        && _currentState != MeasState.MeasOff)
+                    {
+                        if (!ContinuousMode)
+                            _restartPending = true;
+                        SignalAbortMeas();
+                    }
+                    else if(forceRestart)
+                    {
+                        SignalInitiateMeas();
+                    }
                 }
             }
         }
