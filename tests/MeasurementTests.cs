@@ -141,6 +141,11 @@ namespace Xsa.Tests
             _instrument.Execute(":FORM:BORD SWAP");
             Assert.Equal(new byte[] { 0, 0, 0xA0, 0xC1 }, Query(":CALC:DATA1:COMP? BLOC,333,1").Substring(3).Select(c => (byte)c).ToArray());
 
+            _instrument.Execute(":FORM REAL,64");
+            block = Query(":CALC:DATA1:COMP? BLOC,333,1");
+            Assert.Equal("#18", block.Substring(0, 3));
+            Assert.Equal(-19.999999956570552, BitConverter.ToDouble(block.Substring(3).Select(c => (byte)c).ToArray(), 0));
+
             _instrument.Execute(":FORM:BORD NORM;:FORM ASCii");
             Assert.Equal("-19.999999956570552", Query(":CALC:DATA1:COMP? BLOC,333,1"));
         }

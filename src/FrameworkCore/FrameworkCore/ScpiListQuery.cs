@@ -84,12 +84,12 @@ namespace Agilent.SA.Application
                     ListQueryParameter.BlockElementType = typeof(byte);
                     break;
                 case Agilent.SA.Types.DataFormatType.Real32:
-                case Agilent.SA.Types.DataFormatType.Real64:
                     ListQueryParameter.EnableAsciiListInput = false;
                     ListQueryParameter.EnableBlockInput = true;
                     ListQueryParameter.OutputFormat = ListResponseFormat.Ieee488ListWithProlog;
                     ListQueryParameter.BlockElementType = typeof(float);
                     break;
+                case Agilent.SA.Types.DataFormatType.Real64:
                 case Agilent.SA.Types.DataFormatType.Real64STupleWithOutCountIndex:
                     ListQueryParameter.EnableAsciiListInput = false;
                     ListQueryParameter.EnableBlockInput = true;
