@@ -155,8 +155,8 @@ namespace Xsa.Tests
         {
             MeasureOnce();
             IEnumParameter optimize = Current.DataDictionary.SafeGet<IEnumParameter>("Optimize Mechanical Atten Range");
-            _instrument.Execute("[:SENSe]:POWer:RANGe:OPTimize IMMediate");
-            Assert.Equal(PowRfRangeOptCommandType.Nothing, optimize.Value);
+            _instrument.Execute(":SENSe:POWer:RANGe:OPTimize IMMediate");
+            Assert.Equal(PowRfRangeOptCommandType.Atten, optimize.Value);
             _instrument.Execute(":POW:RANG:OPT:TYPE ELEC");
             Assert.Equal("ELEC", Query(":POW:RANG:OPT:TYPE?"));
 

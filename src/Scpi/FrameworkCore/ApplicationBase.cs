@@ -1975,7 +1975,7 @@ namespace Agilent.SA.Application
 
                 if (etenAtten != null)
                 {
-                    etenAtten.Value = PowRfRangeOptCommandType.Nothing;
+                    etenAtten.Value = type;
                 }
             }
 
