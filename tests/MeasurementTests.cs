@@ -5,6 +5,7 @@ using System.Threading;
 using Agilent.SA.Application;
 using Agilent.SA.InstInterfaces;
 using Agilent.SA.Types;
+using Keysight.Ccl.Api.UI.Scpi;
 using Keysight.SA.Data;
 using Xsa.Host;
 using Xunit;
@@ -148,6 +149,22 @@ namespace Xsa.Tests
 
             _instrument.Execute(":FORM:BORD NORM;:FORM ASCii");
             Assert.Equal("-19.999999956570552", Query(":CALC:DATA1:COMP? BLOC,333,1"));
+        }
+
+        [Fact]
+        public void FormatDataReachesATreeWithoutAFormatNode()
+        {
+            XsaApplication app = new XsaApplication { Name = "SA2" };
+            InstrumentServiceProvider.GetService<ISystemDataService>().DataDictionary.Add(app.Name, app.DataDictionary);
+            app.Initialize(new ApplicationInfo(app.Name, "SA"), null);
+            ParameterSchema.Default.Fill("application", app.DataDictionary);
+            app.ScpiExtender.ScpiTable.Remove(app.DataDictionary["ByteOrder"]);
+            ScpiTree tree = new ScpiTree();
+            ((IHostedApplication)app).CreateScpi(tree);
+
+            new ScpiParser(tree).Execute(":FORM REAL,64");
+
+            Assert.Equal(DataFormatType.Real64, app.DataDictionary.SafeGet<IEnumParameter>("FormatData").Value);
         }
 
         [Fact]

@@ -3132,7 +3132,7 @@ namespace Agilent.SA.Application
             if (null == formatNode)
             {
                 // MAC doesn't have :FORMat:DATA, so it needs to be added for VXTA
-                formatNode = new ScpiNode("FORMat", (ScpiParameter)null);
+                formatNode = this._scpiTree.AddNodeToRoot(new ScpiNode("FORMat", (ScpiParameter)null));
             }
 
             formatNode.AddChild(traceNode);
