@@ -1,8 +1,11 @@
+using System;
 using System.Collections;
 using System.IO;
 using System.Linq;
 using Agilent.SA.InstInterfaces;
 using Agilent.SA.PlatformDatabase;
+using Keysight.Ccl.Api.UI.Scpi;
+using Keysight.Ccl.Api.UI.UIAdapters;
 using Xunit;
 
 // The program's services are process-wide, so tests run one at a time.
@@ -47,6 +50,37 @@ namespace Xsa.Tests
             system.SafeGet<Hashtable>("PlatformDatabase")["IsEmbeddedMpa"] = true;
 
             Assert.Equal(true, InstrumentServiceProvider.GetService<IPlatformDatabase>()["IsEmbeddedMpa"]);
+        }
+
+        private class FeatureBuilder : Keysight.Ccl.Api.ApplicationFramework.FeatureScpiBuilder
+        {
+            public FeatureBuilder(ScpiTree tree)
+                : base(tree, null)
+            {
+            }
+
+            public void Add(string scpiCommand, Action action)
+            {
+                AddSimpleParameterlessCommand(scpiCommand, new CommandUIAction(action));
+            }
+        }
+
+        [Fact]
+        public void FeatureCommandsHangBelowTheirAnchorsWithAliasesOrALeadingColon()
+        {
+            StringWriter output = new StringWriter();
+            Xsa.Host.Instrument instrument = Xsa.Host.Program.Setup(null, output);
+            FeatureBuilder builder = new FeatureBuilder(instrument.Tree);
+            int runs = 0;
+
+            builder.Add(":TESTa", () => runs++);
+            builder.Add("CALCulate|CALC2:FIRSt", () => runs++);
+            builder.Add("FEATure|FEAT2|FEAT3:LEVel|LEV2:ONE", () => runs++);
+            builder.Add("FEATure|FEAT2|FEAT3:LEVel|LEV2:TWO", () => runs++);
+            instrument.Execute(":TEST;:CALC:FIRS;:FEAT3:LEV:ONE;:FEAT:LEV2:TWO");
+
+            Assert.Empty(output.Errors());
+            Assert.Equal(4, runs);
         }
 
         [Fact]

@@ -45,7 +45,7 @@ namespace Keysight.Ccl.Api.ApplicationFramework
                     {
                         if (s.Substring(idx, s.Length - idx - 1).Contains("|"))
                         {
-                            s = s.Split(new[] { '|' })[0];
+                            s = GetAnchorStr(s.Substring(0, s.IndexOf('|', idx)));
                         }
                         else
                         {
@@ -56,13 +56,17 @@ namespace Keysight.Ccl.Api.ApplicationFramework
                     {
                         if (s.Substring(idx + 1, s.Length - idx - 1).Contains("|"))
                         {
-                            s = s.Split(new[] { '|' })[0];
+                            s = GetAnchorStr(s.Substring(0, s.IndexOf('|', idx)));
                         }
                         else
                         {
                             s = GetAnchorStr(s);
                         }
                     }
+                }
+                else
+                {
+                    s = s.Split(new[] { '|' })[0];
                 }
             }
 
@@ -78,7 +82,10 @@ namespace Keysight.Ccl.Api.ApplicationFramework
             for (int k = 1; k < result.Length; k++)
             {
                 int index = result[k].IndexOfAny(new[] { '[', ':' });
-                s += result[k].Substring(index);
+                if (index >= 0)
+                {
+                    s += result[k].Substring(index);
+                }
             }
             return s;
         }
@@ -101,7 +108,7 @@ namespace Keysight.Ccl.Api.ApplicationFramework
                         }
                         return s.Substring(0, chIndex);
                     }
-                    return s.Substring(chIndex);
+                    return "";
                 }
                 return "";
             }
