@@ -248,6 +248,11 @@ namespace Keysight.Ccl.Api.SystemManagement.ScpiCommands
                         }
                     }
                 }
+                else
+                {
+                    // DHCP off: the adapter keeps its present address and mask, now as static ones.
+                    LanSubnetMask_Framework(GetSubnetMask(searchResult));
+                }
             }
         }
 
@@ -366,10 +371,11 @@ namespace Keysight.Ccl.Api.SystemManagement.ScpiCommands
 
         static string LanAddressQuery_Framework()
         {
-            ManagementObject searchResult = GetFirstNetworkObject();
-
-            if (searchResult != null)
-                return GetIPAddress(searchResult);
+            using (ManagementObject searchResult = GetFirstNetworkObject())
+            {
+                if (searchResult != null)
+                    return GetIPAddress(searchResult);
+            }
 
             throw new Keysight.Ccl.Api.InstrumentException(ScpiStatusNumber.SCPI_STATUSNUMBER_HARDWARE_MISSING, SystCommLanErrors.LanNoAdapter);
         }
@@ -402,10 +408,11 @@ namespace Keysight.Ccl.Api.SystemManagement.ScpiCommands
 
         private static string LanDefaultGatewayQuery_Framework()
         {
-            ManagementObject searchResult = GetFirstNetworkObject();
-
-            if (searchResult != null)
-                return GetDefaultGateway(searchResult);
+            using (ManagementObject searchResult = GetFirstNetworkObject())
+            {
+                if (searchResult != null)
+                    return GetDefaultGateway(searchResult);
+            }
 
             throw new Keysight.Ccl.Api.InstrumentException(ScpiStatusNumber.SCPI_STATUSNUMBER_HARDWARE_MISSING, SystCommLanErrors.LanNoAdapter);
         }
@@ -438,20 +445,22 @@ namespace Keysight.Ccl.Api.SystemManagement.ScpiCommands
 
         private static string LanSubnetMaskQuery_Framework()
         {
-            ManagementObject searchResult = GetFirstNetworkObject();
-
-            if (searchResult != null)
-                return GetSubnetMask(searchResult);
+            using (ManagementObject searchResult = GetFirstNetworkObject())
+            {
+                if (searchResult != null)
+                    return GetSubnetMask(searchResult);
+            }
 
             throw new Keysight.Ccl.Api.InstrumentException(ScpiStatusNumber.SCPI_STATUSNUMBER_HARDWARE_MISSING, SystCommLanErrors.LanNoAdapter);
         }
 
         private static string LanMacAddressQuery_Framework()
         {
-            ManagementObject searchResult = GetFirstNetworkObject();
-
-            if (searchResult != null)
-                return (string)searchResult["MACAddress"];
+            using (ManagementObject searchResult = GetFirstNetworkObject())
+            {
+                if (searchResult != null)
+                    return (string)searchResult["MACAddress"];
+            }
 
             throw new Keysight.Ccl.Api.InstrumentException(ScpiStatusNumber.SCPI_STATUSNUMBER_HARDWARE_MISSING, SystCommLanErrors.LanNoAdapter);
         }
@@ -460,11 +469,12 @@ namespace Keysight.Ccl.Api.SystemManagement.ScpiCommands
         {
             using (ManagementObjectSearcher moSearch = new ManagementObjectSearcher("SELECT * FROM Win32_NetworkAdapterConfiguration WHERE IPEnabled = 'TRUE'"))
             {
-                ManagementObjectCollection searchResults = moSearch.Get();
-
-                foreach (ManagementObject searchResult in searchResults)
+                using (ManagementObjectCollection searchResults = moSearch.Get())
                 {
-                    return searchResult;
+                    foreach (ManagementObject searchResult in searchResults)
+                    {
+                        return searchResult;
+                    }
                 }
             }
             return null;
