@@ -5,6 +5,7 @@ using System.Threading;
 using Agilent.SA.Application;
 using Agilent.SA.InstInterfaces;
 using Agilent.SA.Types;
+using Keysight.Ccl.Api.UI.Scpi;
 using Keysight.SA.Data;
 using Xsa.Host;
 using Xunit;
@@ -143,6 +144,11 @@ namespace Xsa.Tests
             _instrument.Execute(":FORM:BORD SWAP");
             Assert.Equal(new byte[] { 0, 0, 0xA0, 0xC1 }, Query(":CALC:DATA1:COMP? BLOC,333,1").Substring(3).Select(c => (byte)c).ToArray());
 
+            _instrument.Execute(":FORM REAL,64");
+            block = Query(":CALC:DATA1:COMP? BLOC,333,1");
+            Assert.Equal("#18", block.Substring(0, 3));
+            Assert.Equal(-19.999999956570552, BitConverter.ToDouble(block.Substring(3).Select(c => (byte)c).ToArray(), 0));
+
             _instrument.Execute(":FORM:BORD NORM;:FORM ASCii");
             Assert.Equal("-19.999999956570552", Query(":CALC:DATA1:COMP? BLOC,333,1"));
         }
@@ -159,12 +165,28 @@ namespace Xsa.Tests
         }
 
         [Fact]
+        public void FormatDataReachesATreeWithoutAFormatNode()
+        {
+            XsaApplication app = new XsaApplication { Name = "SA2" };
+            InstrumentServiceProvider.GetService<ISystemDataService>().DataDictionary.Add(app.Name, app.DataDictionary);
+            app.Initialize(new ApplicationInfo(app.Name, "SA"), null);
+            ParameterSchema.Default.Fill("application", app.DataDictionary);
+            app.ScpiExtender.ScpiTable.Remove(app.DataDictionary["ByteOrder"]);
+            ScpiTree tree = new ScpiTree();
+            ((IHostedApplication)app).CreateScpi(tree);
+
+            new ScpiParser(tree).Execute(":FORM REAL,64");
+
+            Assert.Equal(DataFormatType.Real64, app.DataDictionary.SafeGet<IEnumParameter>("FormatData").Value);
+        }
+
+        [Fact]
         public void PowerRangeOptimizeAndCoupleAll()
         {
             MeasureOnce();
             IEnumParameter optimize = Current.DataDictionary.SafeGet<IEnumParameter>("Optimize Mechanical Atten Range");
-            _instrument.Execute("[:SENSe]:POWer:RANGe:OPTimize IMMediate");
-            Assert.Equal(PowRfRangeOptCommandType.Nothing, optimize.Value);
+            _instrument.Execute(":SENSe:POWer:RANGe:OPTimize IMMediate");
+            Assert.Equal(PowRfRangeOptCommandType.Atten, optimize.Value);
             _instrument.Execute(":POW:RANG:OPT:TYPE ELEC");
             Assert.Equal("ELEC", Query(":POW:RANG:OPT:TYPE?"));
 
