@@ -61,6 +61,16 @@ namespace Xsa.Tests
             Assert.True(instrument.LifeCycle.IsExiting);
             Assert.True(instrument.HostUI.IsClosed);
         }
+
+        [Fact]
+        public void OneSetOfTheHostsSleepWaitEventReleasesOneWaitOnly()
+        {
+            Xsa.Host.Services.AutoResetEventSleepWait signal = new Xsa.Host.Services.AutoResetEventSleepWait(false);
+            signal.Set();
+
+            Assert.True(signal.WaitOne());
+            Assert.False(signal.WaitOne(0));
+        }
     }
 
     internal static class LineExtensions

@@ -14,6 +14,7 @@ namespace Xsa.Host.Services
     {
 
         private bool _signaled;                         // Used to track the state of the sync point.
+        private readonly object _syncRoot = new object(); // Guards the check and reset of _signaled.
         private const int _sleepPeriodMs = 500;         // The sleep period while waiting for a sync point to be signaled.
 
         //
@@ -56,7 +57,7 @@ namespace Xsa.Host.Services
         //
         public bool WaitOne()
         {
-            while (!_signaled)
+            while (!TryReset())
             {
                 // Sleep for the sleep period.
                 System.Threading.Thread.Sleep(_sleepPeriodMs); 
@@ -84,16 +85,26 @@ namespace Xsa.Host.Services
         public bool WaitOne(int millisecondsTimeout)
         {
             if (millisecondsTimeout < 0) throw new ArgumentOutOfRangeException("millisecondsTimeout (" + millisecondsTimeout + ") must be zero or positive.");
-            while ((millisecondsTimeout > 0) && (!_signaled))
+            while (!TryReset())
             {
+                if (millisecondsTimeout <= 0) return false;
                 // Sleep for the sleep period.
                 System.Threading.Thread.Sleep(_sleepPeriodMs);
                 millisecondsTimeout -= _sleepPeriodMs;
             }
-            if (!_signaled) return false; 
-            // Reset the state
-            _signaled = false;
             return true;
+        }
+
+        // Takes the signal, if set, and resets the state in one step, so that one Set releases one wait only.
+        private bool TryReset()
+        {
+            lock (_syncRoot)
+            {
+                if (!_signaled) return false;
+                // Reset the state
+                _signaled = false;
+                return true;
+            }
         }
     }
 }
