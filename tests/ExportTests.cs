@@ -97,6 +97,29 @@ namespace Xsa.Tests
             Assert.Equal("2000000000", (string)state.Elements("Item").Single(i => (string)i.Attribute("Key") == "Center Frequency").Attribute("Value"));
         }
 
+        [Fact]
+        public void TraceResultsTakeTheLocksInTheOrderOfAnExport()
+        {
+            TraceSerializerBase serializer = (TraceSerializerBase)_instrument.Application.FindDataSerializer(DataContainerType.Trace);
+            string results = null;
+            Thread reader = new Thread(() => results = serializer.GetResults(null, 1));
+            bool exportGetsTheDataLock;
+            lock (_measurement.DataDictionary.SyncRoot)
+            {
+                reader.Start();
+                Thread.Sleep(300);
+                exportGetsTheDataLock = Monitor.TryEnter(DataObject.SyncRoot, 2000);
+                if (exportGetsTheDataLock)
+                {
+                    Monitor.Exit(DataObject.SyncRoot);
+                }
+            }
+            reader.Join();
+
+            Assert.True(exportGetsTheDataLock);
+            Assert.StartsWith("Trace", results);
+        }
+
         private static readonly string[] ExportKeys = { "Center Frequency", "Span", "Start Frequency", "Stop Frequency", "Sweep Points" };
 
         [Fact]

@@ -58,21 +58,26 @@ namespace Agilent.SA.Application
                         System.Globalization.CultureInfo ci = System.Threading.Thread.CurrentThread.CurrentCulture;
                         System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
 
-                        if (Path.GetExtension(path) == ".csv")
+                        if (string.Equals(Path.GetExtension(path), ".csv", System.StringComparison.OrdinalIgnoreCase))
                         {
-                            using (StreamWriter tw = new StreamWriter(path, false))
+                            try
                             {
-                                if (_useCustomParams && _customParams != null)
+                                using (StreamWriter tw = new StreamWriter(path, false))
                                 {
-                                    ConstructCustomCsvResults(tw, _customParams);
-                                }
-                                else
-                                {
-                                    ConstructCsvResults(tw);
+                                    if (_useCustomParams && _customParams != null)
+                                    {
+                                        ConstructCustomCsvResults(tw, _customParams);
+                                    }
+                                    else
+                                    {
+                                        ConstructCsvResults(tw);
+                                    }
                                 }
                             }
-
-                            System.Threading.Thread.CurrentThread.CurrentCulture = ci;
+                            finally
+                            {
+                                System.Threading.Thread.CurrentThread.CurrentCulture = ci;
+                            }
                             return true;
 
                         }
@@ -118,9 +123,9 @@ namespace Agilent.SA.Application
 
         public string GetResults(string path, int index)
         {
-            lock (DataObject.SyncRoot)
+            lock (_measSyncRoot)
             {
-                lock (_measSyncRoot)
+                lock (DataObject.SyncRoot)
                 {
                     ClearMeasResult();
                     AddResults(path, index);
