@@ -327,5 +327,20 @@ namespace Xsa.Tests
             Set("ExtMixIFType", Agilent.Physics.IFTypes.Wide);
             Assert.Equal(Agilent.Physics.IFTypes.Wide, properties.MixerSetupIFType);
         }
+
+        [Fact]
+        public void SystemIOPropertiesAskedForBeforeTheSystemDataServiceAreCreatedOnceItIsThere()
+        {
+            Set("Analog Out", AnalogOutMode.ScreenVideo);
+            ISystemDataService systemData = InstrumentServiceProvider.GetService<ISystemDataService>();
+            InstrumentServiceProvider.AddService<ISystemDataService>(null);
+            StaticResetHandler.ResetAll();
+
+            SystemInputOutputPropertiesMaster.RegisterWithMAC();
+            InstrumentServiceProvider.AddService(systemData);
+
+            Assert.Equal(AnalogOutMode.ScreenVideo, SystemInputOutputPropertiesMaster.Instance.AnalogOut);
+            Assert.Same(SystemInputOutputPropertiesMaster.Instance, SAInputOutputCurrentProxy.SystemCurrentPropertyValues);
+        }
     }
 }

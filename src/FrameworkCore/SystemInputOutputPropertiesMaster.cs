@@ -65,7 +65,8 @@ namespace Agilent.SA.Application
 
         /// <summary>
         /// Call this method to create the singleton instance of this class
-        ///  and register it, so that Instance will no longer return null.
+        ///  and register it, so that Instance will no longer return null
+        ///  (once the system data service is registered).
         /// </summary>
         public static void RegisterWithMAC()
         {
@@ -81,9 +82,10 @@ namespace Agilent.SA.Application
             if (_theInstance != null)
                 return;// instance was already created
 
-            _theInstance = new SystemInputOutputPropertiesMaster();
+            if (!CacheSystemParameters())
+                return;// no system data service yet; a later call creates the instance
 
-            CacheSystemParameters();
+            _theInstance = new SystemInputOutputPropertiesMaster();
 
             // Read-only parameters are subscribed here.
             // R/W parameters are subscribed here, so our shadows
