@@ -19,8 +19,9 @@ namespace Agilent.SA.Application
                 return null;
             if (standardPath == _currentStandardPath)
                 return _currentStandardData;
+            _currentStandardData = Serialize.SerializeService.Recall(standardPath);
             _currentStandardPath = standardPath;
-            return _currentStandardData = Serialize.SerializeService.Recall(standardPath);
+            return _currentStandardData;
         }
         public static Hashtable LoadStandardData(MeasurementBase meas)
         {
