@@ -96,13 +96,13 @@ namespace Agilent.SA.Application
                 AddResults();
                 if (CheckResultsList())
                 {
-                    if (System.IO.Path.GetExtension(path) == ".xml")
+                    if (string.Equals(System.IO.Path.GetExtension(path), ".xml", System.StringComparison.OrdinalIgnoreCase))
                     {
                         Hashtable data = DataDictionary.GetDataCollection(_dataDictionary, _keys);
                         SerializeService.Save(data, path, FileType.Xml);
                         fileExported = true;
                     }
-                    else if (System.IO.Path.GetExtension(path) == ".csv")
+                    else if (string.Equals(System.IO.Path.GetExtension(path), ".csv", System.StringComparison.OrdinalIgnoreCase))
                     {
                         using (StreamWriter sw = new StreamWriter(path, false))
                         {
