@@ -96,6 +96,10 @@ namespace Xsa.Host
                 : type == "list" ? new ListParameterArray(size)
                 : new ParameterArray(size, () => CreateParameter(type, enumType));
             array.Key = row[1];
+            if (row.Length > 7 && row[7].Length > 0)
+            {
+                array.SaveRecallType = (int)Enum.Parse(typeof(Agilent.SA.Serialize.SaveRecallType), row[7].Replace('|', ','));
+            }
             foreach (IParameter element in array)
             {
                 SetLimits(element, row);
