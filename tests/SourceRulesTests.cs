@@ -99,6 +99,13 @@ namespace Xsa.Tests
             Set("SourceFreqOffsetState", true);
             Assert.Equal(-0.5e6, (double)this["SourceFreqOffset"].Value, 3);
             Assert.Equal(10e6, (double)this["SourceStartFrequency"].Value, 3);
+
+            Set("SourceFreqOffset", -25e6);
+            Assert.Equal(-0.5e6, (double)this["SourceFreqOffset"].Value, 3);
+
+            Set("SourceFreqOffsetState", false);
+            Set("SourceFreqMultiDenominator", 100);
+            Assert.Equal(10, this["SourceFreqMultiDenominator"].Value);
         }
 
         [Fact]

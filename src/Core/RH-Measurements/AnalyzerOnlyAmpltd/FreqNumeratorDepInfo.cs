@@ -55,6 +55,7 @@ namespace Agilent.SA.Measurements
                 _clipMessage.Value = true;
             }
 
+            sf2 = EscUtils.CalcSourceFreq(_stopFreq.Value, _freqNumerator.Value, _freqDenominator.Value, sfo);
             if (sf2 < _escMinFreq.Value)
             {
                 _freqNumerator.Value = (int)Math.Ceiling((_escMinFreq.Value - sfo) * _freqDenominator.Value / _stopFreq.Value);

@@ -52,6 +52,7 @@ namespace Agilent.SA.Measurements
                 _clipMessage.Value = true;
             }
 
+            sf2 = EscUtils.CalcSourceFreq(_stopFreq.Value, _freqNumerator.Value, _freqDenominator.Value, _sourceFreqOffset.Value);
             if (sf2 < _escMinFreq.Value)
             {
                 _sourceFreqOffset.Value = _escMinFreq.Value - _stopFreq.Value * _freqNumerator.Value / _freqDenominator.Value;

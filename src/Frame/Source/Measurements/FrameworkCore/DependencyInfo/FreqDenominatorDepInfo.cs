@@ -58,6 +58,7 @@ namespace Agilent.SA.Measurements
                 _clipMessage.Value = true;
             }
 
+            resultStop = EscUtils.CalcSourceFreq(_stopFreq.Value, _freqNumerator.Value, _freqDenominator.Value, freqOffset);
             if (resultStop < _escMinFreq.Value)
             {
                 _freqDenominator.Value = (int)Math.Floor(_freqNumerator.Value * _stopFreq.Value / (_escMinFreq.Value - freqOffset));
