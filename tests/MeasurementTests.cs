@@ -162,6 +162,8 @@ namespace Xsa.Tests
             _instrument.Execute("*RST");
 
             Assert.Equal("ASC,8", Query(":FORM?"));
+            MeasureOnce();
+            Assert.Equal("-19.999999956570552", Query(":CALC:DATA1:COMP? BLOC,333,1"));
         }
 
         [Fact]

@@ -77,6 +77,7 @@ namespace Agilent.SA.Application
         {
             switch (formatType)
             {
+                case Agilent.SA.Types.DataFormatType.Full:
                 case Agilent.SA.Types.DataFormatType.Ascii:
                     ListQueryParameter.EnableAsciiListInput = true;
                     ListQueryParameter.EnableBlockInput = false;
