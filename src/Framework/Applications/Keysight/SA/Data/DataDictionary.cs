@@ -100,8 +100,6 @@ namespace Keysight.SA.Data
             {
                 Remove((string)key);
             }
-            _table.Clear();
-            _order.Clear();
         }
 
         public bool Contains(string key)
