@@ -86,7 +86,8 @@ namespace Agilent.SA.Application
 
         /// <summary>
         /// Runs one step of the measurement on the state machine's thread, then signals it complete. A step that throws
-        /// posts its error and aborts the measurement instead; a failed abort step still completes the abort.
+        /// posts its error and aborts the measurement instead; a failed abort step still completes the abort. A thread abort
+        /// ends the thread and is no failure of the step.
         /// </summary>
         private void RunStep(Action step, Action complete, MeasStateMachine.MeasState state)
         {
@@ -95,7 +96,7 @@ namespace Agilent.SA.Application
             {
                 step();
             }
-            catch (Exception e)
+            catch (Exception e) when (!(e is ThreadAbortException))
             {
                 AssertUtil.DebugAssert("MeasurementBase." + state, false, "Measurement step failed", e.Message, e);
                 failed = state != MeasStateMachine.MeasState.Abort;
