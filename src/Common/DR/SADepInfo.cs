@@ -34,7 +34,7 @@ namespace Common.DR
         /// </summary>
         protected DependencyResolveType ResolveType 
         {
-            get { return (DependencyResolveType) _dependencyResolver.ResolveType; }
+            get { return _dependencyResolver.ResolveType; }
         }
 
         /// <summary>
@@ -44,7 +44,7 @@ namespace Common.DR
         /// </summary>
         protected DependencyDeferType DeferType
         {
-            get { return (DependencyDeferType) _dependencyResolver.DeferType; }
+            get { return _dependencyResolver.DeferType; }
         }
         #endregion
     }
