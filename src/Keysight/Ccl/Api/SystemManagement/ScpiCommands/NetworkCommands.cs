@@ -230,11 +230,11 @@ namespace Keysight.Ccl.Api.SystemManagement.ScpiCommands
                 {
                     if (searchResult != null)
                     {
-                        uint ISCVersionResult = (uint)searchResult.InvokeMethod(c_enableDhcp, null);
+                        uint wmiResult = (uint)searchResult.InvokeMethod(c_enableDhcp, null);
 
-                        if (ISCVersionResult != 0)
+                        if (wmiResult != 0)
                         {
-                            throw new InstrumentException(ScpiStatusNumber.SCPI_STATUSNUMBER_CANNOT_EXECUTE, WmiErrorToCclCustomMessage(ISCVersionResult));
+                            throw new InstrumentException(ScpiStatusNumber.SCPI_STATUSNUMBER_CANNOT_EXECUTE, WmiErrorToCclCustomMessage(wmiResult));
                         }
                     }
                     else
@@ -319,11 +319,11 @@ namespace Keysight.Ccl.Api.SystemManagement.ScpiCommands
                         parameters["SubnetMask"] = new[] { GetSubnetMask(searchResult) };
                         using (ManagementBaseObject returnResult = searchResult.InvokeMethod(c_enableStatic, parameters, null))
                         {
-                            uint ISCVersionResult = (uint)returnResult["returnValue"];
+                            uint wmiResult = (uint)returnResult["returnValue"];
 
-                            if (ISCVersionResult != 0)
+                            if (wmiResult != 0)
                             {
-                                throw new InstrumentException(ScpiStatusNumber.SCPI_STATUSNUMBER_CANNOT_EXECUTE, WmiErrorToCclCustomMessage(ISCVersionResult));
+                                throw new InstrumentException(ScpiStatusNumber.SCPI_STATUSNUMBER_CANNOT_EXECUTE, WmiErrorToCclCustomMessage(wmiResult));
                             }
                         }
                     }
@@ -392,11 +392,11 @@ namespace Keysight.Ccl.Api.SystemManagement.ScpiCommands
                         parameters["GatewayCostMetric"] = new ushort[] { 1 };
                         using (ManagementBaseObject returnResult = searchResult.InvokeMethod(c_setGateways, parameters, null))
                         {
-                            uint ISCVersionResult = (uint)returnResult["returnValue"];
+                            uint wmiResult = (uint)returnResult["returnValue"];
 
-                            if (ISCVersionResult != 0)
+                            if (wmiResult != 0)
                             {
-                                throw new InstrumentException(ScpiStatusNumber.SCPI_STATUSNUMBER_CANNOT_EXECUTE, WmiErrorToCclCustomMessage(ISCVersionResult));
+                                throw new InstrumentException(ScpiStatusNumber.SCPI_STATUSNUMBER_CANNOT_EXECUTE, WmiErrorToCclCustomMessage(wmiResult));
                             }
                         }
                     }
@@ -429,11 +429,11 @@ namespace Keysight.Ccl.Api.SystemManagement.ScpiCommands
                         parameters["SubnetMask"] = new[] { mask };
                         using (ManagementBaseObject returnResult = searchResult.InvokeMethod(c_enableStatic, parameters, null))
                         {
-                            uint ISCVersionResult = (uint)returnResult["returnValue"];
+                            uint wmiResult = (uint)returnResult["returnValue"];
 
-                            if (ISCVersionResult != 0)
+                            if (wmiResult != 0)
                             {
-                                throw new InstrumentException(ScpiStatusNumber.SCPI_STATUSNUMBER_CANNOT_EXECUTE, WmiErrorToCclCustomMessage(ISCVersionResult));
+                                throw new InstrumentException(ScpiStatusNumber.SCPI_STATUSNUMBER_CANNOT_EXECUTE, WmiErrorToCclCustomMessage(wmiResult));
                             }
                         }
                     }
