@@ -28,7 +28,7 @@ namespace Agilent.SA.Types
 
 namespace Agilent.SA.Types
 {
-    // Input and output settings of the system dictionary. Where the first-commit files spell one setting
+    // Input and output settings of the system dictionary. Where the program's files spell one setting
     // in several ways, the spellings share a value.
     public enum AnalogOutMode { Off, ScreenVideo, LogVideo, LinVideo, DemodAudio }
 

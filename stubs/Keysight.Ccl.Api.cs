@@ -5,7 +5,7 @@ using System;
 namespace Keysight.Ccl.Api
 {
     /// <summary>
-    /// SCPI error numbers (SCPI-1999, chapter 21). The first-commit files use the member names of
+    /// SCPI error numbers (SCPI-1999, chapter 21). The program's files use the member names of
     /// several CCL generations, so several names share one number.
     /// </summary>
     public enum ScpiStatusNumber
