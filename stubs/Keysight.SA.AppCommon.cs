@@ -164,7 +164,7 @@ namespace Keysight.SA.AppCommon
             if (action != null)
             {
                 node.Command = new ScpiCommand(action.ScpiParameters,
-                    new CommandUIAction(action.CallbackDelegate, null, (IScpiSetting[])action.MethodParameters ?? new IScpiSetting[0]));
+                    new CommandUIAction(action.CallbackDelegate, null, action.MethodParameters ?? new IScpiSetting[0]));
                 node.CustomerVisible = action.CustomerVisible;
                 return;
             }
