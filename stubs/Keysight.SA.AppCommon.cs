@@ -80,14 +80,12 @@ namespace Keysight.SA.AppCommon
 
         public void SetArrayScpiCommand(IParameterArray obj, string node, bool useMinimumAsDefault)
         {
-            ScpiEntry entry = Entry(obj);
-            entry.Command = node;
+            Entry(obj).Command = node;
         }
 
         public void SetArrayScpiQuery(IParameterArray obj, string node, bool useMinimumAsDefault)
         {
-            ScpiEntry entry = Entry(obj);
-            entry.Query = node;
+            Entry(obj).Query = node;
         }
 
         public void SetArrayScpiAlias(IParameterArray obj, string node, bool isCommand, bool isQuery, bool useMinimumAsDefault)
