@@ -80,14 +80,12 @@ namespace Keysight.SA.AppCommon
 
         public void SetArrayScpiCommand(IParameterArray obj, string node, bool useMinimumAsDefault)
         {
-            ScpiEntry entry = Entry(obj);
-            entry.Command = node;
+            Entry(obj).Command = node;
         }
 
         public void SetArrayScpiQuery(IParameterArray obj, string node, bool useMinimumAsDefault)
         {
-            ScpiEntry entry = Entry(obj);
-            entry.Query = node;
+            Entry(obj).Query = node;
         }
 
         public void SetArrayScpiAlias(IParameterArray obj, string node, bool isCommand, bool isQuery, bool useMinimumAsDefault)
@@ -164,7 +162,7 @@ namespace Keysight.SA.AppCommon
             if (action != null)
             {
                 node.Command = new ScpiCommand(action.ScpiParameters,
-                    new CommandUIAction(action.CallbackDelegate, null, (IScpiSetting[])action.MethodParameters ?? new IScpiSetting[0]));
+                    new CommandUIAction(action.CallbackDelegate, null, action.MethodParameters ?? new IScpiSetting[0]));
                 node.CustomerVisible = action.CustomerVisible;
                 return;
             }
