@@ -1007,17 +1007,17 @@ namespace Agilent.SA.Application
 
         public virtual void RecallState(Hashtable data)
         {
-            RecallState((IDataDictionary) GetStateDictionary(), data);
+            RecallState(GetStateDictionary(), data);
         }
 
         public virtual bool SaveState(int flag, string path, FileType ftype)
         {
-            return SaveState((IDataDictionary)this.GetStateDictionary(), flag, path, ftype);
+            return SaveState(this.GetStateDictionary(), flag, path, ftype);
         }
 
         public virtual void SaveState(int flag, Stream stream, FileType ftype)
         {
-            SaveState((IDataDictionary) GetStateDictionary(), flag, stream, ftype);
+            SaveState(GetStateDictionary(), flag, stream, ftype);
         }
 
         protected virtual void RecallPonPersistents()
@@ -2364,7 +2364,7 @@ namespace Agilent.SA.Application
             if (!HasPrivateData)
                 return;
 
-            String privatedatafile = _saAppDataPath + @"\" + this.ApplicationInfo.ScpiName.ToString() + @".bin";
+            String privatedatafile = _saAppDataPath + @"\" + this.ApplicationInfo.ScpiName + @".bin";
             SerializeService.Save(_privateData, privatedatafile, FileType.Binary);
             _privateData.Clear();
         }
@@ -2377,7 +2377,7 @@ namespace Agilent.SA.Application
             if (!HasPrivateData)
                 return;
 
-            String privatedatafile = _saAppDataPath + @"\" + this.ApplicationInfo.ScpiName.ToString() + @".bin";
+            String privatedatafile = _saAppDataPath + @"\" + this.ApplicationInfo.ScpiName + @".bin";
             this._privateData = SerializeService.Recall(privatedatafile);
         }
 
@@ -3274,7 +3274,7 @@ namespace Agilent.SA.Application
         {
             if (CurrentMeasurement == null)
                 return;
-            IEnumParameter windowState = ((IDataContainer)this.CurrentMeasurement).DataDictionary["WindowState"] as IEnumParameter;
+            IEnumParameter windowState = this.CurrentMeasurement.DataDictionary["WindowState"] as IEnumParameter;
             windowState.Value = WindowState.Maximized;
         }
 
@@ -3285,7 +3285,7 @@ namespace Agilent.SA.Application
         {
             if (CurrentMeasurement == null)
                 return;
-            IEnumParameter windowState = ((IDataContainer)this.CurrentMeasurement).DataDictionary["WindowState"] as IEnumParameter;
+            IEnumParameter windowState = this.CurrentMeasurement.DataDictionary["WindowState"] as IEnumParameter;
             windowState.Value = WindowState.Normal;
         }
 
@@ -3298,7 +3298,7 @@ namespace Agilent.SA.Application
 
         public virtual IDataSerializer FindDataSerializer(DataContainerType type)
         {
-            IDataSerializer serializer = ((IDataSerializerContainer)this.CurrentMeasurement).FindDataSerializer(type);
+            IDataSerializer serializer = this.CurrentMeasurement.FindDataSerializer(type);
             if (serializer == null && DataSerializers.Contains(type))
                 serializer = DataSerializers[type];
             return serializer;

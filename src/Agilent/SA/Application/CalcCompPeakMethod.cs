@@ -44,7 +44,7 @@ namespace Agilent.SA.Application
             {
                 realTraceDataLength = traceDataLength / 2;
                 Soffset = (int)soffset;
-                Length = ((length <= realTraceDataLength - Soffset) ? (int)length : (int)(realTraceDataLength - Soffset));
+                Length = ((length <= realTraceDataLength - Soffset) ? (int)length : (realTraceDataLength - Soffset));
                 Roffset = roffset;
                 Rlimit = rlimit;
             }
@@ -90,7 +90,7 @@ namespace Agilent.SA.Application
                 Ndata = Rlimit;
             }
 
-            realTraceDataLength = (int)compType == (int)CalcDataCompressType.Block ? (int)(Ndata * Length) : Ndata;	// grand depth of data is dependant on the function generating it.
+            realTraceDataLength = compType == CalcDataCompressType.Block ? Ndata * Length : Ndata;	// grand depth of data is dependant on the function generating it.
             //  if this is a curve fit, determine length
 
             if (compType == CalcDataCompressType.Cfit)
@@ -103,7 +103,7 @@ namespace Agilent.SA.Application
             // Apply the block compression process (each block compressed block later)
 
             int nBK = 1;
-            if (((int)compType == (int)CalcDataCompressType.Block) ||
+            if ((compType == CalcDataCompressType.Block) ||
                (compType == CalcDataCompressType.Sample))
             {
                 if (isComplex | isPairData) nBK = 2; else nBK = 1; //to preserve complex and pair data, I and Q is processed as a set.
@@ -326,7 +326,7 @@ namespace Agilent.SA.Application
                         if (datum < peakValue - excursion)
                         {// stepped below excursion window
                             
-                            double peakLocValue = (double)peakLoc * xMagnifier; 
+                            double peakLocValue = peakLoc * xMagnifier; 
 
 							recordPeak(PeaksList,(int)peakType,peakValue,peakLocValue);
 

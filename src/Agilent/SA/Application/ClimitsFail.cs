@@ -22,7 +22,7 @@ namespace Agilent.SA.Application
         public CalcClimitsFail(ApplicationBase application)
         {
             this._application = application;
-            _data = ((IDataContainer)_application).DataDictionary;
+            _data = _application.DataDictionary;
         }
 
         public void InitializeDataObject()
@@ -43,9 +43,9 @@ namespace Agilent.SA.Application
             BooleanDataElement boolDataElement = (BooleanDataElement)_calcClimitsFailResult.DataElement.InnerDataElement;
             QueryUIAction calcClimitsFail = new QueryUIAction(new ListCalcClimitsFailQueryDelegate(ClimitsFailCommand), boolDataElement);
             ScpiParameter calcClimitsFailParam = new BoolParameter(boolDataElement);
-            ScpiQuery scpiQuery = new ScpiQuery((ScpiParameter[])null, calcClimitsFail, calcClimitsFailParam);
+            ScpiQuery scpiQuery = new ScpiQuery(null, calcClimitsFail, calcClimitsFailParam);
 
-            ScpiNode failSCPI = new ScpiNode("FAIL", (ScpiCommand)null, scpiQuery);
+            ScpiNode failSCPI = new ScpiNode("FAIL", null, scpiQuery);
 
             climitsNode.AddChild(failSCPI);
         }

@@ -43,15 +43,15 @@ namespace Agilent.SA.Application
         public virtual void ConnectScpi(Keysight.Ccl.Api.UI.Scpi.ScpiTree theTree)
         {
             //Create the measure node
-            ScpiNode node = ApplicationBase.FindOrCreateScpiNode(theTree.Root, "MEASure", (NumericSuffixDataElement)null);
+            ScpiNode node = ApplicationBase.FindOrCreateScpiNode(theTree.Root, "MEASure", null);
             node.AddChild(ScpiListQuery.CreateScpiNode(_nodeName, _isZeroBase, _maxSuffix, OnMeasureQuery));
 
             //Create the read node
-            node = ApplicationBase.FindOrCreateScpiNode(theTree.Root, "READ", (NumericSuffixDataElement)null);
+            node = ApplicationBase.FindOrCreateScpiNode(theTree.Root, "READ", null);
             node.AddChild(ScpiListQuery.CreateScpiNode(_nodeName, _isZeroBase, _maxSuffix, OnReadQuery));
 
             //Create the fetch node           
-            node = ApplicationBase.FindOrCreateScpiNode(theTree.Root, "FETCh", (NumericSuffixDataElement)null);
+            node = ApplicationBase.FindOrCreateScpiNode(theTree.Root, "FETCh", null);
             node.AddChild(ScpiListQuery.CreateScpiNode(_nodeName, _isZeroBase, _maxSuffix, OnFetchQuery));
         }
 

@@ -44,7 +44,7 @@ namespace Agilent.SA.Application
         /// <summary>
         /// Private constructor; use Instance to access the singleton.
         /// </summary>
-        private SystemInputOutputPropertiesMaster() : base((string)null)
+        private SystemInputOutputPropertiesMaster() : base(null)
         {
         }
 
