@@ -2788,14 +2788,14 @@ namespace Agilent.SA.Application
         {
             get
             {
-                this._rwlForState.AcquireReaderLock(-1);
+                this._rwlForState.AcquireReaderLock(Timeout.Infinite);
                 AppStateType returnstatus = this._appState;
                 this._rwlForState.ReleaseReaderLock();
                 return returnstatus;
             }
             protected set
             {
-                this._rwlForState.AcquireWriterLock(-1);
+                this._rwlForState.AcquireWriterLock(Timeout.Infinite);
                 this._appState = value;
                 this._rwlForState.ReleaseWriterLock();
             }
@@ -2805,14 +2805,14 @@ namespace Agilent.SA.Application
         {
             get
             {
-                this._rwlForState.AcquireReaderLock(-1);
+                this._rwlForState.AcquireReaderLock(Timeout.Infinite);
                 bool returnstatus = this._isStateRecalling;
                 this._rwlForState.ReleaseReaderLock();
                 return returnstatus;
             }
             protected set
             {
-                this._rwlForState.AcquireWriterLock(-1);
+                this._rwlForState.AcquireWriterLock(Timeout.Infinite);
                 this._isStateRecalling = value;
                 this._rwlForState.ReleaseWriterLock();
             }

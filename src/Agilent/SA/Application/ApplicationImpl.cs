@@ -140,7 +140,7 @@ namespace Agilent.SA.Application
             }
             else if (propName == ApplicationState && t == typeof(Hashtable))
             {
-                return (T)(object)_appDataDictionary.GetDataCollection(4);
+                return (T)(object)_appDataDictionary.GetDataCollection((int)SaveRecallType.State);
             }
             else if (t == typeof(Agilent.Instrument.Api.Measurement))
             {

@@ -20,7 +20,7 @@ namespace Agilent.SA.Application
         public TraceLevelEnumParam()
             : base(false, null)
         {
-            this.Members.Add(new EnumMemberInfo(TraceLevel.Error, "Error", null, "ERRor", 1));
+            this.Members.Add(new EnumMemberInfo(TraceLevel.Error, "Error", null, "ERRor", (int)TraceLevel.Error));
             this.Members.Add(new EnumMemberInfo(TraceLevel.Info, "Info", null, "INFo", (int)TraceLevel.Info));
             this.Members.Add(new EnumMemberInfo(TraceLevel.Off, "Off", null, "OFF", (int)TraceLevel.Off));
             this.Members.Add(new EnumMemberInfo(TraceLevel.Verbose, "Verbose", null, "VERBose", (int)TraceLevel.Verbose));
