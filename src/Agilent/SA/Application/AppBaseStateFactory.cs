@@ -37,8 +37,7 @@ namespace Agilent.SA.Application
             continuousModeParam.SaveRecallType = SaveRecallScope.SaveRecallAnswerFile;
             continuousModeParam.Value = true;
             continuousModeParam.WrapAround = true;
-            BooleanParameter cont = continuousModeParam;
-            this.Add(cont);
+            this.Add(continuousModeParam);
 
             #endregion Continuous
 
@@ -53,8 +52,7 @@ namespace Agilent.SA.Application
             activeParam.MaximumLength = 255;
             activeParam.SaveRecallType = SaveRecallScope.SaveRecallAnswerFile;
             activeParam.TrimWhitespace = true;
-            StringParameter act = activeParam;
-            this.Add(act);
+            this.Add(activeParam);
 
             #endregion Active Meas
 
@@ -65,8 +63,7 @@ namespace Agilent.SA.Application
             formatDataParam.Value = DataFormatType.Full;
             formatDataParam.DefaultValue = DataFormatType.Full;
             formatDataParam.SaveRecallType = SaveRecallScope.SaveRecallAnswerFile;
-            EnumParameter<DataFormatType> fd = formatDataParam;
-            this.Add(fd);
+            this.Add(formatDataParam);
 
             #endregion FormatData
 
@@ -76,10 +73,9 @@ namespace Agilent.SA.Application
             byteOrderParam.Key = "ByteOrder";
             byteOrderParam.DefaultValue = ByteOrderType.Normal;
             byteOrderParam.SaveRecallType = SaveRecallScope.SaveRecallAnswerFile;
-            EnumParameter<ByteOrderType> bo = byteOrderParam;
-            this.SetScpiCommand(bo, ":FORMat:BORDer");
-            ScpiListQuery.SetByteOrder(bo.Value);
-            this.Add(bo);
+            this.SetScpiCommand(byteOrderParam, ":FORMat:BORDer");
+            ScpiListQuery.SetByteOrder(byteOrderParam.Value);
+            this.Add(byteOrderParam);
 
             #endregion ByteOrder
 
@@ -89,22 +85,19 @@ namespace Agilent.SA.Application
             members.Add(new EnumMemberInfo(FormatType.Ascii, "ASCii"));
             members.Add(new EnumMemberInfo(FormatType.Integer, "INTeger"));
             members.Add(new EnumMemberInfo(FormatType.Real, "REAL"));
-            EnumMemberInfoHashtable formatDataMembers = members;
 
             EnumParameter<FormatType> formatDataTypeParam = new EnumParameter<FormatType>(false);
             formatDataTypeParam.Key = "FormatDataType";
-            formatDataTypeParam.Members = formatDataMembers;
+            formatDataTypeParam.Members = members;
             formatDataTypeParam.DefaultValue = FormatType.Ascii;
             formatDataTypeParam.SaveRecallType = SaveRecallScope.SaveRecallAnswerFile;
-            EnumParameter<FormatType> fdt = formatDataTypeParam;
-            this.Add(fdt);
+            this.Add(formatDataTypeParam);
 
             IntParameter formatDataBits = new IntParameter();
             formatDataBits.Key = "FormatDataBits";
             formatDataBits.DefaultValue = 8;
             formatDataBits.SaveRecallType = SaveRecallScope.SaveRecallAnswerFile;
-            IntParameter fdb = formatDataBits;
-            this.Add(fdb);
+            this.Add(formatDataBits);
 
             #endregion ":FORMat:DATA"
             #region adjust atten type
@@ -114,9 +107,8 @@ namespace Agilent.SA.Application
             adjAtten.Key = "Adjust Atten Type";
             adjAtten.Value = AdjustAttenType.Auto;
             adjAtten.SaveRecallType = SaveRecallScope.SaveRecallAnswerFile;
-            EnumParameter<AdjustAttenType> adjAttenType = adjAtten;
-            this.SetScpiCommand(adjAttenType, "[:SENSe]:POWer[:RF]:RANGe:OPTimize:TYPE");
-            this.Add(adjAttenType);
+            this.SetScpiCommand(adjAtten, "[:SENSe]:POWer[:RF]:RANGe:OPTimize:TYPE");
+            this.Add(adjAtten);
             #endregion
         }
     }
