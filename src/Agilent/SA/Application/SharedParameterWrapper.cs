@@ -146,7 +146,7 @@ namespace Agilent.SA.Application
                     "SharedParameterWrapper.CreateClone()",
                     false,
                     "failed to CreateClone",
-                    string.Format("Type={0}, Key={1}", ((object)obj).GetType().ToString(), ((ISetting)obj).Key),
+                    string.Format("Type={0}, Key={1}", obj.GetType().ToString(), ((ISetting)obj).Key),
                     ex);
             }
 

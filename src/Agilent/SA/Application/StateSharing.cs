@@ -223,7 +223,7 @@ namespace Agilent.SA.Application
             if (obj != null)// sharing obj
             {
                 // 2. & 3.
-                var appSharedParm = app.StateSharingManager.Add(obj as IParameter, key, info.ExclusionList);
+                var appSharedParm = app.StateSharingManager.Add(obj, key, info.ExclusionList);
 
                 // 1.
                 if (!string.IsNullOrWhiteSpace(info.ScpiString))// Add Scpi&Alias may accept all empty string for Alias , for example ""
@@ -341,7 +341,7 @@ namespace Agilent.SA.Application
             }
             else if (immediateAction != null)
             {
-                var appSharedActionParm = app.StateSharingManager.Add(immediateAction as ImmediateAction, key, info.ScpiString);
+                var appSharedActionParm = app.StateSharingManager.Add(immediateAction, key, info.ScpiString);
 
                 // register the scpi command ("ScpiParameters") onto SCPI command registry.
                 app.ScpiExtender.SetImmediateActionCommand(appSharedActionParm, info.ScpiString);

@@ -227,7 +227,7 @@ namespace Agilent.SA.Application
         {
             double[] results = new double[points];
 
-            double increment = (double)span / (points - 1);
+            double increment = span / (points - 1);
             double start = center - span / 2;
 
             for (int idx = 0; idx < points - 1; ++idx)

@@ -127,9 +127,8 @@ namespace Agilent.SA.Measurements
             // special case: clear all bits first to prevent republish if necessary.
             ForceFalse();
 
-            foreach (var key in statusBitsTable.Keys)
+            foreach (var bit in statusBitsTable.Keys)
             {
-                var bit = (key as StatusBit);
                 if (StateTable.ContainsKey(bit))
                 {
                     var state = StateTable[bit];

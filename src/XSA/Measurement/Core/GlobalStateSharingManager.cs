@@ -53,7 +53,7 @@ namespace Xsa.Measurement.Core
             if (!_enabled)
                 return;
 
-            IDataDictionary dataDict =((IDataContainer)_app).DataDictionary ;
+            IDataDictionary dataDict =_app.DataDictionary ;
             if (dataDict == null)
                 return;
             CopyGlobalParmsToAppParms(dataDict);
@@ -72,7 +72,7 @@ namespace Xsa.Measurement.Core
             if (!_enabled)
                 return;
 
-            IDataDictionary dataDict = ((IDataContainer)_app).DataDictionary ;
+            IDataDictionary dataDict = _app.DataDictionary ;
             if (dataDict == null)
                 return;
             if (_traceSwitch.Level >= TraceLevel.Verbose)
@@ -259,7 +259,7 @@ namespace Xsa.Measurement.Core
 
         private static void DebugPrint(string category, Agilent.SA.Application.IApplication app)
         {
-            IDataDictionary appData = ((IDataContainer)app).DataDictionary;
+            IDataDictionary appData = app.DataDictionary;
             
             string[] fName = new string[3] { "Center Frequency UI", "Center Frequency", "Frequency Offset" };
             foreach (string name in fName)
@@ -271,9 +271,9 @@ namespace Xsa.Measurement.Core
                     if (typeof(InputFreqSetParameter).IsAssignableFrom(dataObjType))
                     {
                         InputFreqSetParameter appCenterFrequency = appData.SafeGet<InputFreqSetParameter>(name);
-                        foreach (SignalInput key in ((FrequencySetParameter)appCenterFrequency ).GetKeys())
+                        foreach (SignalInput key in appCenterFrequency.GetKeys())
                         {
-                            double val = ((IFrequencyParameter)((FrequencySetParameter)appCenterFrequency).GetFreqParm(key)).Value ;
+                            double val = appCenterFrequency.GetFreqParm(key).Value ;
                         }
                     }
                     else if (typeof(IFrequencyParameter).IsAssignableFrom(dataObjType))
