@@ -46,15 +46,15 @@ namespace Agilent.SA.Measurements
         /// </param>
         public AnalogOutConflictDepInfo(IMeasurement meas, ActionEngine engine, Type[] additionalSuperiors)
             : base(
-                 ((IDataContainer)meas).DataDictionary["Analog Out Conflict"],
-                                  ((IDataContainer)meas).DataDictionary,
+                 meas.DataDictionary["Analog Out Conflict"],
+                                  meas.DataDictionary,
                                   DependencyInfo.GenerateMergedSuperiors(_superiors, additionalSuperiors),
                                   null
                                   )
         {
             this._meas = meas;
             if (engine == null)
-                this._actionEngine = new ActionEngine(((IDataContainer)meas).DataDictionary);
+                this._actionEngine = new ActionEngine(meas.DataDictionary);
             else
                 this._actionEngine = engine;
         }

@@ -21,7 +21,7 @@ namespace Agilent.SA.Measurements
         ///  The measurement.
         /// </param>
         public AnalogOutDepInfo(IMeasurement meas)
-          : this(meas, default(AnalogOutMode), (AnalogOutDepInfo.ActionEngine)null, (Type[])null)
+          : this(meas, default(AnalogOutMode), null, null)
         {
         }
 
@@ -35,7 +35,7 @@ namespace Agilent.SA.Measurements
         ///  The auto Mode Default.
         /// </param>
         public AnalogOutDepInfo(IMeasurement meas, AnalogOutMode autoModeDefault)
-          : this(meas, autoModeDefault, (AnalogOutDepInfo.ActionEngine)null, (Type[])null)
+          : this(meas, autoModeDefault, null, null)
         {
         }
 
@@ -58,11 +58,11 @@ namespace Agilent.SA.Measurements
         ///  Used by derived measurements to indicate that the direct superior is derived.
         /// </param>
         public AnalogOutDepInfo(IMeasurement meas, AnalogOutMode autoModeDefault, AnalogOutDepInfo.ActionEngine engine, Type[] additionalSuperiors)
-          : base((object)((IDataContainer)meas).DataDictionary["Analog Out"], ((IDataContainer)meas).DataDictionary, DependencyInfo.GenerateMergedSuperiors<Type>(AnalogOutDepInfo._superiors, additionalSuperiors), (string)null)
+          : base(meas.DataDictionary["Analog Out"], meas.DataDictionary, DependencyInfo.GenerateMergedSuperiors<Type>(AnalogOutDepInfo._superiors, additionalSuperiors), null)
         {
             this._meas = meas;
             if (engine == null)
-                engine = new AnalogOutDepInfo.ActionEngine(((IDataContainer)meas).DataDictionary, autoModeDefault);
+                engine = new AnalogOutDepInfo.ActionEngine(meas.DataDictionary, autoModeDefault);
             this._actionEngine = engine;
         }
 
@@ -160,7 +160,7 @@ namespace Agilent.SA.Measurements
                 if (!this._analogOutAuto.Value || (AnalogOutMode)this._analogOut.Value == this._autoModeDefault)
                     return;
                 this._adjustInProcess = true;
-                this._analogOut.Value = (object)this._autoModeDefault;
+                this._analogOut.Value = this._autoModeDefault;
                 this._adjustInProcess = false;
             }
 
