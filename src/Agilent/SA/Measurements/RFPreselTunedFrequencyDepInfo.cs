@@ -93,14 +93,14 @@ namespace Agilent.SA.Measurements
 
             if (min != Double.NegativeInfinity && max != Double.PositiveInfinity)
             {
-                ((INumericParameter<double>)_tuningFrequency).MaxValue = Double.PositiveInfinity;
-                ((INumericParameter<double>)_tuningFrequency).MinValue = Double.NegativeInfinity;
+                _tuningFrequency.MaxValue = Double.PositiveInfinity;
+                _tuningFrequency.MinValue = Double.NegativeInfinity;
                 if ((_tuningFrequency.Value < min) || (_tuningFrequency.Value > max))
                 {
                     _tuningFrequency.Value = min;
                 }
-                ((INumericParameter<double>)_tuningFrequency).MaxValue = max;
-                ((INumericParameter<double>)_tuningFrequency).MinValue = min;
+                _tuningFrequency.MaxValue = max;
+                _tuningFrequency.MinValue = min;
 
             }
 

@@ -32,7 +32,7 @@ namespace Agilent.SA.Measurements
         /// </summary>
         public override void FirstChange()
         {
-            if (((RFCalibrator)_inputAref.Value) != RFCalibrator.Auto)
+            if (_inputAref.Value != RFCalibrator.Auto)
             {
                 _inputPort.Value = SignalInput.HighRF;
             }  

@@ -31,7 +31,7 @@ namespace Agilent.SA.Measurements
         /// </summary>
         public override void FirstChange()
         {
-            if ((SignalInput)_inputPort.Value != SignalInput.HighRF)
+            if (_inputPort.Value != SignalInput.HighRF)
             {
                 _ampRef.Value = RFCalibrator.Auto;
             }

@@ -41,13 +41,13 @@ namespace Agilent.SA.Measurements
         /// </summary>
         public override void Adjust()
         {
-            if (((SignalInput)_inputPort.Value) == SignalInput.HighRF)
+            if (_inputPort.Value == SignalInput.HighRF)
             {
-                    if (((RFCalibrator)_ampRef.Value) == RFCalibrator.High)
+                    if (_ampRef.Value == RFCalibrator.High)
                     {
                         _rfSignalInput.Value = RFSignalInput.High;
                     }
-                    else if(((RFCalibrator)_ampRef.Value) == RFCalibrator.Wideband)
+                    else if(_ampRef.Value == RFCalibrator.Wideband)
                     {
                         _rfSignalInput.Value = RFSignalInput.Wideband;
                     }
