@@ -99,25 +99,25 @@ namespace Agilent.SA.Measurements
                 }
                 else
                 {
-                    Hashtable temp = _meas.DataDictionary.SafeGet<Hashtable>("PlatformDatabase");
+                    Hashtable platformDatabase = _meas.DataDictionary.SafeGet<Hashtable>("PlatformDatabase");
                     bool isSupported = false;
                     switch (_combinedIfOut.Value)
                     {
                         case AuxIFOutMode.EXT_IF_OUT:
                             {
-                                isSupported = temp.SafeGet<bool>("ExtIFOutAvailable", false, false);
+                                isSupported = platformDatabase.SafeGet<bool>("ExtIFOutAvailable", false, false);
                                 break;
                             }
                         case AuxIFOutMode.IF_2_OUT:
                             {
-                                isSupported = temp.SafeGet<bool>("IF2OutAvailable", false, false);
+                                isSupported = platformDatabase.SafeGet<bool>("IF2OutAvailable", false, false);
                                 break;
                             }
                         case AuxIFOutMode.IF_16_MSAMPLES:
                         case AuxIFOutMode.IF_32_MSAMPLES:
                         case AuxIFOutMode.IF_48_MSAMPLES:
                             {
-                                isSupported = temp.SafeGet<bool>("AuxIFOutAvailable", false, false);
+                                isSupported = platformDatabase.SafeGet<bool>("AuxIFOutAvailable", false, false);
                                 break;
                             }
                         case AuxIFOutMode.OFF:
@@ -127,7 +127,7 @@ namespace Agilent.SA.Measurements
                             }
                         default:
                             {
-                                isSupported = temp.SafeGet<bool>("AuxIFOutAvailable", false, false);
+                                isSupported = platformDatabase.SafeGet<bool>("AuxIFOutAvailable", false, false);
                                 break;
                             }
                     }
