@@ -38,7 +38,7 @@ namespace Agilent.SA.Measurements
 
             if (_amptdStepAuto.Value)
             {
-                _externalObj.Value = (double)(_saScaleDive.Value);
+                _externalObj.Value = _saScaleDive.Value;
             }
 
         }

@@ -66,7 +66,7 @@ namespace Agilent.SA.Measurements
 
             if (instigator != null)
             {
-                if ((bool)_powerSweepState.Value == false)
+                if (_powerSweepState.Value == false)
                 {
                     _externalObj.Value = ExternalSourceSweepMode.Step;
                 }
