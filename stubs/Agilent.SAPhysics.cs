@@ -89,15 +89,6 @@ namespace Agilent.SAPhysics
             throw new ArgumentException("Unknown physics request: " + name, "name");
         }
     }
-
-    /// <summary>Makes an event delegate of type T from a handler taking the sender and the arguments as objects.</summary>
-    public static class EventShim
-    {
-        public static T Create<T>(Action<object, object> handler) where T : class
-        {
-            return (T)(object)Delegate.CreateDelegate(typeof(T), handler.Target, handler.Method);
-        }
-    }
 }
 
 namespace Agilent.SAPhysics.ResourceLock

@@ -102,7 +102,7 @@ namespace Agilent.SA.Application
             CompatibleSourcesRequest request = (CompatibleSourcesRequest)
                 physicsFact.ConstructRequest("CompatibleSources");
 
-            CompleteEventHandler completeHandler = EventShim.Create<CompleteEventHandler>(OnCompatibleSourcesComplete);
+            CompleteEventHandler completeHandler = new CompleteEventHandler(OnCompatibleSourcesComplete);
             request.Complete += completeHandler;
 
             if (visaAddress == string.Empty)
