@@ -88,7 +88,7 @@ namespace Agilent.SA.Measurements
             if (_scomState.Value == true)
             {
                 _scomPortNum.Value = _scomPortNum.PreviousValue;              
-                _messageService.PostErrorMsg((Keysight.Ccl.Api.ScpiStatusNumber)(-221),
+                _messageService.PostErrorMsg(Keysight.Ccl.Api.ScpiStatusNumber.SettingsConflict_221,
                     DtmCtrlInfo.ERR_MSG_SERIAL_ON);
                 return;
             }
@@ -128,7 +128,7 @@ namespace Agilent.SA.Measurements
             if (_scomState.Value == true)
             {
                 _scomPortBaudRate.Value = _scomPortBaudRate.PreviousValue;                
-                _messageService.PostErrorMsg((Keysight.Ccl.Api.ScpiStatusNumber)(-221),
+                _messageService.PostErrorMsg(Keysight.Ccl.Api.ScpiStatusNumber.SettingsConflict_221,
                     DtmCtrlInfo.ERR_MSG_SERIAL_ON);
                 return;
             }
@@ -170,7 +170,7 @@ namespace Agilent.SA.Measurements
         {
             if (_dtmScomState.Value != true)
             {
-                _messageService.PostErrorMsg((Keysight.Ccl.Api.ScpiStatusNumber)(-221),
+                _messageService.PostErrorMsg(Keysight.Ccl.Api.ScpiStatusNumber.SettingsConflict_221,
                     DtmCtrlInfo.ERR_MSG_SERIAL_OFF);
                 _dutTxTestState.Value = _dutTxTestState.PreviousValue;
             }
@@ -188,7 +188,7 @@ namespace Agilent.SA.Measurements
                 else
                 {
                     _dutTxTestState.Value = _dutTxTestState.PreviousValue;
-                    _messageService.PostErrorMsg((Keysight.Ccl.Api.ScpiStatusNumber)(-221),
+                    _messageService.PostErrorMsg(Keysight.Ccl.Api.ScpiStatusNumber.SettingsConflict_221,
                         DtmCtrlInfo.ERR_MSG_RX_ON);
                 }
             }
