@@ -17,7 +17,7 @@ using Xunit;
 
 namespace Xsa.Tests
 {
-    /// <summary>The dependency rules of system inputs and outputs as the program registers them (issue 4).</summary>
+    /// <summary>The dependency rules of system inputs and outputs as the program registers them.</summary>
     public class SystemIORulesTests : CurrentMeasurementTest
     {
         [Fact]
