@@ -21,7 +21,8 @@ namespace Xsa.Host
     /// </summary>
     public partial class SweptMeasurement : MeasurementBase
     {
-        private double[] _trace = new double[0];
+        /// <summary>The last measurement's trace, with the frequency of its first point and the step between its points.</summary>
+        private Tuple<double[], double, double> _result = Tuple.Create(new double[0], 0.0, 0.0);
         private double _start;
         private double _step;
         private double[] _sweep;
@@ -62,7 +63,7 @@ namespace Xsa.Host
         /// <summary>The trace of the last measurement, in dBm.</summary>
         public double[] Trace
         {
-            get { return _trace; }
+            get { return _result.Item1; }
         }
 
         /// <summary>Takes the sweep's frequencies from center frequency, span and points.</summary>
@@ -84,11 +85,11 @@ namespace Xsa.Host
             SignalReceiver receiver = InstrumentServiceProvider.GetService<SignalReceiver>();
             double[] sweep = receiver.Sweep(_start, _start + _step * (_sweep.Length - 1), _sweep.Length);
             int count = StateMachine.AverageCounter;
-            if (AverageState.Value && count > 0 && _trace.Length == sweep.Length)
+            if (AverageState.Value && count > 0 && Trace.Length == sweep.Length)
             {
                 for (int i = 0; i < sweep.Length; i++)
                 {
-                    sweep[i] = _trace[i] + (sweep[i] - _trace[i]) / (count + 1);
+                    sweep[i] = Trace[i] + (sweep[i] - Trace[i]) / (count + 1);
                 }
             }
             _sweep = sweep;
@@ -96,7 +97,7 @@ namespace Xsa.Host
 
         protected override void OnProcessResults()
         {
-            _trace = _sweep;
+            _result = Tuple.Create(_sweep, _start, _step);
             DataDictionary.SafeGet<IBooleanParameter>("MeasResultsReady").Value = true;
         }
 
@@ -104,27 +105,24 @@ namespace Xsa.Host
         {
         }
 
-        protected override double[] GetTraceData(int index)
+        protected override double[] GetTraceData(int index, out Func<int, double> x)
         {
-            return index == 1 ? _trace : null;
-        }
-
-        protected override double GetTraceX(int index, int point)
-        {
-            return _start + point * _step;
+            Tuple<double[], double, double> result = _result;
+            x = point => result.Item2 + point * result.Item3;
+            return index == 1 ? result.Item1 : null;
         }
 
         public override string GetResults()
         {
-            return string.Join(",", _trace.Select(v => v.ToString("R", CultureInfo.InvariantCulture)));
+            return string.Join(",", Trace.Select(v => v.ToString("R", CultureInfo.InvariantCulture)));
         }
 
         public override SortedList GetResultsList()
         {
             SortedList results = new SortedList();
-            for (int i = 0; i < _trace.Length; i++)
+            for (int i = 0; i < Trace.Length; i++)
             {
-                results.Add(i, _trace[i]);
+                results.Add(i, Trace[i]);
             }
             return results;
         }

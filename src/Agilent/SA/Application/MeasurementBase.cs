@@ -576,21 +576,17 @@ namespace Agilent.SA.Application
             return new SortedList();
         }
 
-        /// <summary>The values of trace n; null when the measurement has no such trace.</summary>
-        protected virtual double[] GetTraceData(int index)
+        /// <summary>The values of trace n, and in x the x-axis value (frequency, time) of each of their points as the
+        /// sweep that measured them had it; null when the measurement has no such trace.</summary>
+        protected virtual double[] GetTraceData(int index, out Func<int, double> x)
         {
+            x = point => point;
             return null;
         }
 
-        /// <summary>The x-axis value (frequency, time) of a point of trace n.</summary>
-        protected virtual double GetTraceX(int index, int point)
+        private double[] TraceData(int index, out Func<int, double> x)
         {
-            return point;
-        }
-
-        private double[] TraceData(int index)
-        {
-            double[] data = GetTraceData(index);
+            double[] data = GetTraceData(index, out x);
             if (data == null)
             {
                 throw new Keysight.Ccl.Api.InstrumentException(Keysight.Ccl.Api.ScpiStatusNumber.SettingsConflict,
@@ -601,23 +597,26 @@ namespace Agilent.SA.Application
 
         public ListValue GetCalcDataTrace(int index)
         {
-            return new ListValue(TraceData(index));
+            Func<int, double> x;
+            return new ListValue(TraceData(index, out x));
         }
 
         public ListValue GetCalcDataCompTrace(int index, CalcDataCompressType compType, double soffset, double length, double roffset, int rlimit)
         {
-            double[] data = TraceData(index);
+            Func<int, double> x;
+            double[] data = TraceData(index, out x);
             return new ListValue(CalcCompPeakMethod.ExecCompress(compType, soffset, length, roffset, rlimit, data, data.Length, 1.0, false));
         }
 
         /// <summary>The peaks of trace n: their count, then amplitude and x-axis value of each.</summary>
         public ListValue GetCalcDataPeakTrace(int index, double threshold, double excursion, CalcDataPeakType peakType, CalcDataPeakLineType lineType)
         {
-            double[] data = TraceData(index);
+            Func<int, double> x;
+            double[] data = TraceData(index, out x);
             double[] peaks = CalcCompPeakMethod.ExecPeaks(threshold, excursion, peakType, data, data.Length, 1.0, false);
             for (int i = 2; i < peaks.Length; i += 2)
             {
-                peaks[i] = GetTraceX(index, (int)peaks[i]);
+                peaks[i] = x((int)peaks[i]);
             }
             return new ListValue(peaks);
         }
